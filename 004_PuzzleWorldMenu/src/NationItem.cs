@@ -1,0 +1,237 @@
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+using PuzzleSetupInfo;
+using WoGShared.Graphics;
+using GUI2D;
+
+namespace PuzzleWorldMenu
+{
+    /// <summary>
+    /// One country label drawn as 3D text; its state machine types the name in when focused,
+    /// removes it letter by letter when focus is lost, and draws it red while selected.
+    /// </summary>
+    public class NationItem
+    {
+        /// <summary>
+        /// Shared by every item; it stays null until assigned from outside.
+        /// </summary>
+        private static Effect basicColorEffect = null;
+        public static Effect BasicColorEffect { get { return NationItem.basicColorEffect; } set { NationItem.basicColorEffect = value; } }
+
+        public Nation Nation { get { return nation; } internal set { nation = value; } }
+        public string Name { get { return name; } internal set { name = value; } }
+        public NationProfileState State
+        {
+            get
+            {
+                return state;
+            }
+
+            // Setting the same state again is ignored, so the state timer is not reset.
+            set 
+            {
+                if ( state != value )
+                {
+                    state = value;
+                    timeInState = 0f;
+                    // Entering FadingIn always restarts typing from zero letters, even when coming
+                    // from a half-shown FadingOut.
+                    if( state == NationProfileState.FadingIn )
+                        numLettersToShow = 0;
+                }
+            }
+        }
+        public Microsoft.Xna.Framework.Vector3 Pos { get { return pos; } internal set { pos = value; } }
+        public float TimeInState { get { return timeInState; } }
+        public bool IsFocused { get { return ( state == NationProfileState.FadingIn || state == NationProfileState.FocusedIn ); } }
+        public bool IsSelected { get { return ( state == NationProfileState.Selected ); } }
+        public bool IsSelectable { get { return ( state != NationProfileState.None && state != NationProfileState.NotSelectable ); } }
+        
+        private Nation nation;
+        private string name;
+        private NationProfileState state;
+        private Microsoft.Xna.Framework.Vector3 pos = Microsoft.Xna.Framework.Vector3.Zero;
+        private float timeInState;
+
+        private int numLettersToShow;
+        /// <summary>
+        /// At 0.05 s per letter an eight-letter name is fully shown after 0.4 s.
+        /// </summary>
+        private float timeToShowANewLetter = 0.05f;
+
+        public NationItem( Nation nation, string name )
+        {
+            this.nation = nation;
+            this.name = name;
+        }
+
+        public void Update( float elapsedInSecs )
+        {
+            timeInState += elapsedInSecs;
+            switch( state )
+            {
+                case NationProfileState.FadingIn:
+                    {
+                        // Letters are derived from the total time in state, so a long frame skips
+                        // several letters at once; for example 0.17 s gives three.
+                        numLettersToShow = (int)( timeInState / timeToShowANewLetter );
+                        // Clamping keeps Substring in range; the switch to FocusedIn also resets
+                        // the timer.
+                        if( numLettersToShow >= this.name.Length )
+                        {
+                            numLettersToShow = this.name.Length;
+                            this.State = NationProfileState.FocusedIn;
+                        }
+                    }
+                    break;
+                case NationProfileState.FadingOut:
+                    {
+                        // FadingOut removes at most one letter per update however long the frame
+                        // was, unlike the letter count in FadingIn.
+                        if( numLettersToShow == 0 )
+                            this.State = NationProfileState.Hidden;
+                        else
+                        {
+                            if( timeInState > timeToShowANewLetter )
+                            {
+                                numLettersToShow--;
+                                // Subtracting, not zeroing, carries leftover time into the next
+                                // letter.
+                                timeInState -= timeToShowANewLetter;
+                            }
+                        }
+                    }
+                    break;
+            }
+
+        }
+
+        /// <summary>
+        /// Only focused, selected and fading states draw anything; focused-selected draws white,
+        /// and only the plain Selected state draws red.
+        /// </summary>
+        public void Render( float elapsedInSecs, GraphicsDevice graphics, Text3DRenderManager textRenderMgr, SpriteFont font, BaseCamera camera )
+        {
+            switch( state )
+            {
+                case NationProfileState.FocusedIn:
+                    RenderFocused( graphics, textRenderMgr, font, camera );
+                    break;
+                case NationProfileState.Selected:
+                    RenderSelected( graphics, textRenderMgr, font, camera );
+                    break;
+                case NationProfileState.FocusedSelected:
+                    RenderFocused( graphics, textRenderMgr, font, camera );
+                    break;
+                case NationProfileState.FadingIn:
+                    RenderShowing( graphics, textRenderMgr, font, camera );
+                    break;
+                case NationProfileState.FadingOut:
+                    RenderShowing( graphics, textRenderMgr, font, camera );
+                    break;
+                default: // None, Hidden, NotSelectable
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Focusing while FadingOut restarts typing from zero letters, not from the letters still
+        /// shown.
+        /// </summary>
+        public void GainFocus()
+        {
+            switch( state )
+            {
+                case NationProfileState.Selected:
+                    State = NationProfileState.FocusedSelected;
+                    break;
+                case NationProfileState.Hidden:
+                    State = NationProfileState.FadingIn;
+                    break;
+                case NationProfileState.FadingOut:
+                    State = NationProfileState.FadingIn;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Losing focus while typing starts removal from the letters already shown.
+        /// </summary>
+        public void LoseFocus()
+        {
+            switch( state )
+            {
+                case NationProfileState.FocusedSelected:
+                    State = NationProfileState.Selected;
+                    break;
+                case NationProfileState.FocusedIn:
+                    State = NationProfileState.FadingOut;
+                    break;
+                case NationProfileState.FadingIn:
+                    State = NationProfileState.FadingOut;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Any state other than FocusedIn, None or NotSelectable, including Hidden and the fading
+        /// ones, becomes Selected directly.
+        /// </summary>
+        public void Select()
+        {
+            switch( state )
+            {
+                case NationProfileState.FocusedIn:
+                    State = NationProfileState.FocusedSelected;
+                    break;
+                case NationProfileState.None:
+                    break;
+                case NationProfileState.NotSelectable:
+                    break;
+                default:
+                    State = NationProfileState.Selected;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// An unfocused selected item fades out; a focused one stays fully shown as FocusedIn.
+        /// </summary>
+        public void Deselect()
+        {
+            switch( state )
+            {
+                case NationProfileState.Selected:
+                    State = NationProfileState.FadingOut;
+                    break;
+                case NationProfileState.FocusedSelected:
+                    State = NationProfileState.FocusedIn;
+                    break;
+            }
+        }
+
+        private void RenderFocused(GraphicsDevice graphics, Text3DRenderManager textRenderMgr, SpriteFont font, BaseCamera camera)
+        {
+            textRenderMgr.RenderText( new Text3DDescriptor( name, pos, font , Microsoft.Xna.Framework.Graphics.Color.White, camera ) );
+        }
+
+        private void RenderSelected(GraphicsDevice graphics, Text3DRenderManager textRenderMgr, SpriteFont font, BaseCamera camera)
+        {
+            textRenderMgr.RenderText( new Text3DDescriptor( name, pos, font, Microsoft.Xna.Framework.Graphics.Color.Red, camera ) );
+        }
+
+        private void RenderShowing(GraphicsDevice graphics, Text3DRenderManager textRenderMgr, SpriteFont font, BaseCamera camera)
+        {
+            // Relies on numLettersToShow never exceeding the name length, which the clamp in
+            // Update ensures while fading in.
+            string subString = name.Substring( 0, numLettersToShow );
+            textRenderMgr.RenderText( new Text3DDescriptor( subString, pos, font, Microsoft.Xna.Framework.Graphics.Color.White, camera ) );
+        }
+    }
+}

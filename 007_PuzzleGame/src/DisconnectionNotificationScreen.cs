@@ -1,0 +1,103 @@
+using System;
+using Microsoft.Xna.Framework;
+using GUI2D;
+using PuzzleSetupInfo;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace PuzzleGame
+{
+    /// <summary>
+    /// Shown when the network partner drops; raises ContinuePlayingEvent on Yes or
+    /// GoBackToMenuEvent on No.
+    /// </summary>
+    public class DisconnectionNotificationScreen : Screen
+    {
+        private Puzzle puzzle;
+        public Puzzle Puzzle
+        {
+            get { return puzzle; }
+            set { puzzle = value; }
+        }
+
+        public DisconnectionNotificationScreen(Microsoft.Xna.Framework.Content.ContentManager content,
+               Microsoft.Xna.Framework.Graphics.GraphicsDevice graphics,
+               Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch,
+               InputManager inputManager,
+               Rectangle rect)
+            : base(content, graphics, spriteBatch, inputManager, rect, "Puzzle Lost")
+        {
+            TextLabel label = new TextLabel(this, "Fonts/ToonFont24", "The connection has been lost!\nDo you want to continue playing alone?",
+                Color.Yellow,
+                new Vector2(0.125f, 0.2f));
+            AddControl(label);
+
+            // The label is built with English text and then overwritten, so any other language
+            // keeps English.
+            if (LanguageHelper.Language == Language.SPANISH)
+            {
+                label.Text = "Se ha perdido la conexion!\nQuieres continuar jugando solo?";
+            }
+
+            // Continue Button
+            String[] strArraycont = new String[3];
+            strArraycont[(int)ButtonState.Normal] = LanguageHelper.Language == Language.SPANISH ?
+                "Buttons/es/Yes_Normal" : "Buttons/en/Yes_Normal";
+
+            strArraycont[(int)ButtonState.Focused] = LanguageHelper.Language == Language.SPANISH ?
+                "Buttons/es/Yes_Focused" : "Buttons/en/Yes_Focused";
+
+            strArraycont[(int)ButtonState.Pressed] = LanguageHelper.Language == Language.SPANISH ?
+                "Buttons/es/Yes_Pressed" : "Buttons/en/Yes_Pressed";
+            Button cont = new Button(this, strArraycont, new Vector2(0.25f, 0.4f));
+            cont.Location = GUI2D.GUILocation.CENTER;
+            AddControl(cont);
+            cont.ButtonPressedEvent += OnYes;
+
+            // Quit Button
+            String[] strArray = new String[3];
+            strArray[(int)ButtonState.Normal] = LanguageHelper.Language == Language.SPANISH ?
+                "Buttons/es/No_Normal" : "Buttons/en/No_Normal";
+
+            strArray[(int)ButtonState.Focused] = LanguageHelper.Language == Language.SPANISH ?
+                "Buttons/es/No_Focused" : "Buttons/en/No_Focused";
+
+            strArray[(int)ButtonState.Pressed] = LanguageHelper.Language == Language.SPANISH ?
+                "Buttons/es/No_Pressed" : "Buttons/en/No_Pressed";
+            Button quit = new Button(this, strArray, new Vector2(0.75f, 0.4f));
+            quit.Location = GUI2D.GUILocation.CENTER;
+            AddControl(quit);
+            quit.ButtonPressedEvent += OnNo;
+        }
+
+        public override void LoadResources()
+        {
+            // Set before the base call so the base load sees the background image.
+            BackgroundImage = ContentManager.Load<Texture2D>("Windows/LoseSequenceBackground1280");
+            base.LoadResources();
+        }
+
+        // callbacks
+
+        public event OnInGameEvent ContinuePlayingEvent;
+
+        public event OnInGameEvent GoBackToMenuEvent;
+
+        public void OnYes(object sender, EventArgs args)
+        {
+            // Fired with null args; handlers must not rely on the event arguments.
+            if (ContinuePlayingEvent != null)
+            {
+                ContinuePlayingEvent(this, null);
+            }
+        }
+
+        public void OnNo(object sender, EventArgs args)
+        {
+            if (GoBackToMenuEvent != null)
+            {
+                GoBackToMenuEvent(this, null);
+            }
+        }
+
+    }
+}
