@@ -4,18 +4,11 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 
 namespace PuzzleSetupInfo
 {
-	public enum Language
-	{
-		English,
-		Spanish,
-	}
-
 	public enum PuzzleMenuScreenType
 	{
 		NoScreen,
@@ -64,5 +57,19 @@ namespace PuzzleSetupInfo
 		Selected = 80,
 		Finished = 96,
 		FocusedAndSelected = 112,
+		NotSelectable = 128,
+
+		// The map's names for the states above; the profile XML keeps the first name of a value.
+		None = Inactive,
+		Blocked = Inactive,
+		FadingOut = ShowingDown,
+		Hidden = Unselected,
+		TileActive = Unselected,
+		Active = Unselected,
+		FadingIn = ShowingUp,
+		FocusedIn = Focused,
+		FocusedSelected = FocusedAndSelected,
+		MastersCompleted = Finished,
+		ConquestIsOver = Finished,
 	}
 }

@@ -263,7 +263,8 @@ namespace PuzzleSetupInfo
         /// </summary>
         public static List<string> GetContinentNames()
         {
-            string[] cNames = ContinentNames;
+            // A copy, so the folder names in ContinentNames stay the enum names.
+            string[] cNames = (string[])ContinentNames.Clone();
 
             if (LanguageHelper.Language == Language.Spanish)
             {
@@ -275,11 +276,15 @@ namespace PuzzleSetupInfo
         }
 
         /// <summary>
-        /// Case-insensitive match on the enum name. Any name that does not parse falls back to
-        /// UserPuzzles instead of throwing.
+        /// A display name from GetContinentNames, else a case-insensitive match on the enum name.
+        /// Any name that does not parse falls back to UserPuzzles instead of throwing.
         /// </summary>
         public static Continent GetContinentByName(string name)
         {
+            int index = GetContinentNames().IndexOf(name);
+            if (index >= 0)
+                return (Continent)index;
+
             try
             {
                 return (Continent)Enum.Parse(typeof(Continent), name, true);

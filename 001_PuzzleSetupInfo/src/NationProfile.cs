@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 
@@ -85,26 +84,8 @@ namespace PuzzleSetupInfo
             List<string> puzzleNames = NationContinent.GetPuzzleNamesInNation(nation);
             PuzzleInfoProfile[] oldInfo = puzzlesInfo;
 
-            // When the count changed, old records are first carried over by position, so lookups
-            // in the loop below see every old record except those past the new length.
-            if (puzzlesInfo.Length != puzzleNames.Count)
-            {
-                puzzlesInfo = new PuzzleInfoProfile[puzzleNames.Count];
-
-                int copyLength = Math.Min(oldInfo.Length, puzzlesInfo.Length);
-                for (int i = 0; i < copyLength; ++i)
-                {
-                    puzzlesInfo[i] = oldInfo[i];
-                }
-                for (int i = copyLength; i < puzzlesInfo.Length; ++i)
-                {
-                    puzzlesInfo[i] = new PuzzleInfoProfile(puzzleNames[i]);
-                }
-
-                // Points the search at the resized array, whose slots are written while it is
-                // read; a record matched later can still be found at its earlier position.
-                oldInfo = puzzlesInfo;
-            }
+            // A new array, so the search below reads every old record, none overwritten yet.
+            puzzlesInfo = new PuzzleInfoProfile[puzzleNames.Count];
 
             for (int i = 0; i < puzzleNames.Count; ++i)
             {

@@ -7,11 +7,6 @@ using Microsoft.Xna.Framework.Input;
 namespace GUI2D
 {
     /// <summary>
-    /// Delegate functions for the "on button pressed" event
-    /// </summary>
-    public delegate void OnButtonPressed(object sender, ButtonEventArgs args);
-
-    /// <summary>
     /// Three-image push button: idle, focused and pressed images, fired by mouse release inside it
     /// or by A release while focused.
     /// </summary>
@@ -143,8 +138,8 @@ namespace GUI2D
             int x = 0;
             int y = 0;
 
-            // Only TopLeft and Center are placed; any other location draws at the window origin
-            // (0, 0).
+            // Only TopLeft, Center, TopCenter and Down are placed; any other location draws at the
+            // window origin (0, 0).
             switch (location)
             {
                 case GUILocation.TopLeft:
@@ -159,6 +154,15 @@ namespace GUI2D
                             + (int)Math.Round(screen.WindowRect.Width * pos.X) - (int)(0.5f * imageToDraw.Width);
                         y = screen.WindowRect.Y + 
                             (int)Math.Round(screen.WindowRect.Height * pos.Y) - (int)(0.5f * imageToDraw.Height);
+                    }
+                    break;
+                case GUILocation.TopCenter:
+                case GUILocation.Down:
+                    {
+                        x = screen.WindowRect.X 
+                            + (int)Math.Round(screen.WindowRect.Width * pos.X) - (int)(0.5f * imageToDraw.Width);
+                        y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y)
+                            - (location == GUILocation.Down ? imageToDraw.Height : 0);
                     }
                     break;
             }
@@ -275,7 +279,7 @@ namespace GUI2D
 
                 if (ButtonPressedEvent != null)
                 {
-                    // Listeners receive null event args, not a ButtonEventArgs instance.
+                    // Listeners receive null event args.
                     ButtonPressedEvent(this, null);
                 }
             }
@@ -370,6 +374,16 @@ namespace GUI2D
 
                         return x >= xPos - 0.5f * images[0].Width && y >= yPos - 0.5f * images[0].Height
                             && x < xPos + 0.5f * images[0].Width && y < yPos + 0.5f * images[0].Height;
+                    }
+                case GUILocation.TopCenter:
+                case GUILocation.Down:
+                    {
+                        int xPos = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X);
+                        int yPos = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y)
+                            - (location == GUILocation.Down ? images[0].Height : 0);
+
+                        return x >= xPos - 0.5f * images[0].Width && y >= yPos
+                            && x < xPos + 0.5f * images[0].Width && y - yPos < images[0].Height;
                     }
                 default:
                     return false;

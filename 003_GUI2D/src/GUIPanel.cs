@@ -13,6 +13,8 @@ namespace GUI2D
         TopLeft,
         Center,         //Anchored at the center
         TopRight,
+        TopCenter,      //Centered on x, top edge at y
+        Down,           //Centered on x, bottom edge at y
     }
 
     /// <summary>

@@ -8,8 +8,8 @@ namespace GUI2D
 {
     /// <summary>
     /// Polls one controller each frame and turns its raw state into connect, disconnect, per-button
-    /// press/release and per-frame update events. Mouse and keyboard events are declared here, but
-    /// this class's Update never raises them.
+    /// press/release and per-frame update events, and the mouse and keyboard into their own
+    /// press/release and update events.
     /// </summary>
     public class InputManager
     {        
@@ -51,7 +51,8 @@ namespace GUI2D
 
         public bool LeftMouseButtonPressed
         {
-            // The mouse button flags are plain storage, and the Update shown never writes them.
+            // Update writes the mouse button flags each frame; they are the previous state its
+            // edges are found against.
             get { return leftMouseButtonPressed; }
             set { leftMouseButtonPressed = value; }
         }
@@ -90,7 +91,7 @@ namespace GUI2D
 
         #region ___EVENT DEFINITIONS___
 
-        public event OnMouseEvent MouseUpdateEvent;                    //Fires when the mouse is moved
+        public event OnMouseEvent MouseUpdateEvent;                    //Fires when the mouse is moved or one of its buttons changes
         public event OnMouseEvent LeftMouseButtonPressedEvent;         //Fires when the left mouse button is pressed
         public event OnMouseEvent LeftMouseButtonReleasedEvent;        //Fires when the left mouse button is released
         public event OnMouseEvent RightMouseButtonPressedEvent;        //Fires when the right mouse button is pressed
@@ -136,7 +137,7 @@ namespace GUI2D
 
         public InputManager(Rectangle size)
         {
-            // Only stored and exposed through WindowSize; the gamepad logic shown never reads it.
+            // Mouse positions are given to handlers as fractions of this rectangle too.
             windowSize = size;
         }
 
@@ -265,6 +266,87 @@ namespace GUI2D
 
 
             #endregion
+
+            //Mouse and keyboard Update
+            #region ___MOUSE AND KEYBOARD UPDATE LOGIC___
+            MouseState newMouseState = Mouse.GetState();
+            KeyboardState newKeyboardState = Keyboard.GetState();
+            MouseEventArgs mouseArgs = GenerateMouseArgs(newMouseState, newKeyboardState);
+
+            // As for the pad, edges are found against the previous Update's state. A button change
+            // also raises the update event, so a click without a move reaches the controls that
+            // read the buttons there (button pressed look, slider).
+            if (newMouseState.X != mouseState.X || newMouseState.Y != mouseState.Y
+                || leftMouseButtonPressed != mouseArgs.leftButton
+                || rightMouseButtonPressed != mouseArgs.rightButton
+                || middleMouseButtonPressed != mouseArgs.middleButton)
+                if (MouseUpdateEvent != null) MouseUpdateEvent(this, mouseArgs);
+
+            if (!leftMouseButtonPressed && mouseArgs.leftButton)
+                if (LeftMouseButtonPressedEvent != null) LeftMouseButtonPressedEvent(this, mouseArgs);
+            if (leftMouseButtonPressed && !mouseArgs.leftButton)
+                if (LeftMouseButtonReleasedEvent != null) LeftMouseButtonReleasedEvent(this, mouseArgs);
+
+            if (!rightMouseButtonPressed && mouseArgs.rightButton)
+                if (RightMouseButtonPressedEvent != null) RightMouseButtonPressedEvent(this, mouseArgs);
+            if (rightMouseButtonPressed && !mouseArgs.rightButton)
+                if (RightMouseButtonReleasedEvent != null) RightMouseButtonReleasedEvent(this, mouseArgs);
+
+            if (!middleMouseButtonPressed && mouseArgs.middleButton)
+                if (MiddleMouseButtonPressedEvent != null) MiddleMouseButtonPressedEvent(this, mouseArgs);
+            if (middleMouseButtonPressed && !mouseArgs.middleButton)
+                if (MiddleMouseButtonReleasedEvent != null) MiddleMouseButtonReleasedEvent(this, mouseArgs);
+
+            mouseState = newMouseState;
+            leftMouseButtonPressed = mouseArgs.leftButton;
+            rightMouseButtonPressed = mouseArgs.rightButton;
+            middleMouseButtonPressed = mouseArgs.middleButton;
+
+            List<Keys> newPressedKeys = new List<Keys>(newKeyboardState.GetPressedKeys());
+            foreach (Keys key in newPressedKeys)
+                if (!pressedKeys.Contains(key))
+                    if (KeyPressedEvent != null) KeyPressedEvent(this, GenerateKeyArgs(key, newKeyboardState));
+            foreach (Keys key in pressedKeys)
+                if (!newPressedKeys.Contains(key))
+                    if (KeyReleasedEvent != null) KeyReleasedEvent(this, GenerateKeyArgs(key, newKeyboardState));
+
+            keyboardState = newKeyboardState;
+            pressedKeys = newPressedKeys;
+
+            #endregion
+        }
+
+        /// <summary>
+        /// X and Y are in pixels; pos is the same point as a fraction of windowSize, as the
+        /// controls place themselves.
+        /// </summary>
+        private MouseEventArgs GenerateMouseArgs(MouseState state, KeyboardState keys)
+        {
+            MouseEventArgs args = new MouseEventArgs();
+            args.X = state.X;
+            args.Y = state.Y;
+            args.pos = new Vector2((float)(state.X - windowSize.X) / windowSize.Width,
+                (float)(state.Y - windowSize.Y) / windowSize.Height);
+
+            args.leftButton = (state.LeftButton == ButtonState.Pressed);
+            args.rightButton = (state.RightButton == ButtonState.Pressed);
+            args.middleButton = (state.MiddleButton == ButtonState.Pressed);
+
+            args.controlPressed = keys.IsKeyDown(Keys.LeftControl) || keys.IsKeyDown(Keys.RightControl);
+            args.altPressed = keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt);
+            args.shiftPressed = keys.IsKeyDown(Keys.LeftShift) || keys.IsKeyDown(Keys.RightShift);
+
+            return args;
+        }
+
+        private KeyEventArgs GenerateKeyArgs(Keys key, KeyboardState keys)
+        {
+            KeyEventArgs args = new KeyEventArgs();
+            args.key = key;
+            args.controlPressed = keys.IsKeyDown(Keys.LeftControl) || keys.IsKeyDown(Keys.RightControl);
+            args.altPressed = keys.IsKeyDown(Keys.LeftAlt) || keys.IsKeyDown(Keys.RightAlt);
+            args.shiftPressed = keys.IsKeyDown(Keys.LeftShift) || keys.IsKeyDown(Keys.RightShift);
+            return args;
         }
 
 

@@ -109,6 +109,12 @@ namespace GUI2D
                         y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
                     }
                     break;
+                case GUILocation.TopCenter:
+                    {
+                        x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X) - texture.Width / 2;
+                        y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
+                    }
+                    break;
                 default:
                     // Unhandled locations draw at (-1, -1).
                     x = y = -1;

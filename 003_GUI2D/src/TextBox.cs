@@ -201,7 +201,17 @@ namespace GUI2D
         #region Protected Methods
         protected char CharacterFromKey(KeyEventArgs args)
         {
-            char c = '0';
+            char c = (char)0;
+
+            // Letters, digits, space and Enter; letters are upper case while shift is held.
+            if (args.key >= Keys.A && args.key <= Keys.Z)
+                c = (char)((args.shiftPressed ? 'A' : 'a') + (args.key - Keys.A));
+            else if (args.key >= Keys.D0 && args.key <= Keys.D9)
+                c = (char)('0' + (args.key - Keys.D0));
+            else if (args.key == Keys.Space)
+                c = ' ';
+            else if (args.key == Keys.Enter)
+                c = '\n';
 
             // Make sure the char isn't too big
             if (((int)c) > 127)

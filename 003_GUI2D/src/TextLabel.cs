@@ -119,7 +119,7 @@ namespace GUI2D
             Vector2 textsize = spriteFont.MeasureString(text);
             // pos is a fraction of the window and the location says which point of the text sits
             // there. Center with a 100x20 text at pixel 640,360 draws from 590,350; TopRight draws
-            // from 540,360. Any other location draws at 0,0.
+            // from 540,360 and TopCenter from 590,360. Any other location draws at 0,0.
             switch (location)
             {
                 case (GUILocation.TopLeft):
@@ -132,6 +132,10 @@ namespace GUI2D
                     break;
                 case (GUILocation.TopRight):
                     x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X) - (int)textsize.X;
+                    y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
+                    break;
+                case (GUILocation.TopCenter):
+                    x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X) - (int)(0.5f * textsize.X);
                     y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
                     break;
             }

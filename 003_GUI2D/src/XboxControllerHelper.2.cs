@@ -12,7 +12,7 @@ namespace GUI2D
         public int X;
         public int Y;
         /// <summary>
-        /// Same position as X and Y, kept as a vector.
+        /// Same position as X and Y, as a fraction of the input manager's window (0 to 1 across it).
         /// </summary>
         public Vector2 pos;
         public bool leftButton;

@@ -66,7 +66,7 @@ namespace PuzzleWorldMenu
 		/// </summary>
 		public void OnYes( object sender, EventArgs args)
 		{
-            ExitValue = (int)WorldMenuState.Intro;
+            ExitValue = (int)PuzzleMenuScreenType.StartScreen;
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace PuzzleWorldMenu
 		/// </summary>
 		public void OnNo( object sender, EventArgs args)
 		{
-            ExitValue = (int)WorldMenuState.Main;
+            ExitValue = (int)PuzzleMenuScreenType.MainMenu;
 		}
     }
 }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using GUI2D;
-using WoGShared.GraphicsXbox360;
 using PuzzleSetupInfo;
 
 
@@ -80,13 +79,13 @@ namespace PuzzleWorldMenu
 			// match.
 			puzzleSetupInfo.IsWorldTourPuzzle = false;
 
-			ExitValue = (int)ExitReturnValues.OnlineGameSelected;
+			ExitValue = (int)PuzzleMenuScreenType.ConnectingToServerOnline;
 		}
 
 		public void OnBackButton(object sender, EventArgs args)
 		{
-			// Back returns to the online wait room, not the main menu.
-			ExitValue = (int)ExitReturnValues.OnlineWaitRoom;
+			// Back returns to the online setup screen, not the main menu.
+			ExitValue = (int)PuzzleMenuScreenType.OnlineSetup;
 		}
 
 

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using GUI2D;
+using PuzzleSetupInfo;
 
 namespace PuzzleWorldMenu
 {
@@ -27,7 +28,7 @@ namespace PuzzleWorldMenu
         {
             loadingScreen.Activate();
 
-			loadingScreen.LoadingLabelText = "Loading puzzle...";
+			loadingScreen.LoadingLabelText = (LanguageHelper.Language == Language.Spanish) ? "Cargando el puzzle..." : "Loading puzzle...";
 
             if (renderScreen)
                 RenderLoadingScreen();

@@ -108,12 +108,12 @@ namespace PuzzleWorldMenu
 
         public void OnStoryModePuzzle(object sender, EventArgs args)
         {
-            this.ExitValue = (int)ButtonExitValue.GoToStoryModeScreen;
+            this.ExitValue = (int)PuzzleMenuScreenType.StoryModePuzzleGame;
         }
 
         public void OnStartSinglePuzzle(object sender, EventArgs args)
         {
-            this.ExitValue = (int)ButtonExitValue.GoToSinglePuzzleScreen;
+            this.ExitValue = (int)PuzzleMenuScreenType.SinglePuzzleGame;
         }
 
         /// <summary>
@@ -122,19 +122,19 @@ namespace PuzzleWorldMenu
         public void OnOnlineGame(object sender, EventArgs args)
         {
             // le damos el valor que debe tomar la lista del venuManager
-            this.ExitValue = (int)ButtonExitValue.GoToOnlineGameScreen;
+            this.ExitValue = (int)PuzzleMenuScreenType.OnlineSetup;
         }
 
         public void OnStartTutorial(object sender, EventArgs args)
         {
             // le damos el valor que debe tomar la lista del venuManager
-            this.ExitValue = (int)ButtonExitValue.GoToStartTutorial;
+            this.ExitValue = (int)PuzzleMenuScreenType.PlayTutorialGame;
         }
 
         public void OnOptions(object sender, EventArgs args)
         {
             // le damos el valor que debe tomar la lista del venuManager
-            this.ExitValue = (int)ButtonExitValue.GoToOptionsScreen;
+            this.ExitValue = (int)PuzzleMenuScreenType.Options;
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace PuzzleWorldMenu
         /// </summary>
         public void OnSignOut(object sender, EventArgs args)
         {
-            this.ExitValue = (int)ButtonExitValue.BackToSignInScreen;
+            this.ExitValue = (int)PuzzleMenuScreenType.StartScreen;
         }
 
         public void OnExit(object sender, EventArgs args)
@@ -189,7 +189,7 @@ namespace PuzzleWorldMenu
             if (args.exitMessage == MessageBoxExitMessage.Yes)
             {
                 // avisamos con exit value de accion botón
-                this.ExitValue = (int)ButtonExitValue.ExitGame;
+                this.ExitValue = (int)PuzzleMenuScreenType.ExitGame;
                 // borramos el message box de los controles
                 this.RemoveControl(confirmExitMsgBox);
                 confirmExitMsgBox = null;

@@ -585,7 +585,7 @@ namespace PuzzleWorldMenu
 
             selectionTexture.GetData<Color>(selectionImage);
 
-            int[] imageSizes = new int[(int)Nation.Count];
+            int[] imageSizes = new int[(int)Nation.UserPuzzles + 1];
 
             for (int i = 0; i < imageSizes.Length; i++)
             {
@@ -616,8 +616,8 @@ namespace PuzzleWorldMenu
                             // normalized pixel coordinates rather than a position.
                             nationItem.Pos = new Vector3(nationItem.Pos.X + centerX, nationItem.Pos.Y + centerY, 0);
 
-                            // imageSizes is sized to Nation.Count, so a B value of Nation.Count or
-                            // higher would run past the array if GetNationItem ever returned an
+                            // imageSizes is sized to UserPuzzles + 1, so a B value above
+                            // UserPuzzles would run past the array if GetNationItem ever returned an
                             // item for it.
                             imageSizes[nationIndex]++;
                         }
@@ -641,12 +641,6 @@ namespace PuzzleWorldMenu
                         // the map plane.
                         Vector3 pos = new Vector3(1.0f - nationItem.Pos.X / imageSizes[i], 1.0f - nationItem.Pos.Y / imageSizes[i], -1.0f);
 
-                        if (nationItem.Nation == Nation.SerbiaMontenegro || nationItem.Nation == Nation.Serbia)
-                        {
-                            // it's quite ugly but is the only way to center this two nations
-                            pos.X += 0.075f;
-                        }
-
                         nationItem.Pos = pos;
                     }
                 }
@@ -665,8 +659,8 @@ namespace PuzzleWorldMenu
 
                     nationItem.State = nationProfile.State;
 
-                    // In trial mode, every nation outside North America is locked.
-                    if (NationContinent.GetContinentByNation(nationItem.Nation) != Continent.NorthAmerica)
+                    // In trial mode, every nation outside Africa is locked.
+                    if (NationContinent.GetContinentByNation(nationItem.Nation) != Continent.Africa)
                     {
                         if (isTrialMode)
                         {
@@ -674,8 +668,8 @@ namespace PuzzleWorldMenu
                         }
                     }
 
-                    // UnitedStates is always blocked, whatever the profile or trial state.
-                    if (nationItem.Nation == Nation.UnitedStates)
+                    // USA is always blocked, whatever the profile or trial state.
+                    if (nationItem.Nation == Nation.USA)
                     {
                         nationItem.State = NationProfileState.Blocked;
                     }

@@ -83,12 +83,12 @@ namespace PuzzleWorldMenu
 
         public void OnCreateNewOnlineGame( object sender, EventArgs args )
         {
-            ExitValue = (int)WorldMenuState.OnlineCreateNew;
+            ExitValue = (int)PuzzleMenuScreenType.CreateOnlineGame;
         }
 
         public void OnJoinOnlineGame( object sender, EventArgs args )
         {
-            ExitValue = (int)WorldMenuState.OnlineJoin;
+            ExitValue = (int)PuzzleMenuScreenType.JoinOnlineGame;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace PuzzleWorldMenu
         /// </summary>
         public void OnBackButton( object sender, EventArgs args)
         {
-            ExitValue = (int)WorldMenuState.Main;
+            ExitValue = (int)PuzzleMenuScreenType.MainMenu;
         }
     }
 }

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Content;
@@ -220,7 +219,7 @@ namespace PuzzleWorldMenu
             // Remove the OnExitMessageBox event from the messageBox.
             confirmRestartStoryMode.ExitMessageBoxEvent -= OnExitConfirmRestartStoryModeMessageBox;
 
-            if (args.exitMessage == MessageBoxExitMessage.Ok)
+            if (args.exitMessage == MessageBoxExitMessage.Yes)
             {
                 if (profileManager.ActiveProfile != null)
                 {
@@ -269,8 +268,8 @@ namespace PuzzleWorldMenu
             }
 
             // 0.5 is the hold time passed to the helper before a held direction counts again.
-            XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, ref movementUpOrDown, ref timePressingGamePadButtonUpOrDown);
-            XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, ref movementLeftOrRight, ref timePressingGamePadButtonLeftOrRight);
+            XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out movementUpOrDown, ref timePressingGamePadButtonUpOrDown);
+            XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out movementLeftOrRight, ref timePressingGamePadButtonLeftOrRight);
             if (movementUpOrDown != 0 || movementLeftOrRight != 0)
             {
                 if (Controls.Count > 0)

@@ -242,7 +242,7 @@ namespace PuzzleWorldMenu
         /// </summary>
         public void OnBackButton(object sender, EventArgs args)
         {
-            this.ExitValue = (int)ButtonExitValue.BackToMainMenu;
+            this.ExitValue = (int)PuzzleMenuScreenType.MainMenu;
         }
 
         ////// input
@@ -276,11 +276,11 @@ namespace PuzzleWorldMenu
             // The helper sets the value to -1, 0 or +1 when the stick or pad fires, repeating
             // while held after the 0.5 second threshold. The timer is kept as a field so repeats
             // work across frames.
-            XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, ref gamePadAutomaticButtonPressedValue, ref timePressingGamePadButtonUpOrDown);
+            XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out gamePadAutomaticButtonPressedValue, ref timePressingGamePadButtonUpOrDown);
             
             // about time elapsed when automatically pressing a gamepad key
             int gamePadAutomaticButtonPressedValueLeftAndRight = 0;
-            XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, ref gamePadAutomaticButtonPressedValueLeftAndRight, ref timePressingGamePadButtonLeftOrRight);
+            XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out gamePadAutomaticButtonPressedValueLeftAndRight, ref timePressingGamePadButtonLeftOrRight);
 
             // comprobar si ha cambiado el control seleccionado
             if (gamePadAutomaticButtonPressedValue != 0 || gamePadAutomaticButtonPressedValueLeftAndRight != 0)
@@ -401,7 +401,7 @@ namespace PuzzleWorldMenu
         /// </summary>
         public override void OnGamePadBButtonReleasedEvent(object sender, GamePadEventArgs args)
         {
-            this.ExitValue = (int)ButtonExitValue.BackToMainMenu;
+            this.ExitValue = (int)PuzzleMenuScreenType.MainMenu;
         }
 
         // manejadores de eventos

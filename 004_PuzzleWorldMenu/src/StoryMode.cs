@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using GUI2D;
-using WoGShared.GraphicsXbox360;
 using PuzzleSetupInfo;
 
 namespace PuzzleWorldMenu
@@ -126,7 +125,7 @@ namespace PuzzleWorldMenu
 					// The box is 100 pixels narrower than the window, leaving a 50-pixel margin on
 					// each side, e.g. 1180 wide for a 1280 window.
 					storyFinishedMessageBox = new MessageBox(this, new Rectangle(50, 100, WindowRect.Width - 100, 300),
-						storyFinishedMessage, MessageBoxButtons.OK, "Fonts/ToonFont24", Color.Black,
+						storyFinishedMessage, MessageBoxButtons.Ok, "Fonts/ToonFont24", Color.Black,
 						new Vector2(0.5f, 0.24f), spanish);
 					// Resources are loaded here because the box is created after the screen's own
 					// LoadResources has run.
@@ -231,7 +230,7 @@ namespace PuzzleWorldMenu
 
 		public void OnBackButton(object sender, EventArgs args)
 		{
-			ExitValue = (int) ExitReturnValues.MenuLoop;
+			ExitValue = (int) PuzzleMenuScreenType.MainMenu;
 		}
 
 		public override void OnGamePadUpdateEvent(object sender, GamePadEventArgs args)
@@ -258,9 +257,9 @@ namespace PuzzleWorldMenu
 			}
 
 			int gamePadNextButtonDirection = 0;
-			XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, ref gamePadNextButtonDirection, ref timePressingGamePadButtonUpOrDown);
+			XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out gamePadNextButtonDirection, ref timePressingGamePadButtonUpOrDown);
 			int gamePadNextButtonSideDirection = 0;
-			XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, ref gamePadNextButtonSideDirection, ref timePressingGamePadButtonLeftOrRight);
+			XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out gamePadNextButtonSideDirection, ref timePressingGamePadButtonLeftOrRight);
 
 			if(gamePadNextButtonDirection != 0 || gamePadNextButtonSideDirection != 0)
 			{
@@ -334,7 +333,7 @@ namespace PuzzleWorldMenu
 			if(!leavingWithBButtonEnabled)
 				return;
 
-			ExitValue = (int) ExitReturnValues.MenuLoop;
+			ExitValue = (int) PuzzleMenuScreenType.MainMenu;
 		}
 
 
@@ -380,7 +379,7 @@ namespace PuzzleWorldMenu
 				FillGameSetupInfoWithFirstPuzzle(worldTourSelector.SelectedItem.Nation);
 			}
 			// Set on every path past the null check, so the caller always gets a filled setup.
-			ExitValue = (int) ExitReturnValues.PuzzleSelected;
+			ExitValue = (int) PuzzleMenuScreenType.PlayStoryModePuzzleGame;
 		}
 
 
@@ -390,7 +389,7 @@ namespace PuzzleWorldMenu
 			// finished story never lets the player pick a puzzle here.
 			RemoveControl(storyFinishedMessageBox);
 
-			ExitValue = (int) ExitReturnValues.MenuLoop;
+			ExitValue = (int) PuzzleMenuScreenType.MainMenu;
 		}
 	}
 }

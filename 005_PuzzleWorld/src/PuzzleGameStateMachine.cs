@@ -110,7 +110,7 @@ namespace PuzzleWorld
             this.gameState.SetUpStateInfo(gameSetupInfo);
 
             // Set the next screen to be the ultimate root menu screen
-            this.menuSetupInfo.NextScreen = PuzzleMenuScreenType.BackStartMenu;
+            this.menuSetupInfo.NextScreen = PuzzleMenuScreenType.StartScreen;
 
             this.loadingProgress = new
                 PuzzleWorldMenu.LoadingProgress(
@@ -158,7 +158,7 @@ namespace PuzzleWorld
         {
             if (this.currentState == this.gameState)
             {
-                this.menuState.SetupInfo.NextScreen = PuzzleMenuScreenType.BackStartMenu;
+                this.menuState.SetupInfo.NextScreen = PuzzleMenuScreenType.StartScreen;
                 this.menuState.SetupMenuState(this.menuState.SetupInfo, this.menuState.PuzzleGameSetupInfo);
                 ChangeState(this.menuState);
             }
@@ -207,11 +207,11 @@ namespace PuzzleWorld
                 // Go back to menu
                 if (!this.gameState.PuzzleResult.IsWorldTourPuzzle)
                 {
-                    menuState.SetupInfo.NextScreen = PuzzleMenuScreenType.BackPuzzleChallenge;
+                    menuState.SetupInfo.NextScreen = PuzzleMenuScreenType.SinglePuzzleGame;
                 }
                 else
                 {
-                    menuState.SetupInfo.NextScreen = PuzzleMenuScreenType.BackWorldTourMenu;
+                    menuState.SetupInfo.NextScreen = PuzzleMenuScreenType.StoryModePuzzleGame;
                 }
 
                 menuState.SetupMenuState(menuState.SetupInfo, menuState.PuzzleGameSetupInfo);

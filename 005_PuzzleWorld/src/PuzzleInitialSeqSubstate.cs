@@ -71,7 +71,7 @@ namespace PuzzleWorld
             spriteBatch = new SpriteBatch(puzzle.SetupInfo.Game.GraphicsDevice);
 
             // Only Espanol replaces the message; every other language keeps the English default.
-            if (PuzzleSetupInfo.LanguageHelper.Language == PuzzleSetupInfo.Language.Espanol)
+            if (PuzzleSetupInfo.LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish)
             {
                 StartMessage = "Presiona cualquier boton para empezar";
             }

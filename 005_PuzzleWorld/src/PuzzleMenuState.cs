@@ -175,29 +175,28 @@ namespace PuzzleWorld
                 PuzzleMenuScreenType screenType = (PuzzleMenuScreenType)currentScreen.ExitValue;
 
                 //Dec-19-2009 if exit, tell the game state machine to stop
-                if (screenType == PuzzleMenuScreenType.Exit)
+                if (screenType == PuzzleMenuScreenType.ExitGame)
                 {
                     ChangeScreen(null);
                     output = EPuzzleMenuStateOutput.Exit;
                     return;
                 }
                 //Dec-19-2009 if play, transition to puzzle screen
-                else if (screenType == PuzzleMenuScreenType.ContinuePuzzle ||
-                    screenType == PuzzleMenuScreenType.SinglePuzzle)
+                else if (screenType == PuzzleMenuScreenType.PlaySinglePuzzleGame)
                 {
                     ChangeScreen(null);
                     output = EPuzzleMenuStateOutput.PuzzleGame;
                     return;
                 }
                 //Dec-19-2009 goto narration of a story part
-                else if (screenType == PuzzleMenuScreenType.NarrationToPuzzle)
+                else if (screenType == PuzzleMenuScreenType.PlayStoryModePuzzleGame)
                 {
                     ChangeScreen(null);
                     output = EPuzzleMenuStateOutput.PuzzleGame;
                     return;
                 }
                 //Jan 26 2010 if start tutorial
-                else if (screenType == PuzzleMenuScreenType.Tutorial)
+                else if (screenType == PuzzleMenuScreenType.PlayTutorialGame)
                 {
                     ChangeScreen(null);
 
@@ -218,12 +217,12 @@ namespace PuzzleWorld
                     ChangeScreen(optionsScreen);
                 }
                 //Jan 29 2010 if go to Single Puzzle Menu
-                else if (screenType == PuzzleMenuScreenType.PuzzlePicker)
+                else if (screenType == PuzzleMenuScreenType.SinglePuzzleGame)
                 {
                     ChangeScreen(singlePuzzleSelect);
                 }
                 //if go to story mode menu
-                else if (screenType == PuzzleMenuScreenType.StoryModeMenu)
+                else if (screenType == PuzzleMenuScreenType.StoryModePuzzleGame)
                 {
                     ChangeScreen(storyModeScreen);
                 }
@@ -240,7 +239,7 @@ namespace PuzzleWorld
                 {
                     ChangeScreen(joinOnlineGameScreen);
                 }
-                else if(screenType == PuzzleMenuScreenType.Title)
+                else if(screenType == PuzzleMenuScreenType.StartScreen)
                 {
                     ChangeScreen(startScreen);
                 }
@@ -272,10 +271,10 @@ namespace PuzzleWorld
                 case PuzzleMenuScreenType.Options:
                     currentScreen = optionsScreen;
                     break;
-                case PuzzleMenuScreenType.PuzzlePicker:
+                case PuzzleMenuScreenType.SinglePuzzleGame:
                     currentScreen = singlePuzzleSelect;
                     break;
-                case PuzzleMenuScreenType.StoryModeMenu:
+                case PuzzleMenuScreenType.StoryModePuzzleGame:
                     currentScreen = storyModeScreen;
                     break;
                 case PuzzleMenuScreenType.CreateOnlineGame:
@@ -284,7 +283,7 @@ namespace PuzzleWorld
                 case PuzzleMenuScreenType.JoinOnlineGame:
                     currentScreen = joinOnlineGameScreen;
                     break;
-                case PuzzleMenuScreenType.Title:
+                case PuzzleMenuScreenType.StartScreen:
                     currentScreen = startScreen;
                     break;
                 default:

@@ -62,23 +62,23 @@ namespace PuzzleGame
         {
             switch (puzzle.SetupInfo.TimeDifficulty)
             {
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.BABY:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.VeryEasy:
                     this.timePunishmentPerFailure = 0f;
                     this.maxComboTime = 30f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.EASY:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.Easy:
                     this.timePunishmentPerFailure = 0.5f;
                     this.maxComboTime = 25f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.MEDIUM:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.Normal:
                     this.timePunishmentPerFailure = 1.25f;
                     this.maxComboTime = 20f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.HARD:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.Hard:
                     this.timePunishmentPerFailure = 2f;
                     this.maxComboTime = 15f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.VERY_HARD:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.VeryHard:
                     this.timePunishmentPerFailure = 2.5f;
                     this.maxComboTime = 10f;
                     break;
@@ -96,23 +96,23 @@ namespace PuzzleGame
             // Harder settings punish misses more and give a shorter first combo window.
             switch (puzzle.SetupInfo.TimeDifficulty)
             {
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.BABY:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.VeryEasy:
                     this.timePunishmentPerFailure = 0f;
                     this.maxComboTime = 25f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.EASY:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.Easy:
                     this.timePunishmentPerFailure = 0.5f;
                     this.maxComboTime = 20f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.MEDIUM:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.Normal:
                     this.timePunishmentPerFailure = 1.25f;
                     this.maxComboTime = 20f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.HARD:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.Hard:
                     this.timePunishmentPerFailure = 2f;
                     this.maxComboTime = 15f;
                     break;
-                case PuzzleSetupInfo.PuzzleTimeDifficulty.VERY_HARD:
+                case PuzzleSetupInfo.PuzzleTimeDifficulty.VeryHard:
                     this.timePunishmentPerFailure = 3f;
                     this.maxComboTime = 15f;
                     break;
@@ -212,7 +212,7 @@ namespace PuzzleGame
             Vector2 pos = new Vector2(0.285f, 0.128f);
             puzzle.TimeRemaining += secsIncreased;
 
-            TimeIncreaseEffect effect = new TimeIncreaseEffect(puzzle, secsIncreased, pos, TimeIncreaseEffect.IncreaseType.Time,
+            TimeIncreaseEffect effect = new TimeIncreaseEffect(puzzle, secsIncreased, pos, Puzzle.TimerEffectsFontIndex,
                 Microsoft.Xna.Framework.Graphics.Color.Gray,
                 new Microsoft.Xna.Framework.Graphics.Color(128, 128, 128, 0));
             timeIncreaseEffects.Add(effect);
@@ -221,7 +221,7 @@ namespace PuzzleGame
             // velocity is flipped so it moves opposite to the time effect.
             pos = new Vector2((float)(piece.CurrPos.X + piece.Width / 2 + 20) / puzzle.SetupInfo.ScreenSize.Width, (float)piece.CurrPos.Y / puzzle.SetupInfo.ScreenSize.Height);
 
-            effect = new TimeIncreaseEffect(puzzle, secsIncreased, pos, TimeIncreaseEffect.IncreaseType.Combo);
+            effect = new TimeIncreaseEffect(puzzle, secsIncreased, pos, Puzzle.CartoonEffectsFontIndex);
             effect.Vel = -effect.Vel;
             timeIncreaseEffects.Add(effect);
         }

@@ -33,38 +33,38 @@ namespace PuzzleGame
 
             // The label is built with English text and then overwritten, so any other language
             // keeps English.
-            if (LanguageHelper.Language == Language.SPANISH)
+            if (LanguageHelper.Language == Language.Spanish)
             {
                 label.Text = "Se ha perdido la conexion!\nQuieres continuar jugando solo?";
             }
 
             // Continue Button
             String[] strArraycont = new String[3];
-            strArraycont[(int)ButtonState.Normal] = LanguageHelper.Language == Language.SPANISH ?
+            strArraycont[(int)GUIButtonState.Idle] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/Yes_Normal" : "Buttons/en/Yes_Normal";
 
-            strArraycont[(int)ButtonState.Focused] = LanguageHelper.Language == Language.SPANISH ?
+            strArraycont[(int)GUIButtonState.Focused] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/Yes_Focused" : "Buttons/en/Yes_Focused";
 
-            strArraycont[(int)ButtonState.Pressed] = LanguageHelper.Language == Language.SPANISH ?
+            strArraycont[(int)GUIButtonState.Pressed] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/Yes_Pressed" : "Buttons/en/Yes_Pressed";
             Button cont = new Button(this, strArraycont, new Vector2(0.25f, 0.4f));
-            cont.Location = GUI2D.GUILocation.CENTER;
+            cont.Location = GUI2D.GUILocation.Center;
             AddControl(cont);
             cont.ButtonPressedEvent += OnYes;
 
             // Quit Button
             String[] strArray = new String[3];
-            strArray[(int)ButtonState.Normal] = LanguageHelper.Language == Language.SPANISH ?
+            strArray[(int)GUIButtonState.Idle] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/No_Normal" : "Buttons/en/No_Normal";
 
-            strArray[(int)ButtonState.Focused] = LanguageHelper.Language == Language.SPANISH ?
+            strArray[(int)GUIButtonState.Focused] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/No_Focused" : "Buttons/en/No_Focused";
 
-            strArray[(int)ButtonState.Pressed] = LanguageHelper.Language == Language.SPANISH ?
+            strArray[(int)GUIButtonState.Pressed] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/No_Pressed" : "Buttons/en/No_Pressed";
             Button quit = new Button(this, strArray, new Vector2(0.75f, 0.4f));
-            quit.Location = GUI2D.GUILocation.CENTER;
+            quit.Location = GUI2D.GUILocation.Center;
             AddControl(quit);
             quit.ButtonPressedEvent += OnNo;
         }

@@ -61,11 +61,11 @@ namespace PuzzleGame
 			AddControl(musicSlider);
 			
 			// buttons with normal resources
-			string[] mainMenuBackNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+			string[] mainMenuBackNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Back_Normal" : "Buttons/es/Back_Normal") ,
-														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Back_Focused" : "Buttons/es/Back_Focused"),
-														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Back_Pressed" : "Buttons/es/Back_Pressed") };
 			GUI2D.Button mainMenuBackButton = new GUI2D.Button(this, mainMenuBackNorm,
 																	 new Vector2(0.15f, 0.65f));
@@ -74,11 +74,11 @@ namespace PuzzleGame
 			// gamepad focus logic treats the last two as a horizontal pair.
 			mainMenuBackButton.ButtonPressedEvent += new GUI2D.OnButtonPressed(OnBackButton);
 			
-			string[] inGameMenuResumeNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+			string[] inGameMenuResumeNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/SetDefault_Normal" : "Buttons/es/SetDefault_Normal") ,
-														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/SetDefault_Focused" : "Buttons/es/SetDefault_Focused"),
-														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/SetDefault_Pressed" : "Buttons/es/SetDefault_Pressed") };
 			GUI2D.Button inGameMenuResumeButton = new GUI2D.Button(this, inGameMenuResumeNorm,
 																	 new Vector2(0.5f, 0.65f));
@@ -194,9 +194,9 @@ namespace PuzzleGame
 			int newFocusControl=0;
 			// The 0.5 s value is passed as the repeat threshold; the time counters persist between
 			// calls so a held direction can repeat.
-			GUI2D.XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, ref newFocusControl, ref timePressingGamePadButtonUpOrDown);
+			GUI2D.XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out newFocusControl, ref timePressingGamePadButtonUpOrDown);
 			int newLeftRightControl=0;
-			GUI2D.XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, ref newLeftRightControl, ref timePressingGamePadButtonLeftOrRight);
+			GUI2D.XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out newLeftRightControl, ref timePressingGamePadButtonLeftOrRight);
 			if (newFocusControl != 0 || newLeftRightControl != 0)
 			{	// with this directional pad presses, change focus of controls
 				if (Controls.Count > 0)
@@ -222,11 +222,11 @@ namespace PuzzleGame
 					{	// with the directional button down in the YES button, the focus moves to the
 						// following button
 						buttonPressDirection = newFocusControl;
-						if (newLeftRightControl == GUI2D.Control.LEFT)
+						if (newLeftRightControl == -1)
 						{	// if user pressed left, then he wants the focus to go to the previous control
-							buttonPressDirection = GUI2D.Control.LEFT;
+							buttonPressDirection = -1;
 						}
-						else if (newFocusControl == GUI2D.Control.UP)
+						else if (newFocusControl == -1)
 						{	// pressing up skips the horizontally paired control
 							currControl--;
 						}
@@ -235,11 +235,11 @@ namespace PuzzleGame
 					{	// with the directional button down in the NO button, the focus moves to the
 						// following button
 						buttonPressDirection = newFocusControl;
-						if (newLeftRightControl == GUI2D.Control.RIGHT)
+						if (newLeftRightControl == 1)
 						{	// if user pressed right, then he wants the focus to go to the following control
-							buttonPressDirection = GUI2D.Control.RIGHT;
+							buttonPressDirection = 1;
 						}
-						else if (newFocusControl == GUI2D.Control.DOWN)
+						else if (newFocusControl == 1)
 						{	// pressing down skips the horizontally paired control
 							currControl++;
 						}

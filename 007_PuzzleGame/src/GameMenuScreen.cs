@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using GUI2D;
 using PuzzleSetupInfo;
-using DataStructures;
 using Audio;
 
 namespace PuzzleGame
@@ -139,7 +138,7 @@ namespace PuzzleGame
 			
 			// The box is loaded and shown before being added, and removed again in the exit
 			// handler so it does not pile up on repeated quits.
-			MessageBox messageBox = new MessageBox(this,WindowRect,confirmMessage,GUI2D.MessageBoxButtons.Yes_No,spanish);
+			MessageBox messageBox = new MessageBox(this,WindowRect,confirmMessage,GUI2D.MessageBoxButtons.YesNo,spanish);
 			messageBox.LoadResources();
 			messageBox.ShowDialog();
 			AddControl(messageBox);

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using GUI2D;
 using PuzzleSetupInfo;
-using DataStructures;
 using Audio;
 using PuzzleWorldMenu;
 

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using GUI2D;
 using PuzzleSetupInfo;
-using DataStructures;
 using Audio;
 
 namespace PuzzleGame

@@ -36,7 +36,7 @@ namespace PuzzleGame
             // A Flat side yields an empty list, so callers must handle no control points.
             controlPoints = new List<Vector2>();
 
-            if (AppendixType == PuzzleAppendixType.Flat)
+            if (AppendixType == PuzzleAppendixType.NoAppendix)
             {
                 return;
             }

@@ -86,11 +86,11 @@ namespace PuzzleGame
 			AddControl(tutorialTextLabel);
 			
 			// buttons with normal resources
-			string[] okButtonResNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+			string[] okButtonResNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Ok_Normal" : "Buttons/es/Ok_Normal") ,
-														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Ok_Focused" : "Buttons/es/Ok_Focused"),
-														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.ES ?
+														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Ok_Pressed" : "Buttons/es/Ok_Pressed") };
 			GUI2D.Button okButton = new GUI2D.Button(this, okButtonResNorm, okButtonPos);
 			AddControl(okButton);

@@ -249,7 +249,7 @@ namespace PuzzleGame
 		public void SetUpTutorialScreen( )
 		{
 			// Example: Spanish at ReleaseAPiece (2) reads index 17.
-			int languageOffset = ( PuzzleSetupInfo.LanguageHelper.Language == PuzzleSetupInfo.Language.ES ) ? 15 : 0;
+			int languageOffset = ( PuzzleSetupInfo.LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish ) ? 15 : 0;
 			int currentTutorialIndex = (int)currentState + languageOffset;
 			tutorialScreen.Text = tutorialTexts[currentTutorialIndex];
 			tutorialScreen.TutorialImages = tutorialImages[currentTutorialIndex];

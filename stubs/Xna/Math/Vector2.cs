@@ -1,0 +1,38 @@
+// Stand-in of XNA 3.1: Vector2, a two-component float vector with the arithmetic the game calls.
+using System;
+using System.Globalization;
+
+namespace Microsoft.Xna.Framework
+{
+    [Serializable]
+    public struct Vector2 : IEquatable<Vector2>
+    {
+        public float X;
+        public float Y;
+
+        public Vector2(float x, float y) { X = x; Y = y; }
+
+        public static Vector2 Zero { get { return new Vector2(0f, 0f); } }
+
+        public float LengthSquared() { return X * X + Y * Y; }
+        public void Normalize() { float l = (float)Math.Sqrt(X * X + Y * Y); X /= l; Y /= l; }
+
+        public static Vector2 operator -(Vector2 v) { return new Vector2(-v.X, -v.Y); }
+        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
+        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
+        public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.X * b.X, a.Y * b.Y); }
+        public static Vector2 operator *(Vector2 v, float s) { return new Vector2(v.X * s, v.Y * s); }
+        public static Vector2 operator *(float s, Vector2 v) { return new Vector2(v.X * s, v.Y * s); }
+        public static bool operator ==(Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
+        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+
+        public bool Equals(Vector2 other) { return this == other; }
+        public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
+        public override int GetHashCode() { return X.GetHashCode() + Y.GetHashCode(); }
+        public override string ToString()
+        {
+            CultureInfo c = CultureInfo.CurrentCulture;
+            return string.Format(c, "{{X:{0} Y:{1}}}", X.ToString(c), Y.ToString(c));
+        }
+    }
+}
