@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using PuzzleWorld;
 using Xunit;
 
 // Every test drives the one program and its static state (console, sign-in, audio): one at a time.
@@ -25,6 +28,8 @@ namespace Tests
         {
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", storage ?? NewStorage());
+            // The program is one game a process: its audio singleton is made anew for each run.
+            GUI2D.GUIAudioManager.Destroy();
             TextReader oldIn = Console.In;
             TextWriter oldOut = Console.Out;
             StringWriter output = new StringWriter();
@@ -40,6 +45,88 @@ namespace Tests
                 Console.SetOut(oldOut);
             }
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Runs a PuzzleWorldGame whose console input comes from a director: on the game's thread, after an Update,
+        /// once the previous command has had its frames, the director looks at the game and gives the next command
+        /// line (null ends the input, which quits). Returns what the game printed.
+        /// </summary>
+        public static string Direct(Func<PuzzleWorldGame, string> director, string storage = null)
+        {
+            Environment.CurrentDirectory = AppContext.BaseDirectory;
+            Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", storage ?? NewStorage());
+            // The program is one game a process: its audio singleton is made anew for each run.
+            GUI2D.GUIAudioManager.Destroy();
+            TextReader oldIn = Console.In;
+            TextWriter oldOut = Console.Out;
+            StringWriter output = new StringWriter();
+            try
+            {
+                using (DirectedGame game = new DirectedGame(director))
+                {
+                    Console.SetIn(game.Feed);
+                    Console.SetOut(output);
+                    game.Run();
+                }
+            }
+            finally
+            {
+                Console.SetIn(oldIn);
+                Console.SetOut(oldOut);
+            }
+            return output.ToString();
+        }
+
+        class DirectedGame : PuzzleWorldGame
+        {
+            public readonly DirectorReader Feed = new DirectorReader();
+            readonly Func<PuzzleWorldGame, string> director;
+            int settle = 2;
+
+            public DirectedGame(Func<PuzzleWorldGame, string> director)
+            {
+                this.director = director;
+            }
+
+            protected override void Update(GameTime gameTime)
+            {
+                base.Update(gameTime);
+                if (--settle > 0 || !Feed.Waiting)
+                {
+                    return;
+                }
+                string command = director(this);
+                string[] words = (command ?? "").Split(' ');
+                settle = words[0] == "wait" ? int.Parse(words[1]) + 2 : 2;
+                Feed.Give(command);
+            }
+        }
+
+        class DirectorReader : TextReader
+        {
+            readonly SemaphoreSlim given = new SemaphoreSlim(0);
+            volatile bool waiting;
+            string next;
+
+            public bool Waiting
+            {
+                get { return waiting; }
+            }
+
+            public void Give(string command)
+            {
+                waiting = false;
+                next = command;
+                given.Release();
+            }
+
+            public override string ReadLine()
+            {
+                waiting = true;
+                given.Wait();
+                return next;
+            }
         }
 
         /// <summary>The frame that the last `look` of a run printed.</summary>
