@@ -24,27 +24,13 @@ namespace Tests
             return dir;
         }
 
-        public static string Play(string commands, string storage = null)
+        public static string Play(string commands, string storage = null, string workingDirectory = null)
         {
-            Environment.CurrentDirectory = AppContext.BaseDirectory;
-            Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", storage ?? NewStorage());
-            // The program is one game a process: its audio singleton is made anew for each run.
-            GUI2D.GUIAudioManager.Destroy();
-            TextReader oldIn = Console.In;
-            TextWriter oldOut = Console.Out;
-            StringWriter output = new StringWriter();
-            try
+            return Run(storage, workingDirectory, () =>
             {
                 Console.SetIn(new StringReader(commands.Replace(";", "\n") + "\n"));
-                Console.SetOut(output);
-                typeof(PuzzleWorld.PuzzleWorldGame).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
-            }
-            finally
-            {
-                Console.SetIn(oldIn);
-                Console.SetOut(oldOut);
-            }
-            return output.ToString();
+                typeof(PuzzleWorldGame).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+            });
         }
 
         /// <summary>
@@ -54,7 +40,19 @@ namespace Tests
         /// </summary>
         public static string Direct(Func<PuzzleWorldGame, string> director, string storage = null)
         {
-            Environment.CurrentDirectory = AppContext.BaseDirectory;
+            return Run(storage, null, () =>
+            {
+                using (DirectedGame game = new DirectedGame(director))
+                {
+                    Console.SetIn(game.Feed);
+                    game.Run();
+                }
+            });
+        }
+
+        static string Run(string storage, string workingDirectory, Action run)
+        {
+            Environment.CurrentDirectory = workingDirectory ?? AppContext.BaseDirectory;
             Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", storage ?? NewStorage());
             // The program is one game a process: its audio singleton is made anew for each run.
             GUI2D.GUIAudioManager.Destroy();
@@ -63,17 +61,19 @@ namespace Tests
             StringWriter output = new StringWriter();
             try
             {
-                using (DirectedGame game = new DirectedGame(director))
-                {
-                    Console.SetIn(game.Feed);
-                    Console.SetOut(output);
-                    game.Run();
-                }
+                Console.SetOut(output);
+                run();
             }
             finally
             {
                 Console.SetIn(oldIn);
                 Console.SetOut(oldOut);
+                Environment.CurrentDirectory = AppContext.BaseDirectory;
+                // A run that failed never unloaded its music, whose handler would go on changing songs.
+                if (GUI2D.GUIAudioManager.Instance != null && GUI2D.GUIAudioManager.Instance.Songs != null)
+                {
+                    GUI2D.GUIAudioManager.Instance.UnloadContent(null);
+                }
             }
             return output.ToString();
         }
@@ -100,6 +100,8 @@ namespace Tests
                 string[] words = (command ?? "").Split(' ');
                 settle = words[0] == "wait" ? int.Parse(words[1]) + 2 : 2;
                 Feed.Give(command);
+                // The line is queued once the reader asks for the next one, so the next frame takes it.
+                SpinWait.SpinUntil(() => command == null || Feed.Waiting, 1000);
             }
         }
 

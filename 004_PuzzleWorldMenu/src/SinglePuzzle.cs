@@ -228,6 +228,10 @@ namespace PuzzleWorldMenu
             // later by OnContinentSelected.
             nationsListBox.Items.Clear();
             puzzlesListBox.Items.Clear();
+            // The tutorial and story mode write their own time and size into the shared setup
+            // info, so the combos' picks are put back into it.
+            puzzleSetupInfo.TimeDifficulty = (PuzzleTimeDifficulty)timeDifficultyComboBox.SelectedIndex;
+            puzzleSetupInfo.PuzzleSize = (PuzzlePiecesSize)puzzleSizeComboBox.SelectedIndex;
         }
 
         // manejador eventos de los botones

@@ -140,20 +140,6 @@ namespace PuzzleGame
 			BackToGameMenuEvent(this, null);
 		}
 		
-		protected override void RegisterCallbacks()
-		{
-			base.RegisterCallbacks();
-			InputManager.BGamePadButtonReleasedEvent += new GUI2D.OnGamePadEvent(OnGamePadBButtonReleasedEvent);
-		}
-		
-		protected override void UnregisterCallbacks()
-		{
-			base.UnregisterCallbacks();
-			// Removing a new delegate works because delegate equality compares target and method,
-			// so this pairs with the subscription in RegisterCallbacks.
-			InputManager.BGamePadButtonReleasedEvent -= new GUI2D.OnGamePadEvent(OnGamePadBButtonReleasedEvent);
-		}
-		
 		///////////////////////// GUI CALLBACKS //////////////////////////////////
 		public void OnBackButton(object sender, EventArgs args)
 		{

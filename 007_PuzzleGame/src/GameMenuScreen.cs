@@ -94,21 +94,6 @@ namespace PuzzleGame
 			}
 		}
 		
-		protected override void RegisterCallbacks()
-		{
-			base.RegisterCallbacks();
-			
-			// listen for the B button so we can resume the game
-			InputManager.BGamePadButtonReleasedEvent += this.OnGamePadBButtonReleasedEvent;
-		}
-		
-		protected override void UnregisterCallbacks()
-		{
-			base.UnregisterCallbacks();
-			
-			InputManager.BGamePadButtonReleasedEvent -= this.OnGamePadBButtonReleasedEvent;
-		}
-		
 		
 		// GUI callbacks
 		public void OnResumeButtonPressed(object sender, EventArgs args)

@@ -193,9 +193,9 @@ namespace PuzzleGame
 
             this.SetupPieces();
 
-            // If the focused row emptied, focus falls back one row; with no pieces left this goes
-            // to -1.
-            if (rowFocused * numPiecesPerRow >= piecesLeft.Count)
+            // If the focused row emptied, focus falls back one row; with no pieces left it stays on
+            // the first.
+            if (rowFocused > 0 && rowFocused * numPiecesPerRow >= piecesLeft.Count)
             {
                 rowFocused--;
             }

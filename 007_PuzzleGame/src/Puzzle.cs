@@ -528,7 +528,7 @@ namespace PuzzleGame
             MaxXForLoosePieces = 0.90f - pieceSizeScreenRelative.X;
 
             glowTexture = setupInfo.Game.Content.Load<Texture2D>("GameObjects/Glow");
-            pins[0] = setupInfo.Game.Content.Load<Texture2D>("GameObjects/pin_TopRight");
+            pins[0] = setupInfo.Game.Content.Load<Texture2D>("GameObjects/Pin_TopRight");
             pins[1] = setupInfo.Game.Content.Load<Texture2D>("GameObjects/pin_BottomRight");
             pins[2] = setupInfo.Game.Content.Load<Texture2D>("GameObjects/pin_BottomLeft");
             pins[3] = setupInfo.Game.Content.Load<Texture2D>("GameObjects/pin_TopLeft");

@@ -81,6 +81,8 @@ namespace PuzzleGame
             // Reset pieces to be loose.
             foreach (PuzzlePiece piece in pieces)
                 piece.IsFixed = false;
+            // None is in place now, or Update would end the puzzle after enough retries.
+            numPiecesInPlace = 0;
 
             // Reset piece server.
             Vector2 divisionSize = new Vector2(PuzzleScreenSize.X / divisionConfig.NumDivisionsX, PuzzleScreenSize.Y / divisionConfig.NumDivisionsY);

@@ -76,10 +76,11 @@ namespace Microsoft.Xna.Framework
             while (!exitRequested)
             {
                 // Real time between commands: a frame with no command queued waits for one until its deadline.
-                // A frame that starts late (after commands ran at once, or a slow frame) does not catch up.
+                // A frame that starts late (after commands ran at once, or a slow frame) does not catch up, and
+                // frames run at once (wait) do not push the deadline ahead: no frame waits longer than one frame.
                 TimeSpan now = clock.Elapsed;
                 deadline += FrameTime;
-                if (deadline < now)
+                if (deadline < now || deadline > now + FrameTime)
                 {
                     deadline = now;
                 }

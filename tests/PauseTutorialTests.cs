@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using PuzzleGame;
+using PuzzleWorld;
+using Xunit;
+
+namespace Tests
+{
+    public class PauseTutorialTests
+    {
+        // Main menu, Single Puzzle, Africa, its first nation and puzzle, Play, A past the start sequence.
+        const string ToSinglePuzzle = "wait 30;press A;wait 60;press DPadDown;wait 10;press A;wait 60;"
+            + "mouse 250 145;click;wait 5;mouse 750 145;click;wait 5;mouse 300 347;click;wait 5;"
+            + "mouse 1000 660;click;wait 60;press A;wait 150";
+
+        static string[] Frames(string output)
+        {
+            return output.Split(new[] { "end of frame" }, StringSplitOptions.None);
+        }
+
+        static string Timer(string frame)
+        {
+            return string.Join(" ", frame.Split('\n').Where(line => line.StartsWith("text \"") && (line.EndsWith(" 323,92") || line.EndsWith(" 367,94"))));
+        }
+
+        [Fact]
+        public void StartPausesAndTheInGameMenuResumesSetsOptionsAndQuits()
+        {
+            string storage = GameRun.NewStorage();
+            string[] frames = Frames(GameRun.Play(ToSinglePuzzle
+                + ";press Start;wait 10;look;wait 60;look"
+                + ";press A;wait 60;look"
+                // Options: FX one step down, music two, Set Default, then FX one step down again and Back.
+                + ";press Start;wait 10;press DPadDown;wait 5;press A;wait 10"
+                + ";press DPadLeft;wait 5;press DPadDown;wait 5;press DPadLeft;wait 5;press DPadLeft;wait 5;look"
+                + ";press DPadDown;wait 5;press DPadRight;wait 5;press A;wait 5;look"
+                + ";press DPadUp;wait 5;press DPadUp;wait 5;press DPadLeft;wait 5"
+                + ";press DPadDown;wait 5;press DPadDown;wait 5;press A;wait 10;look"
+                // Back to Menu: No stays, Yes leaves for the puzzle picker.
+                + ";press DPadDown;wait 5;press DPadDown;wait 5;press A;wait 10;press A;wait 10;look"
+                + ";press A;wait 10;press DPadLeft;wait 5;press A;wait 100;look;quit", storage));
+
+            Assert.Contains("Buttons/en/Resume_Focused", frames[0]);
+            Assert.Contains("Buttons/en/BackToMenu_Normal", frames[0]);
+            Assert.NotEqual("", Timer(frames[0]));
+            Assert.Equal(Timer(frames[0]), Timer(frames[1]));
+            Assert.DoesNotContain("Resume_", frames[2]);
+            Assert.NotEqual(Timer(frames[1]), Timer(frames[2]));
+
+            Assert.Contains("text \"90\" 931,180", frames[3]);
+            Assert.Contains("text \"80\" 931,288", frames[3]);
+            Assert.Contains("text \"100\" 931,180", frames[4]);
+            Assert.Contains("text \"100\" 931,288", frames[4]);
+            Assert.Contains("Buttons/en/Resume_", frames[5]);
+            string saved = File.ReadAllText(Path.Combine(storage, "options", "options.xml"));
+            Assert.Contains("<FXVolume>90</FXVolume>", saved);
+            Assert.Contains("<MusicVolume>100</MusicVolume>", saved);
+            Assert.Equal(0.9f, GUI2D.GUIAudioManager.Instance.AudioEngine.GetCategory("FX").Volume, 3);
+
+            Assert.Contains("Buttons/en/BackToMenu_", frames[6]);
+            Assert.DoesNotContain("MessageBoxBackground", frames[6]);
+            Assert.Contains("Labels/en/SelectContinentLabel", frames[7]);
+            Assert.DoesNotContain("Buttons/en/Resume_", frames[7]);
+        }
+
+        [Fact]
+        public void BInTheInGameMenusResumesAndLeavesOptionsOnce()
+        {
+            string storage = GameRun.NewStorage();
+            Queue<string> commands = new Queue<string>((ToSinglePuzzle + ";press Start;wait 10").Split(';'));
+            int resumes = 0, backs = 0;
+            bool hooked = false;
+            GameRun.Direct(game =>
+            {
+                if (!hooked && commands.Count == 0)
+                {
+                    // The menus are the game state's own; the test only listens to what they raise.
+                    PuzzleGameState state = game.StateMachine.GameState;
+                    BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+                    GameMenuScreen menu = (GameMenuScreen)typeof(PuzzleGameState).GetField("gameMenuScreen", own).GetValue(state);
+                    GameMenuOptionsScreen options = (GameMenuOptionsScreen)typeof(PuzzleGameState).GetField("gameOptionsScreen", own).GetValue(state);
+                    Assert.True(menu.Active);
+                    menu.ResumeGameEvent += (sender, args) => resumes++;
+                    options.BackToGameMenuEvent += (sender, args) => backs++;
+                    hooked = true;
+                    foreach (string command in "press B;wait 10;press Start;wait 10;press DPadDown;wait 5;press A;wait 10;press B;wait 10".Split(';'))
+                    {
+                        commands.Enqueue(command);
+                    }
+                }
+                return commands.Count > 0 ? commands.Dequeue() : null;
+            }, storage);
+
+            Assert.True(hooked);
+            Assert.Equal(1, resumes);
+            Assert.Equal(1, backs);
+            Assert.True(File.Exists(Path.Combine(storage, "options", "options.xml")));
+        }
+
+        /// <summary>
+        /// Plays the tutorial from the main menu: OK on each tutorial screen, and in play it picks the
+        /// focused piece with the mouse, turns it with right clicks and drops it on its own cell; on a
+        /// helper step it first uses that helper with LB and X, B or Y, unless retries are still wanted.
+        /// </summary>
+        class TutorialPlayer
+        {
+            readonly Queue<string> commands = new Queue<string>(
+                "wait 30;press A;wait 60;press DPadDown;wait 10;press DPadDown;wait 10;press A;wait 30".Split(';'));
+            public readonly List<string> Screens = new List<string>();
+            public int RotationRetries;
+            int moves;
+            public bool WinSeen;
+            public bool BackInMenu;
+            public string MenuFrame;
+            Point grab;
+
+            static string TutorialText()
+            {
+                IList<string> frame = SpriteBatch.LastFrame;
+                int background = frame.IndexOf("texture Windows/TutorialBackground 0,0 1280x720");
+                string text = background < 0 ? null : frame.Skip(background).FirstOrDefault(line => line.StartsWith("text \""));
+                return text == null ? null : text.Substring(6, text.LastIndexOf('"') - 6);
+            }
+
+            // A move is followed by a wait, so the game has taken it before the next one is chosen.
+            string Then(string sequence)
+            {
+                foreach (string command in (sequence + ";wait 2").Split(';'))
+                {
+                    commands.Enqueue(command);
+                }
+                return commands.Dequeue();
+            }
+
+            public string Next(PuzzleWorldGame game)
+            {
+                if (commands.Count > 0)
+                {
+                    return commands.Dequeue();
+                }
+                if (++moves > 2000)
+                {
+                    return null;
+                }
+                PuzzleGameState state = game.StateMachine.GameState;
+                if (game.StateMachine.CurrentState != state)
+                {
+                    if (Screens.Count == 0 || BackInMenu)
+                    {
+                        MenuFrame = string.Join("\n", SpriteBatch.LastFrame);
+                        return BackInMenu ? null : "wait 1";
+                    }
+                    BackInMenu = true;
+                    return "wait 30";
+                }
+                PuzzleTutorial puzzle = (PuzzleTutorial)state.Puzzle;
+                if (state.Substate == EPuzzleGameSubstate.WinSequence)
+                {
+                    WinSeen = true;
+                    return null;
+                }
+                if (state.Substate == EPuzzleGameSubstate.TutorialScreen)
+                {
+                    string text = TutorialText();
+                    if (text == null)
+                    {
+                        return "wait 1";
+                    }
+                    Screens.Add(text);
+                    return Then("press A");
+                }
+                if (puzzle.Paused)
+                {
+                    return "wait 1";
+                }
+                PuzzlePiece moving = puzzle.MovingPiece;
+                if (moving == null)
+                {
+                    string step = Screens[Screens.Count - 1];
+                    int rotationScreens = Screens.Count(s => s.StartsWith("Rotation helper"));
+                    if (step.StartsWith("Rotation helper") && !puzzle.RotationHelperTriggered && rotationScreens > RotationRetries)
+                    {
+                        return Then("hold LeftShoulder;press X;release LeftShoulder");
+                    }
+                    if (step.StartsWith("Color helper") && !puzzle.ColorHelperTriggered)
+                    {
+                        return Then("hold LeftShoulder;press B;release LeftShoulder");
+                    }
+                    if (step.StartsWith("Position helper") && !puzzle.PositionHelperTriggered)
+                    {
+                        return Then("hold LeftShoulder;press Y;release LeftShoulder");
+                    }
+                    PuzzlePiece piece = puzzle.PieceServer.FocusedPiece;
+                    if (piece == null)
+                    {
+                        return Then("press DPadRight");
+                    }
+                    grab = new Point(piece.CurrPos.X + (int)(0.5f * puzzle.ImageScale.X * piece.ImagePos.Width),
+                        piece.CurrPos.Y + (int)(0.5f * puzzle.ImageScale.Y * piece.ImagePos.Height));
+                    return Then("mouse " + grab.X + " " + grab.Y + ";click");
+                }
+                if (moving.Orientation != 0)
+                {
+                    return Then("rclick");
+                }
+                Point offset = new Point(grab.X - moving.CurrPos.X, grab.Y - moving.CurrPos.Y);
+                int x = puzzle.PuzzlePos.X + (int)Math.Round(puzzle.ImageScale.X * moving.ImagePos.X) + offset.X;
+                int y = puzzle.PuzzlePos.Y + (int)Math.Round(puzzle.ImageScale.Y * moving.ImagePos.Y) + offset.Y;
+                return Then("mouse " + x + " " + y + ";click");
+            }
+        }
+
+        static readonly string[] TutorialSteps = { "Hello!", "While playing", "When you have a piece grabbed", "Congratulations!",
+            "On the other hand", "Combo", "Try placing another piece", "Now not all the pieces", "Sometimes things",
+            "Rotation helper", "Color helper", "Position helper", "Game Modes", "Well this tutorial finishes here" };
+
+        [Fact]
+        public void TheTutorialAdvancesStepByStepToItsFinalScreenAndTheMenu()
+        {
+            TutorialPlayer player = new TutorialPlayer();
+            GameRun.Direct(player.Next);
+
+            Assert.False(player.WinSeen);
+            Assert.Equal(TutorialSteps.Length, player.Screens.Count);
+            for (int i = 0; i < TutorialSteps.Length; i++)
+            {
+                Assert.StartsWith(TutorialSteps[i], player.Screens[i]);
+            }
+            // The state machine sends every puzzle but a story one back to the puzzle picker.
+            Assert.True(player.BackInMenu);
+            Assert.Contains("Labels/en/SelectContinentLabel", player.MenuFrame);
+        }
+
+        [Fact]
+        public void RetryingAHelperStepStartsNoWinMidTutorial()
+        {
+            // Each piece placed without the rotation helper puts the pieces back and shows the step again;
+            // more retries than the puzzle has pieces.
+            TutorialPlayer player = new TutorialPlayer { RotationRetries = 24 };
+            GameRun.Direct(player.Next);
+
+            Assert.False(player.WinSeen);
+            Assert.Equal(25, player.Screens.Count(s => s.StartsWith("Rotation helper")));
+            Assert.StartsWith("Well this tutorial finishes here", player.Screens[player.Screens.Count - 1]);
+            Assert.True(player.BackInMenu);
+        }
+    }
+}
