@@ -1,4 +1,3 @@
-using System;
 using GUI2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -10,22 +9,10 @@ namespace Tests
 {
     public class AudioTests
     {
-        /// <summary>The program's audio manager, made as PuzzleWorldGame makes it, from the output folder.</summary>
-        static GUIAudioManager CreateAsTheProgramDoes()
-        {
-            Environment.CurrentDirectory = AppContext.BaseDirectory;
-            // A game that ended by an exception never unloaded its music, and its playlist would answer our stops too.
-            if (GUIAudioManager.Instance != null && GUIAudioManager.Instance.Songs != null)
-                GUIAudioManager.Instance.UnloadContent(null);
-            GUIAudioManager.Destroy();
-            GUIAudioManager.Create("Content/Audio/PuzzleWorld.xgs", "Content/Audio/Wave Bank.xwb", "Content/Audio/Sound Bank.xsb");
-            return GUIAudioManager.Instance;
-        }
-
         [Fact]
         public void TheXactFilesOpenCuesPlayAndTheCategoryVolumesFollowTheOptions()
         {
-            GUIAudioManager audio = CreateAsTheProgramDoes();
+            GUIAudioManager audio = PuzzleDriver.CreateAudioAsTheProgramDoes();
             Assert.NotNull(audio.WaveBank);
             Assert.NotNull(audio.SoundBank);
             audio.PlayCue(GUIDefaultSounds.ButtonPressCue);
@@ -44,7 +31,7 @@ namespace Tests
         [Fact]
         public void ThePlaylistMovesToTheNextSongWhenOneStops()
         {
-            GUIAudioManager audio = CreateAsTheProgramDoes();
+            GUIAudioManager audio = PuzzleDriver.CreateAudioAsTheProgramDoes();
             ContentManager content = new ContentManager(null, "Content");
             try
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -28,7 +29,7 @@ namespace Tests
         {
             return Run(storage, workingDirectory, () =>
             {
-                Console.SetIn(new StringReader(commands.Replace(";", "\n") + "\n"));
+                Console.SetIn(Commands(commands));
                 typeof(PuzzleWorldGame).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
             });
         }
@@ -50,7 +51,34 @@ namespace Tests
             });
         }
 
-        static string Run(string storage, string workingDirectory, Action run)
+        /// <summary>
+        /// Direct with a script written as an iterator: each yield is the next command, and the code after it sees
+        /// the game once that command has had its frames. The script ends the input when it ends.
+        /// </summary>
+        public static string Direct(Func<PuzzleWorldGame, IEnumerable<string>> script, string storage = null)
+        {
+            IEnumerator<string> commands = null;
+            return Direct(game =>
+            {
+                if (commands == null)
+                {
+                    commands = script(game).GetEnumerator();
+                }
+                return commands.MoveNext() ? commands.Current : null;
+            }, storage);
+        }
+
+        /// <summary>Console input of these commands, ';' between them.</summary>
+        public static TextReader Commands(string commands)
+        {
+            return new StringReader(commands.Replace(";", "\n") + "\n");
+        }
+
+        /// <summary>
+        /// Runs a game (run sets the console input and runs it) in the working directory (the output folder unless
+        /// given) with storage (a fresh folder unless given) and the audio singleton made anew; returns what it printed.
+        /// </summary>
+        public static string Run(string storage, string workingDirectory, Action run)
         {
             Environment.CurrentDirectory = workingDirectory ?? AppContext.BaseDirectory;
             Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", storage ?? NewStorage());
@@ -129,6 +157,12 @@ namespace Tests
                 given.Wait();
                 return next;
             }
+        }
+
+        /// <summary>What each `look` of a run printed, one frame an item, then what followed the last.</summary>
+        public static string[] Frames(string output)
+        {
+            return output.Split("end of frame");
         }
 
         /// <summary>The frame that the last `look` of a run printed.</summary>

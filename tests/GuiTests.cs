@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GUI2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -206,26 +205,15 @@ namespace Tests
             /// <summary>Runs the commands (';' between them) and returns what the game printed.</summary>
             public static string Play(string commands, Action<GuiScreen> build, Action<GuiScreen> afterUpdate = null)
             {
-                Environment.CurrentDirectory = AppContext.BaseDirectory;
-                GUIAudioManager.Create("Content/Audio/PuzzleWorld.xgs", "Content/Audio/Wave Bank.xwb", "Content/Audio/Sound Bank.xsb");
-                TextReader oldIn = Console.In;
-                TextWriter oldOut = Console.Out;
-                StringWriter output = new StringWriter();
-                try
+                return GameRun.Run(null, null, () =>
                 {
-                    Console.SetOut(output);
-                    Console.SetIn(new StringReader(commands.Replace(";", "\n") + "\n"));
+                    PuzzleDriver.CreateAudioAsTheProgramDoes();
+                    Console.SetIn(GameRun.Commands(commands));
                     using (GuiGame game = new GuiGame(build, afterUpdate))
                     {
                         game.Run();
                     }
-                }
-                finally
-                {
-                    Console.SetIn(oldIn);
-                    Console.SetOut(oldOut);
-                }
-                return output.ToString();
+                });
             }
 
             protected override void LoadContent()

@@ -12,7 +12,7 @@ namespace Tests
         [Fact]
         public void TheStartScreenLeavesForTheMainMenuWhenStartIsLetGo()
         {
-            string[] frames = GameRun.Play("wait 30;hold Start;wait 30;look;release Start;wait 30;look").Split("end of frame");
+            string[] frames = GameRun.Frames(GameRun.Play("wait 30;hold Start;wait 30;look;release Start;wait 30;look"));
 
             Assert.Contains("texture Common/Title ", frames[0]);
             Assert.DoesNotContain("Buttons/en/Exit_", frames[0]);
@@ -24,14 +24,14 @@ namespace Tests
         {
             // Main menu buttons by mouse (Story Mode, Single Puzzle, Tutorials, Options at y 180, 288, 396, 504);
             // each screen is left once by its Back button and once by B.
-            string[] frames = GameRun.Play("wait 30;press A;wait 30;" +
+            string[] frames = GameRun.Frames(GameRun.Play("wait 30;press A;wait 30;" +
                 "mouse 640 180;wait 5;click;wait 30;look;mouse 384 598;wait 5;click;wait 30;look;" +
                 "mouse 640 180;wait 5;click;wait 30;press B;wait 30;look;" +
                 "mouse 640 288;wait 5;click;wait 30;look;mouse 310 660;wait 5;click;wait 30;look;" +
                 "mouse 640 288;wait 5;click;wait 30;press B;wait 30;look;" +
                 "mouse 640 504;wait 5;click;wait 30;look;mouse 310 590;wait 5;click;wait 30;look;" +
                 "mouse 640 504;wait 5;click;wait 30;press B;wait 30;look;" +
-                "mouse 640 396;wait 5;click;wait 60;look").Split("end of frame");
+                "mouse 640 396;wait 5;click;wait 60;look"));
 
             Assert.Equal(11, frames.Length);
             Assert.Contains("Backgrounds/StoryModeBackground1280", frames[0]);
@@ -60,8 +60,7 @@ namespace Tests
                 "look",
                 // The trial lists no nation of America; Africa's Kenia, its Savanna, Very Hard; the size is left at its pick.
                 "mouse 250 173", "click", "wait 5", "look",
-                "mouse 250 140", "click", "wait 5", "mouse 750 140", "click", "wait 5", "mouse 250 340", "click", "wait 5",
-                "mouse 880 514", "click", "wait 5", "click", "wait 5", "look",
+                PuzzleDriver.PickKeniasFirstPuzzle(2, 0), "look",
                 "mouse 1000 660", "wait 5", "click", "wait 60",
                 (Action<PuzzleWorldGame>)(game =>
                 {
@@ -73,7 +72,7 @@ namespace Tests
                 }),
                 // Start, then the timer runs out (90 s after the start sequence); A shows the lose screen, whose OK leaves.
                 "press A", "wait 5700", "press A", "wait 30", "look", "press A", "wait 30", "look");
-            string[] frames = output.Split("end of frame");
+            string[] frames = GameRun.Frames(output);
 
             Assert.Contains("Labels/en/SelectContinentLabel", frames[0]);
             Assert.DoesNotContain("text \"Kenia\"", frames[1]);
@@ -115,7 +114,7 @@ namespace Tests
             string options = File.ReadAllText(Path.Combine(storage, "options", "options.xml"));
             Assert.Contains("<MusicVolume>50</MusicVolume>", options);
             Assert.Contains("<FXVolume>70</FXVolume>", options);
-            string profile = Path.Combine(storage, "Player1", "Player1_Profile.xml");
+            string profile = PuzzleDriver.ProfilePath(storage);
             Assert.Contains("<DifficultyLevel>Medium</DifficultyLevel>", File.ReadAllText(profile));
 
             // A finished story puzzle, for Restart story mode to clear.
@@ -136,7 +135,7 @@ namespace Tests
                 "mouse 760 590", "wait 5", "click", "wait 10",
                 (Action<PuzzleWorldGame>)(game => seen.Add(Category("FX") + " " + Category("Music") + " " + game.ActiveProfile.DifficultyLevel)),
                 "mouse 310 590", "wait 5", "click", "wait 30");
-            string[] frames = output.Split("end of frame");
+            string[] frames = GameRun.Frames(output);
 
             Assert.Equal(new[] { "0.7 0.5 Medium", "True", "False", "1 1 Easy" }, seen);
             Assert.Contains("text \"70\"", frames[0]);
@@ -164,19 +163,34 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs GameRun.Direct over a fixed list: strings are commands, actions look at the game when reached.
+        /// Runs GameRun.Direct over a fixed list: strings are commands, lists of strings are commands in turn, actions
+        /// look at the game when reached.
         /// </summary>
         static string ScriptIn(string storage, params object[] steps)
         {
-            Queue<object> queue = new Queue<object>(steps);
-            return GameRun.Direct(game =>
+            return GameRun.Direct(game => Steps(game, steps), storage);
+        }
+
+        static IEnumerable<string> Steps(PuzzleWorldGame game, object[] steps)
+        {
+            foreach (object step in steps)
             {
-                while (queue.Count > 0 && queue.Peek() is Action<PuzzleWorldGame>)
+                if (step is Action<PuzzleWorldGame> look)
                 {
-                    ((Action<PuzzleWorldGame>)queue.Dequeue())(game);
+                    look(game);
                 }
-                return queue.Count > 0 ? (string)queue.Dequeue() : null;
-            }, storage);
+                else if (step is string command)
+                {
+                    yield return command;
+                }
+                else
+                {
+                    foreach (string line in (IEnumerable<string>)step)
+                    {
+                        yield return line;
+                    }
+                }
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PuzzleGame;
@@ -14,14 +13,7 @@ namespace Tests
     public class PauseTutorialTests
     {
         // Main menu, Single Puzzle, Africa, its first nation and puzzle, Play, A past the start sequence.
-        const string ToSinglePuzzle = "wait 30;press A;wait 60;press DPadDown;wait 10;press A;wait 60;"
-            + "mouse 250 145;click;wait 5;mouse 750 145;click;wait 5;mouse 300 347;click;wait 5;"
-            + "mouse 1000 660;click;wait 60;press A;wait 150";
-
-        static string[] Frames(string output)
-        {
-            return output.Split(new[] { "end of frame" }, StringSplitOptions.None);
-        }
+        static readonly string ToSinglePuzzle = string.Join(";", PuzzleDriver.StartSinglePuzzle()) + ";press A;wait 150";
 
         static string Timer(string frame)
         {
@@ -32,7 +24,7 @@ namespace Tests
         public void StartPausesAndTheInGameMenuResumesSetsOptionsAndQuits()
         {
             string storage = GameRun.NewStorage();
-            string[] frames = Frames(GameRun.Play(ToSinglePuzzle
+            string[] frames = GameRun.Frames(GameRun.Play(ToSinglePuzzle
                 + ";press Start;wait 10;look;wait 60;look"
                 + ";press A;wait 60;look"
                 // Options: FX one step down, music two, Set Default, then FX one step down again and Back.
@@ -72,29 +64,28 @@ namespace Tests
         public void BInTheInGameMenusResumesAndLeavesOptionsOnce()
         {
             string storage = GameRun.NewStorage();
-            Queue<string> commands = new Queue<string>((ToSinglePuzzle + ";press Start;wait 10").Split(';'));
             int resumes = 0, backs = 0;
             bool hooked = false;
-            GameRun.Direct(game =>
+            GameRun.Direct(game => Play(game), storage);
+
+            IEnumerable<string> Play(PuzzleWorldGame game)
             {
-                if (!hooked && commands.Count == 0)
+                foreach (string command in (ToSinglePuzzle + ";press Start;wait 10").Split(';'))
                 {
-                    // The menus are the game state's own; the test only listens to what they raise.
-                    PuzzleGameState state = game.StateMachine.GameState;
-                    BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
-                    GameMenuScreen menu = (GameMenuScreen)typeof(PuzzleGameState).GetField("gameMenuScreen", own).GetValue(state);
-                    GameMenuOptionsScreen options = (GameMenuOptionsScreen)typeof(PuzzleGameState).GetField("gameOptionsScreen", own).GetValue(state);
-                    Assert.True(menu.Active);
-                    menu.ResumeGameEvent += (sender, args) => resumes++;
-                    options.BackToGameMenuEvent += (sender, args) => backs++;
-                    hooked = true;
-                    foreach (string command in "press B;wait 10;press Start;wait 10;press DPadDown;wait 5;press A;wait 10;press B;wait 10".Split(';'))
-                    {
-                        commands.Enqueue(command);
-                    }
+                    yield return command;
                 }
-                return commands.Count > 0 ? commands.Dequeue() : null;
-            }, storage);
+                // The menus are the game state's own; the test only listens to what they raise.
+                GameMenuScreen menu = PuzzleDriver.Private<GameMenuScreen>(game.StateMachine.GameState, "gameMenuScreen");
+                GameMenuOptionsScreen options = PuzzleDriver.Private<GameMenuOptionsScreen>(game.StateMachine.GameState, "gameOptionsScreen");
+                Assert.True(menu.Active);
+                menu.ResumeGameEvent += (sender, args) => resumes++;
+                options.BackToGameMenuEvent += (sender, args) => backs++;
+                hooked = true;
+                foreach (string command in "press B;wait 10;press Start;wait 10;press DPadDown;wait 5;press A;wait 10;press B;wait 10".Split(';'))
+                {
+                    yield return command;
+                }
+            }
 
             Assert.True(hooked);
             Assert.Equal(1, resumes);
@@ -127,10 +118,9 @@ namespace Tests
                 return text == null ? null : text.Substring(6, text.LastIndexOf('"') - 6);
             }
 
-            // A move is followed by a wait, so the game has taken it before the next one is chosen.
             string Then(string sequence)
             {
-                foreach (string command in (sequence + ";wait 2").Split(';'))
+                foreach (string command in sequence.Split(';'))
                 {
                     commands.Enqueue(command);
                 }
@@ -152,7 +142,7 @@ namespace Tests
                 {
                     if (Screens.Count == 0 || BackInMenu)
                     {
-                        MenuFrame = string.Join("\n", SpriteBatch.LastFrame);
+                        MenuFrame = PuzzleDriver.Frame();
                         return BackInMenu ? null : "wait 1";
                     }
                     BackInMenu = true;
@@ -172,7 +162,8 @@ namespace Tests
                         return "wait 1";
                     }
                     Screens.Add(text);
-                    return Then("press A");
+                    // OK acts when A is let go, and the text is read from the frame drawn last: two frames more before the next look.
+                    return Then("press A;wait 2");
                 }
                 if (puzzle.Paused)
                 {
@@ -200,18 +191,15 @@ namespace Tests
                     {
                         return Then("press DPadRight");
                     }
-                    grab = new Point(piece.CurrPos.X + (int)(0.5f * puzzle.ImageScale.X * piece.ImagePos.Width),
-                        piece.CurrPos.Y + (int)(0.5f * puzzle.ImageScale.Y * piece.ImagePos.Height));
-                    return Then("mouse " + grab.X + " " + grab.Y + ";click");
+                    grab = PuzzleDriver.Centre(piece);
+                    return Then(PuzzleDriver.MouseAt(grab) + ";click");
                 }
                 if (moving.Orientation != 0)
                 {
                     return Then("rclick");
                 }
-                Point offset = new Point(grab.X - moving.CurrPos.X, grab.Y - moving.CurrPos.Y);
-                int x = puzzle.PuzzlePos.X + (int)Math.Round(puzzle.ImageScale.X * moving.ImagePos.X) + offset.X;
-                int y = puzzle.PuzzlePos.Y + (int)Math.Round(puzzle.ImageScale.Y * moving.ImagePos.Y) + offset.Y;
-                return Then("mouse " + x + " " + y + ";click");
+                Point home = PuzzleDriver.Home(puzzle, moving);
+                return Then(PuzzleDriver.MouseAt(new Point(home.X + grab.X - moving.CurrPos.X, home.Y + grab.Y - moving.CurrPos.Y)) + ";click");
             }
         }
 

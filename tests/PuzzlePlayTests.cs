@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PuzzleGame;
@@ -13,16 +11,6 @@ namespace Tests
 {
     public class PuzzlePlayTests
     {
-        // From the start screen, by mouse: main menu's Single Puzzle, Africa, its first nation and that nation's first
-        // puzzle, Very Easy and Huge Pieces (each two steps left of Normal), then Play.
-        static readonly string[] PickAnAfricanPuzzle =
-        {
-            "wait 30", "press A", "wait 60", "mouse 640 288", "click", "wait 30",
-            "mouse 250 145", "click", "mouse 800 145", "click", "mouse 300 347", "click",
-            "mouse 588 514", "click", "click", "mouse 588 586", "click", "click",
-            "mouse 1016 662", "click", "wait 30",
-        };
-
         [Fact]
         public void PlayCutsThePickedPictureIntoShuffledTurnedRowsAndTheTimerStartsAfterTheStartSequence()
         {
@@ -30,22 +18,23 @@ namespace Tests
             PuzzlePiece[] pieces = null;
             float timeBeforeStart = 0, timeAfterStart = 0;
             string afterStart = null;
-            string output = Direct(game => Play(game));
+            string output = GameRun.Direct(game => Play(game));
 
             IEnumerable<string> Play(PuzzleWorldGame game)
             {
-                foreach (string command in PickAnAfricanPuzzle)
+                // Very Easy and Huge Pieces, each two steps left of Normal.
+                foreach (string command in PuzzleDriver.StartSinglePuzzle(-2, -2))
                 {
                     yield return command;
                 }
                 yield return "wait 120";
                 puzzle = game.StateMachine.GameState.Puzzle;
-                pieces = Pieces(puzzle);
+                pieces = PuzzleDriver.Private<PuzzlePiece[]>(puzzle, "Pieces");
                 timeBeforeStart = puzzle.TimeRemaining;
                 yield return "press A";
                 yield return "wait 150";
                 timeAfterStart = puzzle.TimeRemaining;
-                afterStart = Frame();
+                afterStart = PuzzleDriver.Frame();
             }
 
             Assert.DoesNotContain("Error report", output);
@@ -77,11 +66,12 @@ namespace Tests
             Puzzle puzzle = null;
             PuzzlePiece piece = null;
             List<object> seen = new List<object>();
-            string output = Direct(game => Play(game));
+            string output = GameRun.Direct(game => Play(game));
 
             IEnumerable<string> Play(PuzzleWorldGame game)
             {
-                foreach (string command in PickAnAfricanPuzzle)
+                // Very Easy and Huge Pieces, each two steps left of Normal.
+                foreach (string command in PuzzleDriver.StartSinglePuzzle(-2, -2))
                 {
                     yield return command;
                 }
@@ -123,47 +113,37 @@ namespace Tests
                 seen.Add(puzzle.MovingPiece == null && piece.CurrPos == safe && puzzle.PuzzleStats.NumWrongPiecePlacements == 0);
 
                 // Dropped on its own cell but turned, then unturned on another cell: back to its place each time.
-                Point home = Home(puzzle, piece);
+                Point home = PuzzleDriver.Home(puzzle, piece);
                 yield return "press A";
                 if (piece.Orientation == 0)
                 {
                     yield return "press RightShoulder";
                 }
-                foreach (string command in SteerWithStick(piece, home))
+                foreach (string command in PuzzleDriver.SteerWithStick(piece, home))
                 {
                     yield return command;
                 }
                 yield return "press A";
                 seen.Add(!piece.IsFixed && puzzle.MovingPiece == null && piece.CurrPos == safe && puzzle.PuzzleStats.NumWrongPiecePlacements == 1);
                 yield return "press A";
-                while (piece.Orientation != 0)
-                {
-                    yield return "press RightShoulder";
-                }
-                foreach (string command in SteerWithStick(piece, new Point(home.X + (home.X > puzzle.PuzzlePos.X + 100 ? -60 : 60), home.Y)))
+                foreach (string command in PuzzleDriver.DropUprightAt(piece, new Point(home.X + (home.X > puzzle.PuzzlePos.X + 100 ? -60 : 60), home.Y)))
                 {
                     yield return command;
                 }
-                yield return "press A";
                 seen.Add(!piece.IsFixed && piece.CurrPos == safe && puzzle.PuzzleStats.NumWrongPiecePlacements == 2);
 
                 // On its own cell unturned it is fixed there and leaves the row.
                 yield return "press A";
-                while (piece.Orientation != 0)
-                {
-                    yield return "press RightShoulder";
-                }
-                foreach (string command in SteerWithStick(piece, home))
+                foreach (string command in PuzzleDriver.DropUprightAt(piece, home))
                 {
                     yield return command;
                 }
-                yield return "press A";
             }
 
             Assert.DoesNotContain("Error report", output);
             Assert.Equal(new object[] { true, true, true, true, true, true, true, true, true, true, true }, seen);
             Assert.True(piece.IsFixed);
-            Assert.Equal(Home(puzzle, piece), piece.CurrPos);
+            Assert.True(PuzzleDriver.AtHome(puzzle, piece));
             Assert.Equal(1, puzzle.NumPiecesInPlace);
             Assert.Null(puzzle.MovingPiece);
             Assert.NotEqual(piece, puzzle.PieceServer.FocusedPiece);
@@ -176,18 +156,19 @@ namespace Tests
             PuzzlePiece[] pieces = null;
             List<int> rows = new List<int>();
             List<object> seen = new List<object>();
-            string output = Direct(game => Play(game));
+            string output = GameRun.Direct(game => Play(game));
 
             IEnumerable<string> Play(PuzzleWorldGame game)
             {
-                foreach (string command in PickAnAfricanPuzzle)
+                // Very Easy and Huge Pieces, each two steps left of Normal.
+                foreach (string command in PuzzleDriver.StartSinglePuzzle(-2, -2))
                 {
                     yield return command;
                 }
                 yield return "click";
                 yield return "wait 150";
                 puzzle = game.StateMachine.GameState.Puzzle;
-                pieces = Pieces(puzzle);
+                pieces = PuzzleDriver.Private<PuzzlePiece[]>(puzzle, "Pieces");
                 PieceServer server = puzzle.PieceServer;
 
                 // The down arrow shows the next row, the up arrow the previous one, from the first to the last.
@@ -204,32 +185,32 @@ namespace Tests
                 PuzzlePiece piece = server.FocusedPiece;
                 Point safe = piece.SafePos;
                 int turn = piece.Orientation;
-                yield return MouseAt(Centre(piece));
+                yield return PuzzleDriver.MouseAt(PuzzleDriver.Centre(piece));
                 yield return "click";
                 seen.Add(puzzle.MovingPiece == piece);
                 yield return "rclick";
                 seen.Add(piece.Orientation == (turn + 90) % 360);
-                yield return MouseAt(new Point(puzzle.PuzzlePos.X + 10, puzzle.PuzzlePos.Y + 10));
+                yield return PuzzleDriver.MouseAt(new Point(puzzle.PuzzlePos.X + 10, puzzle.PuzzlePos.Y + 10));
                 yield return "click";
                 seen.Add(!piece.IsFixed && puzzle.MovingPiece == null && piece.CurrPos == safe && puzzle.PuzzleStats.NumWrongPiecePlacements == 1);
 
                 // Every piece in turn: the first of the row, unturned, dropped on its own cell.
                 for (int tries = 0; tries < pieces.Length && puzzle.NumPiecesInPlace < pieces.Length; tries++)
                 {
-                    while (server.RowFocused != server.PrevRow)
+                    foreach (string command in PuzzleDriver.Until(() => server.RowFocused == server.PrevRow, int.MaxValue))
                     {
-                        yield return "wait 5";
+                        yield return command;
                     }
                     piece = server.FocusedPiece;
-                    Point grab = Centre(piece);
-                    Point home = Home(puzzle, piece);
-                    yield return MouseAt(grab);
+                    Point grab = PuzzleDriver.Centre(piece);
+                    Point home = PuzzleDriver.Home(puzzle, piece);
+                    yield return PuzzleDriver.MouseAt(grab);
                     yield return "click";
                     while (piece.Orientation != 0)
                     {
                         yield return "rclick";
                     }
-                    yield return MouseAt(new Point(home.X + grab.X - piece.SafePos.X, home.Y + grab.Y - piece.SafePos.Y));
+                    yield return PuzzleDriver.MouseAt(new Point(home.X + grab.X - piece.SafePos.X, home.Y + grab.Y - piece.SafePos.Y));
                     yield return "click";
                     if (!piece.IsFixed)
                     {
@@ -245,80 +226,11 @@ namespace Tests
             Assert.Equal(new[] { 0, 1, 0, 5, 0 }, rows);
             Assert.Equal(new object[] { true, true, true, true }, seen);
             Assert.Equal(24, puzzle.NumPiecesInPlace);
-            Assert.All(pieces, p => Assert.True(p.IsFixed && p.CurrPos == Home(puzzle, p)));
+            Assert.All(pieces, p => Assert.True(p.IsFixed && PuzzleDriver.AtHome(puzzle, p)));
             Assert.Contains("Picture by", GameRun.LastLook(output));
         }
 
         // ---- helpers ----
-
-        /// <summary>Runs a director written as an iterator: each yield is the next command, the code after it sees
-        /// the game once that command has had its frames.</summary>
-        static string Direct(Func<PuzzleWorldGame, IEnumerable<string>> play)
-        {
-            IEnumerator<string> commands = null;
-            return GameRun.Direct(game =>
-            {
-                if (commands == null)
-                {
-                    commands = play(game).GetEnumerator();
-                }
-                return commands.MoveNext() ? commands.Current : null;
-            });
-        }
-
-        /// <summary>What the last presented frame drew, as `look` prints it.</summary>
-        static string Frame()
-        {
-            return string.Join("\n", SpriteBatch.LastFrame);
-        }
-
-        static PuzzlePiece[] Pieces(Puzzle puzzle)
-        {
-            return (PuzzlePiece[])typeof(Puzzle).GetProperty("Pieces", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(puzzle);
-        }
-
-        /// <summary>The middle of a piece's body, which a click hits whatever its turn.</summary>
-        static Point Centre(PuzzlePiece piece)
-        {
-            return new Point(piece.CurrPos.X + piece.Width / 2, piece.CurrPos.Y + piece.Height / 2);
-        }
-
-        static string MouseAt(Point point)
-        {
-            return "mouse " + point.X + " " + point.Y;
-        }
-
-        /// <summary>
-        /// Steers the held piece with the stick until it is within a few pixels of target: each step tilts the stick
-        /// so the piece covers about a quarter of the distance a frame (speed grows with the tilt squared, full tilt
-        /// moving 1000/60 pixels a frame across and 600/60 down), then lets the stick go.
-        /// </summary>
-        static IEnumerable<string> SteerWithStick(PuzzlePiece piece, Point target)
-        {
-            for (int step = 0; step < 200; step++)
-            {
-                int dx = target.X - piece.CurrPos.X, dy = target.Y - piece.CurrPos.Y;
-                if (Math.Abs(dx) <= 4 && Math.Abs(dy) <= 4)
-                {
-                    break;
-                }
-                yield return "stick " + Tilt(dx, 1000 / 60.0) + " " + Tilt(-dy, 600 / 60.0);
-            }
-            yield return "stick 0 0";
-        }
-
-        static string Tilt(int distance, double fullTiltPerFrame)
-        {
-            double tilt = Math.Min(1.0, Math.Sqrt(Math.Abs(distance) / 4.0 / fullTiltPerFrame));
-            return (Math.Sign(distance) * tilt).ToString("0.####", CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>Where a piece belongs on the screen.</summary>
-        static Point Home(Puzzle puzzle, PuzzlePiece piece)
-        {
-            return new Point(puzzle.PuzzlePos.X + (int)Math.Round(puzzle.ImageScale.X * piece.ImagePos.X),
-                             puzzle.PuzzlePos.Y + (int)Math.Round(puzzle.ImageScale.Y * piece.ImagePos.Y));
-        }
 
         /// <summary>
         /// Lays every piece's opaque texture pixels back on the picture: knobs reach into the neighbours' cells and

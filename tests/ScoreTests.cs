@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Microsoft.Xna.Framework;
 using PuzzleGame;
 using PuzzleWorld;
 using Xunit;
@@ -14,39 +11,19 @@ namespace Tests
     public class ScoreTests
     {
         /// <summary>
-        /// Main menu, Single Puzzle, Africa, its first nation and puzzle, Huge Pieces (6 x 4), the time difficulty
-        /// moved by timeSteps from Normal, Play, then A past the start sequence: returns once the puzzle runs.
+        /// Kenia's first puzzle in Huge Pieces (6 x 4), the time difficulty moved by timeSteps from Normal, Play, then A
+        /// past the start sequence: returns once the puzzle runs.
         /// </summary>
         static IEnumerable<string> StartPuzzle(PuzzleWorldGame game, int timeSteps)
         {
-            yield return "wait 30";
-            yield return "press A";
-            yield return "wait 30";
-            yield return "press DPadDown";
-            yield return "press A";
-            yield return "wait 30";
-            foreach (string line in new[] { "mouse 210 140", "click", "mouse 720 140", "click", "mouse 210 340", "click",
-                "mouse 588 586", "click", "wait 5", "click" })
+            foreach (string line in PuzzleDriver.StartSinglePuzzle(timeSteps, -2))
             {
                 yield return line;
             }
-            yield return timeSteps < 0 ? "mouse 588 514" : "mouse 888 514";
-            for (int i = 0; i < Math.Abs(timeSteps); i++)
-            {
-                yield return "click";
-                yield return "wait 5";
-            }
-            yield return "mouse 1000 660";
-            yield return "click";
-            for (int i = 0; i < 100 && (game.StateMachine.GameState == null || !game.StateMachine.GameState.Active); i++)
-            {
-                yield return "wait 10";
-            }
-            yield return "wait 30";
             yield return "press A";
-            for (int i = 0; i < 100 && Playing(game) == null; i++)
+            foreach (string line in PuzzleDriver.Until(() => Playing(game) != null, 600))
             {
-                yield return "wait 10";
+                yield return line;
             }
         }
 
@@ -61,80 +38,13 @@ namespace Tests
             return state.Puzzle;
         }
 
-        /// <summary>Waits frame by frame until done (a command may take a frame more to reach the game), at most a second.</summary>
-        static IEnumerable<string> Until(Func<bool> done)
-        {
-            for (int i = 0; i < 60 && !done(); i++)
-            {
-                yield return "wait 1";
-            }
-        }
-
-        /// <summary>With the pad: A picks up the focused piece, RB turns it to 0, the stick takes it to its cell, A drops it.</summary>
-        static IEnumerable<string> PlaceNextPiece(Puzzle puzzle)
-        {
-            for (int i = 0; i < 60 && (puzzle.PieceServer.PrevRow != puzzle.PieceServer.RowFocused || puzzle.PieceServer.FocusedPiece == null); i++)
-            {
-                yield return "wait 5";
-            }
-            PuzzlePiece piece = puzzle.PieceServer.FocusedPiece;
-            yield return "press A";
-            foreach (string line in Until(() => puzzle.MovingPiece == piece))
-            {
-                yield return line;
-            }
-            while (piece.Orientation != 0)
-            {
-                int orientation = piece.Orientation;
-                yield return "press RightShoulder";
-                foreach (string line in Until(() => piece.Orientation != orientation))
-                {
-                    yield return line;
-                }
-            }
-            Point target = new Point(puzzle.PuzzlePos.X + (int)(puzzle.ImageScale.X * piece.ImagePos.X),
-                puzzle.PuzzlePos.Y + (int)(puzzle.ImageScale.Y * piece.ImagePos.Y));
-            for (int i = 0; i < 40; i++)
-            {
-                int dx = target.X - piece.CurrPos.X;
-                int dy = target.Y - piece.CurrPos.Y;
-                if (Math.Abs(dx) <= 6 && Math.Abs(dy) <= 6)
-                {
-                    break;
-                }
-                // Full stick moves 16 pixels a frame across and 10 down; half stick 4 and 2.
-                float sx = Math.Abs(dx) <= 6 ? 0 : Math.Abs(dx) > 60 ? Math.Sign(dx) : 0.5f * Math.Sign(dx);
-                float sy = Math.Abs(dy) <= 6 ? 0 : Math.Abs(dy) > 40 ? -Math.Sign(dy) : -0.5f * Math.Sign(dy);
-                int frames = Math.Min(sx == 0 ? int.MaxValue : Math.Abs(dx) / (Math.Abs(sx) == 1 ? 16 : 4),
-                    sy == 0 ? int.MaxValue : Math.Abs(dy) / (Math.Abs(sy) == 1 ? 10 : 2));
-                yield return string.Format(CultureInfo.InvariantCulture, "stick {0} {1}", sx, sy);
-                if (frames > 6)
-                {
-                    yield return "wait " + (frames - 5);
-                }
-                yield return "stick 0 0";
-                Point at = piece.CurrPos;
-                yield return "wait 1";
-                foreach (string line in Until(() => piece.CurrPos == at))
-                {
-                    at = piece.CurrPos;
-                    yield return line;
-                }
-            }
-            yield return "press A";
-            foreach (string line in Until(() => puzzle.MovingPiece == null))
-            {
-                yield return line;
-            }
-        }
-
         [Fact]
         public void CorrectPiecesAddTimeAndGrowTheComboAMissShortensItAndItsEndResetsIt()
         {
             List<float[]> placed = new List<float[]>();   // time gained, combo count, combo window
             float[] miss = null;                          // window before, window after, combo count, wrong placements
             float[] afterWindow = null;                   // combo count, in combo
-            Run(game => Script(game), GameRun.NewStorage());
+            GameRun.Direct(game => Script(game), GameRun.NewStorage());
 
             Assert.Equal(3, placed.Count);
             // Normal: 2 s more per combo step; the first window is 20 s, each correct piece takes 0.25 s off the next.
@@ -169,31 +79,19 @@ namespace Tests
                         // A miss: the focused piece, turned off 0, dropped where it lies.
                         PuzzlePiece piece = puzzle.PieceServer.FocusedPiece;
                         yield return "press A";
-                        foreach (string line in Until(() => puzzle.MovingPiece == piece))
-                        {
-                            yield return line;
-                        }
                         if (piece.Orientation == 0)
                         {
                             yield return "press RightShoulder";
-                            foreach (string line in Until(() => piece.Orientation != 0))
-                            {
-                                yield return line;
-                            }
                         }
                         float window = puzzle.ComboManager.CurrentComboTime;
                         yield return "press A";
-                        foreach (string line in Until(() => puzzle.MovingPiece == null))
-                        {
-                            yield return line;
-                        }
                         miss = new float[] { window, puzzle.ComboManager.CurrentComboTime, puzzle.ComboManager.CurrentComboCount,
                             puzzle.PuzzleStats.NumWrongPiecePlacements };
                         yield return "wait 1200";
                         afterWindow = new float[] { puzzle.ComboManager.CurrentComboCount, puzzle.ComboManager.InComboTime ? 1 : 0 };
                     }
                     float before = 0;
-                    foreach (string line in PlaceNextPiece(puzzle))
+                    foreach (string line in PuzzleDriver.PlaceNextPiece(puzzle))
                     {
                         if (line == "press A" && puzzle.MovingPiece != null)
                         {
@@ -216,7 +114,7 @@ namespace Tests
             bool[] usedFlags = null;
             byte imageMaskAlpha = 0;
             float[] later = null;                     // time left of each, 21 s later
-            Run(game => Script(game), GameRun.NewStorage());
+            GameRun.Direct(game => Script(game), GameRun.NewStorage());
 
             // Combo counts 1, 2, 3, ... fill rotation (15), then image (25), then position (35); overflow passes on.
             Assert.Equal(12, points.Count);
@@ -244,7 +142,7 @@ namespace Tests
                 Puzzle puzzle = Playing(game);
                 for (int i = 0; i < 12; i++)
                 {
-                    foreach (string line in PlaceNextPiece(puzzle))
+                    foreach (string line in PuzzleDriver.PlaceNextPiece(puzzle))
                     {
                         yield return line;
                     }
@@ -298,8 +196,8 @@ namespace Tests
         static int[] WinPuzzle(string storage, int timeSteps, bool skipCount)
         {
             int timeLeft = -1;
-            string output = Run(game => Script(game), storage);
-            string[] looks = output.Split(new[] { "end of frame" }, StringSplitOptions.None);
+            string output = GameRun.Direct(game => Script(game), storage);
+            string[] looks = GameRun.Frames(output);
             Assert.True(looks.Length >= 5, output);
             string fading = looks[0], counting = looks[1], counted = looks[2], menu = looks[3];
 
@@ -325,12 +223,12 @@ namespace Tests
                 Puzzle puzzle = Playing(game);
                 for (int i = 0; i < 2 * puzzle.TotalNumOfPieces && puzzle.NumPiecesInPlace < puzzle.TotalNumOfPieces; i++)
                 {
-                    foreach (string line in PlaceNextPiece(puzzle))
+                    foreach (string line in PuzzleDriver.PlaceNextPiece(puzzle))
                     {
                         yield return line;
                     }
                 }
-                foreach (string line in Until(() => game.StateMachine.GameState.Substate == EPuzzleGameSubstate.WinSequence))
+                foreach (string line in PuzzleDriver.Until(() => game.StateMachine.GameState.Substate == EPuzzleGameSubstate.WinSequence))
                 {
                     yield return line;
                 }
@@ -359,8 +257,8 @@ namespace Tests
             float timeLeft = -1;
             bool[] losing = null;   // lose sequence at 0 s; still so after an early A; still so after the A that ends the fade
             bool atMenu = false;
-            string output = Run(game => Script(game), storage);
-            string[] looks = output.Split(new[] { "end of frame" }, StringSplitOptions.None);
+            string output = GameRun.Direct(game => Script(game), storage);
+            string[] looks = GameRun.Frames(output);
             Assert.True(looks.Length >= 4, output);
 
             Assert.Equal(0f, timeLeft);
@@ -416,23 +314,9 @@ namespace Tests
             return -1;
         }
 
-        /// <summary>Runs a script of commands that may look at the game between commands; returns what it printed.</summary>
-        static string Run(Func<PuzzleWorldGame, IEnumerable<string>> script, string storage)
-        {
-            IEnumerator<string> lines = null;
-            return GameRun.Direct(game =>
-            {
-                if (lines == null)
-                {
-                    lines = script(game).GetEnumerator();
-                }
-                return lines.MoveNext() ? lines.Current : null;
-            }, storage);
-        }
-
         static int BestScore(string storage, string puzzleName)
         {
-            XDocument profile = XDocument.Load(Path.Combine(storage, "Player1", "Player1_Profile.xml"));
+            XDocument profile = XDocument.Load(PuzzleDriver.ProfilePath(storage));
             XElement puzzle = profile.Descendants("PuzzleInfoProfile").First(p => (string)p.Element("PuzzleName") == puzzleName);
             return (int)puzzle.Element("BestScore");
         }

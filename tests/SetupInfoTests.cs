@@ -164,12 +164,11 @@ namespace Tests
             CatalogueInEnglish();
             string storage = GameRun.NewStorage();
             Environment.SetEnvironmentVariable("XNA_STORAGE_DIR", storage);
-            GUIAudioManager.Destroy();
-            GUIAudioManager.Create("Content/Audio/PuzzleWorld.xgs", "Content/Audio/Wave Bank.xwb", "Content/Audio/Sound Bank.xsb");
+            PuzzleDriver.CreateAudioAsTheProgramDoes();
 
             // First session: no profile yet, so a new one is written; the player's progress and options are saved.
             XboxProfileManager first = SignIn();
-            Assert.True(File.Exists(Path.Combine(storage, "Player1", "Player1_Profile.xml")));
+            Assert.True(File.Exists(PuzzleDriver.ProfilePath(storage)));
             first.ActiveProfile.UpdateFromPuzzleResults(Nation.Kenia, "Savanna", 700, true);
             first.ActiveProfile.DifficultyLevel = StoryModeDifficultyLevel.Hard;
             first.ActiveProfile.SaveProfile();

@@ -19,7 +19,7 @@ namespace Tests
             {
                 Assert.Contains("Buttons/en/" + button + "_", frame);
             }
-            Assert.True(File.Exists(Path.Combine(storage, "Player1", "Player1_Profile.xml")));
+            Assert.True(File.Exists(PuzzleDriver.ProfilePath(storage)));
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(storage, "options"));
             Directory.CreateDirectory(Path.Combine(storage, "Player1"));
             File.WriteAllText(Path.Combine(storage, "options", "options.xml"), "<PuzzleWorldOptions><MusicVolume>3");
-            string profile = Path.Combine(storage, "Player1", "Player1_Profile.xml");
+            string profile = PuzzleDriver.ProfilePath(storage);
             File.WriteAllText(profile, "not a profile");
 
             string frame = GameRun.LastLook(GameRun.Play("wait 30;press A;wait 60;press DPadUp;wait 10;press DPadUp;wait 10;press A;wait 60;look", storage));
@@ -101,7 +101,7 @@ namespace Tests
                 // Exit by mouse, then Yes: the game ends, so the last look is never read.
                 "mouse 640 612;wait 5;click;wait 30;mouse 448 360;wait 5;click;wait 30;look");
 
-            string[] frames = output.Split("end of frame");
+            string[] frames = GameRun.Frames(output);
             Assert.Equal(3, frames.Length);
             Assert.Contains("text \"Are you sure you want to quit?\"", frames[0]);
             Assert.Contains("Buttons/en/Yes_Normal", frames[0]);

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using System.Xml.Linq;
 using GUI2D;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Graphics;
 using PuzzleGame;
 using PuzzleSetupInfo;
 using PuzzleWorld;
@@ -17,53 +13,18 @@ namespace Tests
 {
     public class StoryTests
     {
-        /// <summary>What the director may look at but the game keeps private: a field by name.</summary>
-        static T Field<T>(object owner, string name)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                {
-                    return (T)f.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
         static Screen MenuScreen(PuzzleWorldGame game)
         {
-            return Field<Screen>(game.StateMachine.MenuState, "currentScreen");
+            return PuzzleDriver.Private<Screen>(game.StateMachine.MenuState, "currentScreen");
         }
 
         /// <summary>
-        /// A director that lets each press settle: after it, two frames more, so a press taken a frame late
-        /// (GameRun's director is called two frames after a command, which a slow frame may not yet have
-        /// taken) has had its effect before the next command is chosen.
-        /// </summary>
-        static Func<PuzzleWorldGame, string> Settled(Func<PuzzleWorldGame, string> director)
-        {
-            bool settling = false;
-            return game =>
-            {
-                if (settling)
-                {
-                    settling = false;
-                    return "wait 2";
-                }
-                string command = director(game);
-                settling = command != null && command.StartsWith("press");
-                return command;
-            };
-        }
-
-        /// <summary>
-        /// Plays the puzzle on the table as a pad player: A picks up the focused piece, RB turns it upright,
-        /// the stick carries it to its cell, A drops it there. Returns null when no puzzle is being played.
+        /// Plays the puzzle on the table as a pad player, a piece at a time as PuzzleDriver.PlaceNextPiece does.
+        /// Returns null when no puzzle is being played.
         /// </summary>
         class PadSolver
         {
-            Vector2 stick;
+            IEnumerator<string> placing;
 
             public string Next(PuzzleWorldGame game)
             {
@@ -75,48 +36,15 @@ namespace Tests
                 if (state.Substate != EPuzzleGameSubstate.Playing)
                 {
                     // The start sequence waits for any button, the win screen's stats go on with A.
+                    placing = null;
                     return "press A";
                 }
-                Puzzle puzzle = state.Puzzle;
-                PuzzlePiece piece = puzzle.MovingPiece;
-                if (piece == null)
+                if (placing == null || !placing.MoveNext())
                 {
-                    if (stick != Vector2.Zero)
-                    {
-                        return Stick(Vector2.Zero);
-                    }
-                    return puzzle.PieceServer.FocusedPiece != null ? "press A" : "press DPadRight";
+                    placing = PuzzleDriver.PlaceNextPiece(state.Puzzle).GetEnumerator();
+                    placing.MoveNext();
                 }
-                if (piece.Orientation != 0)
-                {
-                    return "press RightShoulder";
-                }
-                int dx = puzzle.PuzzlePos.X + (int)(puzzle.ImageScale.X * piece.ImagePos.X) - piece.CurrPos.X;
-                int dy = puzzle.PuzzlePos.Y + (int)(puzzle.ImageScale.Y * piece.ImagePos.Y) - piece.CurrPos.Y;
-                int tolerance = Math.Max(2, Math.Min(piece.Width, piece.Height) / 4);
-                if (Math.Abs(dx) <= tolerance && Math.Abs(dy) <= tolerance)
-                {
-                    return stick != Vector2.Zero ? Stick(Vector2.Zero) : "press A";
-                }
-                // Puzzle.OnGamePadUpdate moves (int)(1000 x^2) pixels a second across and (int)(600 y^2) down
-                // (stick y up): aim at a third of the way a frame, at least a pixel.
-                return Stick(new Vector2(Axis(dx, 1000f / 60), -Axis(dy, 600f / 60)));
-            }
-
-            static float Axis(int d, float fullSpeed)
-            {
-                if (d == 0)
-                {
-                    return 0;
-                }
-                float pixels = Math.Min(fullSpeed, Math.Max(1, Math.Abs(d) / 3));
-                return Math.Sign(d) * Math.Min(1f, (float)Math.Sqrt((pixels + 0.5f) / fullSpeed));
-            }
-
-            string Stick(Vector2 to)
-            {
-                stick = to;
-                return FormattableString.Invariant($"stick {to.X:0.###} {to.Y:0.###}");
+                return placing.Current;
             }
         }
 
@@ -146,7 +74,7 @@ namespace Tests
 
         static XElement SavedNation(string storage, Nation nation)
         {
-            XDocument profile = XDocument.Load(Path.Combine(storage, "Player1", "Player1_Profile.xml"));
+            XDocument profile = XDocument.Load(PuzzleDriver.ProfilePath(storage));
             foreach (XElement element in profile.Descendants("NationProfile"))
             {
                 if (element.Element("Nation").Value == nation.ToString())
@@ -159,14 +87,7 @@ namespace Tests
 
         static bool Drawn(string what)
         {
-            foreach (string line in SpriteBatch.LastFrame)
-            {
-                if (line.Contains(what))
-                {
-                    return true;
-                }
-            }
-            return false;
+            return PuzzleDriver.Frame().Contains(what);
         }
 
         /// <summary>From the start screen, through the main menu's pad focus, to the button named.</summary>
@@ -194,7 +115,7 @@ namespace Tests
                 }
                 return map.FocusedItem != null && map.FocusedItem.Nation == nation ? "press A" : "press DPadRight";
             }
-            return Field<Button>(story, "playPuzzleButton").Focus ? "press A" : "press DPadDown";
+            return PuzzleDriver.Private<Button>(story, "playPuzzleButton").Focus ? "press A" : "press DPadDown";
         }
 
         class Started
@@ -238,7 +159,7 @@ namespace Tests
         static Started StartStoryPuzzle(string storage, Nation nation)
         {
             Started started = null;
-            GameRun.Direct(Settled(game =>
+            GameRun.Direct(game =>
             {
                 if (game.StateMachine.CurrentState == game.StateMachine.GameState)
                 {
@@ -246,7 +167,7 @@ namespace Tests
                     return null;
                 }
                 return MenuScreen(game) is StoryMode story ? PlayNation(story, nation) : ToMainMenuButton(game, "StoryMode");
-            }), storage);
+            }, storage);
             return started;
         }
 
@@ -267,7 +188,7 @@ namespace Tests
             Started started = null;
             Screen after = null;
             Nation? focusedAfter = null;
-            GameRun.Direct(Settled(game =>
+            GameRun.Direct(game =>
             {
                 if (game.StateMachine.CurrentState == game.StateMachine.GameState)
                 {
@@ -290,7 +211,7 @@ namespace Tests
                 }
                 focusedAfter = story.WorldTourSelector.FocusedItem?.Nation;
                 return null;
-            }), storage);
+            }, storage);
 
             Assert.NotNull(started);
             Assert.Equal(Nation.Kenia, started.Nation);
@@ -320,7 +241,7 @@ namespace Tests
             string storage = GameRun.NewStorage();
             Started started = null;
             bool optionsLeft = false;
-            GameRun.Direct(Settled(game =>
+            GameRun.Direct(game =>
             {
                 if (game.StateMachine.CurrentState == game.StateMachine.GameState)
                 {
@@ -330,7 +251,7 @@ namespace Tests
                 Screen screen = MenuScreen(game);
                 if (screen is OptionsScreen options)
                 {
-                    ComboBox difficulty = Field<ComboBox>(options, "difficultyLevelCombo");
+                    ComboBox difficulty = PuzzleDriver.Private<ComboBox>(options, "difficultyLevelCombo");
                     if (!difficulty.Focus)
                     {
                         return "press DPadDown";
@@ -347,7 +268,7 @@ namespace Tests
                     return PlayNation(story, Nation.Kenia);
                 }
                 return ToMainMenuButton(game, optionsLeft ? "StoryMode" : "Options");
-            }), storage);
+            }, storage);
 
             Assert.NotNull(started);
             Assert.Equal(Nation.Kenia, started.Nation);
@@ -356,7 +277,7 @@ namespace Tests
             Assert.Equal(PuzzleTimeDifficulty.Normal, started.Time);
             Assert.Equal(72, started.Pieces);
             Assert.Equal(180f, started.TimeRemaining);
-            XDocument profile = XDocument.Load(Path.Combine(storage, "Player1", "Player1_Profile.xml"));
+            XDocument profile = XDocument.Load(PuzzleDriver.ProfilePath(storage));
             Assert.Equal("Hard", profile.Root.Element("DifficultyLevel").Value);
         }
 
@@ -376,8 +297,9 @@ namespace Tests
             PadSolver solver = new PadSolver();
             Started started = null;
             Screen afterWin = null, afterOk = null;
-            List<string> message = null;
-            GameRun.Direct(Settled(game =>
+            string message = null;
+            bool backFromWin = false;
+            GameRun.Direct(game =>
             {
                 if (game.StateMachine.CurrentState == game.StateMachine.GameState)
                 {
@@ -389,24 +311,29 @@ namespace Tests
                 {
                     return screen is StoryMode story ? PlayNation(story, Nation.Morocco) : ToMainMenuButton(game, "StoryMode");
                 }
+                if (!backFromWin)
+                {
+                    // Back after the win: the frame drawn last is still the puzzle's, so two frames before the look.
+                    backFromWin = true;
+                    return "wait 2";
+                }
                 if (message == null)
                 {
-                    // Back after the win: look at what the screen shows, then OK the message.
+                    // Look at what the screen shows, then OK the message.
                     afterWin = screen;
-                    message = new List<string>(SpriteBatch.LastFrame);
+                    message = PuzzleDriver.Frame();
                     return "press A";
                 }
                 afterOk = screen;
                 return null;
-            }), storage);
+            }, storage);
 
             Assert.NotNull(started);
             Assert.Equal(Nation.Morocco, started.Nation);
             Assert.Equal(last, started.PuzzleName);
             Assert.Equal("Finished", SavedNation(storage, Nation.Morocco).Element("State").Value);
             Assert.IsType<StoryMode>(afterWin);
-            string frame = string.Join("\n", message);
-            Assert.Contains("completed all the puzzles in the trial version", frame);
+            Assert.Contains("completed all the puzzles in the trial version", message);
             Assert.IsType<MainMenu>(afterOk);
         }
 
