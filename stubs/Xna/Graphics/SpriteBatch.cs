@@ -77,6 +77,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
         void AddTexture(Texture2D texture, float x, float y, float w, float h)
         {
+            if (texture.IsDisposed)
+                throw new ObjectDisposedException("Texture2D");
             string name = texture.Name ?? texture.Width + "x" + texture.Height;
             batch.Add(string.Format(CultureInfo.InvariantCulture, "texture {0} {1},{2} {3}x{4}", name,
                 Pixel(x * transform.M11 + y * transform.M21 + transform.M41),

@@ -1,15 +1,19 @@
 // Stand-in of XNA 3.1: graphics resources and textures. A Texture2D keeps a real Color pixel array for
-// GetData/SetData; a RenderTarget2D's GetTexture() gives a blank texture of its size (nothing is drawn).
+// GetData/SetData; a RenderTarget2D's GetTexture() gives a blank texture of its size (nothing is drawn). A disposed
+// resource is only marked so: SpriteBatch refuses to draw a disposed texture, as XNA does.
 using System;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public abstract class GraphicsResource
+    public abstract class GraphicsResource : IDisposable
     {
         internal GraphicsResource(GraphicsDevice graphicsDevice) { GraphicsDevice = graphicsDevice; }
 
         public GraphicsDevice GraphicsDevice { get; private set; }
         public string Name { get; set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose() { IsDisposed = true; }
     }
 
     public abstract class Texture : GraphicsResource
