@@ -77,6 +77,20 @@ namespace Tests
             Assert.Equal(Nation.SouthAfrica, NationContinent.GetNationByName("South Africa"));
             Assert.Equal(Continent.Oceania, NationContinent.GetContinentByName("oceania"));
             Assert.Equal(Continent.UserPuzzles, NationContinent.GetContinentByName("Atlantis"));
+
+            // A file with a short extension beside the pictures is no puzzle, and the scan goes on.
+            string stray = "Content/PuzzleImages/Africa/Kenia/Thumbs.db";
+            File.WriteAllText(stray, "");
+            try
+            {
+                NationContinent.GenerateLists();
+                Assert.Equal(2, NationContinent.GetPuzzleNamesInNation(Nation.Kenia).Count);
+                Assert.Equal(2, NationContinent.GetPuzzleNamesInNation(Nation.Spain).Count);
+            }
+            finally
+            {
+                File.Delete(stray);
+            }
         }
 
         [Fact]
@@ -156,6 +170,11 @@ namespace Tests
             profile.CheckAndFixProfile();
             Assert.Equal(new[] { files[0], files[1] }, kenia.PuzzlesInfo.Select(p => p.PuzzleName));
             Assert.Equal(new[] { -1, 200 }, kenia.PuzzlesInfo.Select(p => p.BestScore));
+
+            // Saved [gone, first, second], one more than the files: the last record is still found.
+            kenia.PuzzlesInfo = new[] { gone, first, second };
+            profile.CheckAndFixProfile();
+            Assert.Equal(new[] { 100, 200 }, kenia.PuzzlesInfo.Select(p => p.BestScore));
         }
 
         [Fact]

@@ -218,9 +218,9 @@ namespace PuzzleSetupInfo
                     
 
                     // Only compiled content files (.xnb) are puzzles. The extension is read from
-                    // the three characters after the first dot.
+                    // the (at most) three characters after the first dot.
                     int posPoint = dirElement.IndexOf('.');
-                    string fileExt = dirElement.Substring(posPoint + 1, 3);
+                    string fileExt = dirElement.Substring(posPoint + 1, Math.Min(3, dirElement.Length - posPoint - 1));
 
 
                     if (posPoint >= 0 && fileExt == "xnb")

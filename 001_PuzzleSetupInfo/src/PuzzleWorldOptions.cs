@@ -100,12 +100,15 @@ namespace PuzzleSetupInfo
                 return;
             }
 
+            StorageContainer storageContainer = null;
+            StreamWriter output = null;
+
             try
             {
-                StorageContainer storageContainer = device.OpenContainer("options");
+                storageContainer = device.OpenContainer("options");
                 string filename = storageContainer.Path + "options.xml";
 
-                StreamWriter output = new StreamWriter(filename);
+                output = new StreamWriter(filename);
 
                 XmlSerializer serializer = new XmlSerializer(typeof(PuzzleWorldOptions));
                 serializer.Serialize(output, options);
@@ -114,6 +117,14 @@ namespace PuzzleSetupInfo
             }
             catch (System.Exception)
             {
+                if (output != null)
+                {
+                    output.Close();
+                }
+                if (storageContainer != null)
+                {
+                    storageContainer.Dispose();
+                }
             }
         }
 
@@ -128,12 +139,13 @@ namespace PuzzleSetupInfo
             if (device != null)
             {
                 StorageContainer storageContainer = null;
+                StreamReader sr = null;
                 try
                 {
                     storageContainer = device.OpenContainer("options");
 
                     string filename = storageContainer.Path + "options.xml";
-                    StreamReader sr = new StreamReader(filename);
+                    sr = new StreamReader(filename);
 
                     XmlReaderSettings readerSettings = new XmlReaderSettings();
                     readerSettings.IgnoreComments = true;
@@ -155,6 +167,10 @@ namespace PuzzleSetupInfo
                     ret = null;
                 }
 
+                if (sr != null)
+                {
+                    sr.Close();
+                }
                 if (storageContainer != null)
                 {
                     storageContainer.Dispose();

@@ -222,7 +222,9 @@ namespace PuzzleSetupInfo
         {
             pendingToLoadProfileFromDisk = false;
             bool succeeded = LoadActivePlayerProfile();
-            if (succeeded == false)
+            // A device judged unusable refuses the load; saving then would write a fresh profile
+            // over the saved one.
+            if (succeeded == false && IsStorageDeviceValid(StorageDevice))
             {
                 SaveActivePlayerProfile();
             }
@@ -258,9 +260,11 @@ namespace PuzzleSetupInfo
 
             string filename = storageContainer.Path + activeProfile.Name + "_Profile.xml";
 
+            StreamReader sr = null;
+
             try
             {
-                StreamReader sr = new StreamReader(filename);
+                sr = new StreamReader(filename);
 
                 XmlReaderSettings readerSettings = new XmlReaderSettings();
                 readerSettings.IgnoreComments = true;
@@ -286,6 +290,10 @@ namespace PuzzleSetupInfo
                 ret = false;
             }
 
+            if (sr != null)
+            {
+                sr.Close();
+            }
             storageContainer.Dispose();
 
             return ret;
