@@ -61,6 +61,29 @@ namespace Tests
         }
 
         [Fact]
+        public void LeavingThePuzzleDuringTheStartSequenceLeavesItDeafToLaterPresses()
+        {
+            PuzzleInitialSeqSubstate start = null;
+            string output = GameRun.Direct(game => Play(game));
+
+            IEnumerable<string> Play(PuzzleWorldGame game)
+            {
+                foreach (string command in PuzzleDriver.StartSinglePuzzle())
+                {
+                    yield return command;
+                }
+                start = PuzzleDriver.Private<PuzzleInitialSeqSubstate>(game.StateMachine.GameState, "substateObj");
+                // As a sign-out that leaves nobody signed in does.
+                game.StateMachine.ForceGoToStart();
+                yield return "press A";
+                yield return "wait 2";
+            }
+
+            Assert.DoesNotContain("Error report", output);
+            Assert.True(start.WaitingForAKey, "the left start sequence took the press");
+        }
+
+        [Fact]
         public void PadMovesTheFocusPicksMovesTurnsAndReturnsAPieceAndFixesItOnlyOnItsOwnCellUnturned()
         {
             Puzzle puzzle = null;

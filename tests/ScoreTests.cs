@@ -196,6 +196,7 @@ namespace Tests
         static int[] WinPuzzle(string storage, int timeSteps, bool skipCount)
         {
             int timeLeft = -1;
+            PuzzleGameResult result = null;
             string output = GameRun.Direct(game => Script(game), storage);
             string[] looks = GameRun.Frames(output);
             Assert.True(looks.Length >= 5, output);
@@ -212,6 +213,8 @@ namespace Tests
             Assert.Contains("Windows/WinSequenceBackground1280", counted);
             Assert.Contains("Buttons/en/Ok_Focused", counted);
             Assert.Contains("Labels/en/SelectContinentLabel", menu);
+            // The state machine is handed the win, the puzzle and the time left.
+            AssertResult(result, EPuzzleGameStateOutput.WinPuzzle, timeLeft);
             return new[] { timeLeft, total };
 
             IEnumerable<string> Script(PuzzleWorldGame game)
@@ -246,6 +249,7 @@ namespace Tests
                 yield return "look";
                 yield return "press A";
                 yield return "wait 60";
+                result = game.StateMachine.GameState.PuzzleResult;
                 yield return "look";
             }
         }
@@ -257,6 +261,7 @@ namespace Tests
             float timeLeft = -1;
             bool[] losing = null;   // lose sequence at 0 s; still so after an early A; still so after the A that ends the fade
             bool atMenu = false;
+            PuzzleGameResult result = null;
             string output = GameRun.Direct(game => Script(game), storage);
             string[] looks = GameRun.Frames(output);
             Assert.True(looks.Length >= 4, output);
@@ -272,6 +277,7 @@ namespace Tests
             Assert.Contains("Labels/en/SelectContinentLabel", looks[2]);
             // A lost puzzle records no score.
             Assert.Equal(-1, BestScore(storage, "Savanna"));
+            AssertResult(result, EPuzzleGameStateOutput.LosePuzzle, 0);
 
             IEnumerable<string> Script(PuzzleWorldGame game)
             {
@@ -296,8 +302,17 @@ namespace Tests
                 yield return "press A";
                 yield return "wait 60";
                 atMenu = game.StateMachine.CurrentState == game.StateMachine.MenuState;
+                result = game.StateMachine.GameState.PuzzleResult;
                 yield return "look";
             }
+        }
+
+        static void AssertResult(PuzzleGameResult result, EPuzzleGameStateOutput quitReason, int timeLeft)
+        {
+            Assert.Equal(quitReason, result.QuitReason);
+            Assert.Equal(PuzzleSetupInfo.Nation.Kenia, result.Nation);
+            Assert.Equal("Savanna", result.PuzzleName);
+            Assert.Equal(timeLeft, (int)result.TimeLeft);
         }
 
         /// <summary>The number a win screen value label shows on the row at this height (time left 180, total 360).</summary>

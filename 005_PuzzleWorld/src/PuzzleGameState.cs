@@ -409,9 +409,10 @@ namespace PuzzleWorld
             // against a null puzzle.
             RegisterToEvents();
 
-            // Reset clears nation and name, so the result keeps only the world-tour flag from the
-            // setup info.
+            // Reset clears nation and name, so they are taken again from the puzzle's setup info.
             this.puzzleResult.Reset();
+            this.puzzleResult.Nation = this.puzzle.SetupInfo.Nation;
+            this.puzzleResult.PuzzleName = this.puzzle.SetupInfo.PuzzleName;
 
             goBackToMenu = false;
             waitingForEndOfGameConfirmation = false;
@@ -445,6 +446,10 @@ namespace PuzzleWorld
         {
             UnregisterToEvents();
 
+            // Dropping the substate here also unloads it, which releases its handlers while the
+            // puzzle still holds its setup info.
+            SetSubstate(null);
+
             // Clean up game resources
             this.puzzle.UnloadResources();
 
@@ -459,10 +464,6 @@ namespace PuzzleWorld
 
             this.puzzle = null;
             this.puzzleSetupInfo = null;
-
-            // Dropping the substate here also unloads it, which releases its handlers before the
-            // screens are deactivated.
-            SetSubstate(null);
             
             // Unsubscribe from tutorial manager events and discard it
             if (this.tutorialStateManager != null)
@@ -801,11 +802,15 @@ namespace PuzzleWorld
 
         public void OnLoseSubstateFinished(object sender, EventArgs args)
         {
+            this.puzzleResult.QuitReason = EPuzzleGameStateOutput.LosePuzzle;
+            this.puzzleResult.TimeLeft = this.puzzle.TimeRemaining;
             this.goBackToMenu = true;
         }
 
         public void OnWinSubstateFinished(object sender, EventArgs args)
         {
+            this.puzzleResult.QuitReason = EPuzzleGameStateOutput.WinPuzzle;
+            this.puzzleResult.TimeLeft = this.puzzle.TimeRemaining;
             this.goBackToMenu = true;
         }
 

@@ -84,9 +84,11 @@ namespace PuzzleWorld
         }
         public virtual void UnloadResources()
         {
+            RegisterCallbacks(false);
             puzzle = null;
 
             messageFont = null;
+            spriteBatch.Dispose();
             spriteBatch = null;
         }
         /// <summary>

@@ -86,6 +86,7 @@ namespace PuzzleWorld
 
         public virtual void UnloadResources()
         {
+            RegisterCallbacks(false);
             puzzle = null;
             winPuzzleScreen = null;
         }
