@@ -225,6 +225,33 @@ namespace Tests
         }
 
         [Fact]
+        public void ResettingTheTutorialManagerStartsAgainAndOkShowsTheNextStepOnly()
+        {
+            List<string> screens = new List<string>();
+            GameRun.Direct(game => Script(game));
+
+            Assert.Equal(2, screens.Count);
+            Assert.StartsWith("Hello!", screens[0]);
+            Assert.StartsWith("While playing", screens[1]);
+
+            IEnumerable<string> Script(PuzzleWorldGame game)
+            {
+                foreach (string command in "wait 30;press A;wait 60;press DPadDown;wait 10;press DPadDown;wait 10;press A;wait 30".Split(';'))
+                {
+                    yield return command;
+                }
+                // The game state's own manager, reset with the puzzle and screen it already has.
+                PuzzleGameState state = game.StateMachine.GameState;
+                TutorialScreen screen = PuzzleDriver.Private<TutorialScreen>(state, "tutorialScreen");
+                PuzzleDriver.Private<TutorialStateManager>(state, "tutorialStateManager").Reset(state.Puzzle, screen);
+                screens.Add(screen.Text);
+                yield return "press A";
+                yield return "wait 5";
+                screens.Add(screen.Text);
+            }
+        }
+
+        [Fact]
         public void RetryingAHelperStepStartsNoWinMidTutorial()
         {
             // Each piece placed without the rotation helper puts the pieces back and shows the step again;

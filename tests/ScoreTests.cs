@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using PuzzleGame;
@@ -102,6 +103,44 @@ namespace Tests
                     placed.Add(new float[] { puzzle.TimeRemaining - before, puzzle.ComboManager.CurrentComboCount,
                         puzzle.ComboManager.CurrentComboTime });
                 }
+            }
+        }
+
+        [Fact]
+        public void AComboFileOfTheDifficultySetsTheTimeACorrectPieceAddsAndItsWindow()
+        {
+            // The puzzle reads config\NormalDif.xml from the working directory, where the game ships none.
+            string file = Path.Combine(AppContext.BaseDirectory, "config\\NormalDif.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<ComboManager><SecsIncreasePerCorrectPlace>5</SecsIncreasePerCorrectPlace>"
+                + "<MaxComboTime>12</MaxComboTime></ComboManager>");
+            float gained = 0, window = 0;
+            try
+            {
+                GameRun.Direct(game => Script(game), GameRun.NewStorage());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            Assert.InRange(gained, 4.9f, 5.0f);
+            Assert.InRange(window, 11.9f, 12.0f);
+
+            IEnumerable<string> Script(PuzzleWorldGame game)
+            {
+                foreach (string line in StartPuzzle(game, 0))
+                {
+                    yield return line;
+                }
+                Puzzle puzzle = Playing(game);
+                foreach (string line in PuzzleDriver.PlaceNextPiece(puzzle))
+                {
+                    gained = puzzle.TimeRemaining;
+                    yield return line;
+                }
+                gained = puzzle.TimeRemaining - gained;
+                window = puzzle.ComboManager.CurrentComboTime;
             }
         }
 

@@ -55,11 +55,15 @@ namespace PuzzleGame
 
 
         /// <summary>
-        /// Used by XmlSerializer; puzzle is still null here, so reading puzzle.SetupInfo throws a
-        /// NullReferenceException.
+        /// Used by XmlSerializer; puzzle is still null here, so the defaults above stand until the
+        /// file's values replace them, and LoadFromDifficulty sets the puzzle afterwards.
         /// </summary>
         public ComboManager() 
         {
+            if (puzzle == null)
+            {
+                return;
+            }
             switch (puzzle.SetupInfo.TimeDifficulty)
             {
                 case PuzzleSetupInfo.PuzzleTimeDifficulty.VeryEasy:
@@ -269,7 +273,10 @@ namespace PuzzleGame
                     object o = serializer.Deserialize(reader);
                     comboMgr = o as ComboManager;
                     comboMgr.Puzzle = puzzle;
+                    // The first combo window is the file's MaxComboTime too.
+                    comboMgr.nextResetComboTime = comboMgr.maxComboTime;
                 }
+                r.Close();
             }
             catch (Exception)
             {

@@ -68,7 +68,8 @@ namespace PuzzleGame
             if (timeRemaining < 0)
             {
                 // The hint has expired. The value is set to -1 and the method returns at once, so
-                // the mask is left as it was on the last active frame.
+                // the mask keeps what this frame set before: Puzzle.Update resets it to white, and
+                // only the rotation hint tints it.
                 timeRemaining = -1;
                 return;
             }

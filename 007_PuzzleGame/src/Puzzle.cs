@@ -581,6 +581,7 @@ namespace PuzzleGame
             infoDebugManager = null;
 
             setupInfo = null;
+            spriteBatch.Dispose();
             spriteBatch = null;
             puzzleStats = null;
             audioManager = null;
@@ -590,7 +591,11 @@ namespace PuzzleGame
 
             pieces = null;
             backgroundImage = null;
+            // The grey and colour textures were made here; the other images belong to the content
+            // manager.
+            blackAndWhiteImage.Dispose();
             blackAndWhiteImage = null;
+            colorImage.Dispose();
             tableImage = null;
 
             for (int i = 0; i < effectsFonts.Length; ++i)
@@ -1297,9 +1302,9 @@ namespace PuzzleGame
                     Color bwPixelColor = Color.White;
                     Color colorPixelColor = Color.White;
 
-                    if (y > BlackAndWhiteHorizontalBorder &&
+                    if (y >= BlackAndWhiteHorizontalBorder &&
                         y < (textureHeight - BlackAndWhiteHorizontalBorder) &&
-                        x > BlackAndWhiteVerticalBorder &&
+                        x >= BlackAndWhiteVerticalBorder &&
                         x < (textureWidth - BlackAndWhiteVerticalBorder))
                     {
                         int orgPos = (y - BlackAndWhiteHorizontalBorder) * backgroundImage.Width + x - BlackAndWhiteVerticalBorder;
@@ -1341,9 +1346,9 @@ namespace PuzzleGame
                     Color bwPixelColor = blackAndWhiteMatrix[pos];
 
                     // Solo aplicar al modelo negro blanco de la imagen
-                    if (y > BlackAndWhiteHorizontalBorder &&
+                    if (y >= BlackAndWhiteHorizontalBorder &&
                         y < (textureHeight - BlackAndWhiteHorizontalBorder) &&
-                        x > BlackAndWhiteVerticalBorder &&
+                        x >= BlackAndWhiteVerticalBorder &&
                         x < (textureWidth - BlackAndWhiteVerticalBorder))
                     {
                         int newIntensity = (int)((float)bwPixelColor.R * equalizationFactor);

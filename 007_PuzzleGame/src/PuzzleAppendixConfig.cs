@@ -33,7 +33,7 @@ namespace PuzzleGame
         // tomar en cuenta que aqui de deberia manejar piezas de tamano maximo mayor a altura de la pieza. (SUPONEMOS QUE NO, pues la pieza se sale de su linea.)
         public void GenerateControlPoints(PuzzlePiece piece, out List<Vector2> controlPoints)
         {
-            // A Flat side yields an empty list, so callers must handle no control points.
+            // A NoAppendix (flat) side yields an empty list, so callers must handle no control points.
             controlPoints = new List<Vector2>();
 
             if (AppendixType == PuzzleAppendixType.NoAppendix)
@@ -52,25 +52,25 @@ namespace PuzzleGame
                     // Points sit one pixel inside the edge; appendixDir points away from the piece
                     // by MaxAppendixSize.
                     start = new Vector2(piece.Offset.X, piece.Offset.Y + 1);
-                    end = new Vector2(piece.Offset.X + piece.Width - 1, piece.Offset.Y + 1);
+                    end = new Vector2(piece.Offset.X + piece.ImagePos.Width - 1, piece.Offset.Y + 1);
                     dir = end - start;
                     appendixDir = new Vector2(0, -MaxAppendixSize);
                     break;
                 case PuzzlePieceSide.Bottom:
-                    start = new Vector2(piece.Offset.X, piece.Offset.Y + piece.Height - 1);
-                    end = new Vector2(piece.Offset.X + piece.Width - 1, piece.Offset.Y + piece.Height - 1);
+                    start = new Vector2(piece.Offset.X, piece.Offset.Y + piece.ImagePos.Height - 1);
+                    end = new Vector2(piece.Offset.X + piece.ImagePos.Width - 1, piece.Offset.Y + piece.ImagePos.Height - 1);
                     dir = end - start;
                     appendixDir = new Vector2(0, MaxAppendixSize);
                     break;
                 case PuzzlePieceSide.Left:
                     start = new Vector2(piece.Offset.X + 1, piece.Offset.Y);
-                    end = new Vector2(piece.Offset.X + 1, piece.Offset.Y + piece.Height - 1);
+                    end = new Vector2(piece.Offset.X + 1, piece.Offset.Y + piece.ImagePos.Height - 1);
                     dir = end - start;
                     appendixDir = new Vector2(-MaxAppendixSize, 0);
                     break;
                 case PuzzlePieceSide.Right:
-                    start = new Vector2(piece.Offset.X + piece.Width - 1, piece.Offset.Y);
-                    end = new Vector2(piece.Offset.X + piece.Width - 1, piece.Offset.Y + piece.Height - 1);
+                    start = new Vector2(piece.Offset.X + piece.ImagePos.Width - 1, piece.Offset.Y);
+                    end = new Vector2(piece.Offset.X + piece.ImagePos.Width - 1, piece.Offset.Y + piece.ImagePos.Height - 1);
                     dir = end - start;
                     appendixDir = new Vector2(MaxAppendixSize, 0);
                     break;

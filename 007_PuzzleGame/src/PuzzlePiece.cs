@@ -118,7 +118,7 @@ namespace PuzzleGame
 
         /// <summary>
         /// The puzzle must be set before CreatePieceTexture, because the texture build reads its
-        /// scale, background image and graphics device.
+        /// background image and graphics device.
         /// </summary>
         public PuzzlePiece(Color[] colorData, Rectangle imagePieceRect,
             PuzzleAppendixConfig[] appendicesConfig, Puzzle puzzle)
@@ -128,19 +128,20 @@ namespace PuzzleGame
             // 64 px of margin on each side for knobs; the corner clearing below uses 63 to match.
             offset = new Point(64,64);
             CreatePieceTexture(colorData, imagePieceRect, appendicesConfig);
-            // Size of the texture including the margin, e.g. a 100x80 rect gives 228x208. It is
-            // only true when ImageScale is 1, because the texture margin is scaled.
+            // Size of the texture including the margin, e.g. a 100x80 rect gives 228x208.
             realSize = new Size(imagePos.Width + 2 * offset.X,
                         imagePos.Height + 2 * offset.Y);
         }
 
         /// <summary>
-        /// Drops references only; the textures are not disposed here.
+        /// Disposes the piece and shadow textures made for this piece and drops the references.
         /// </summary>
         public void UnloadResources()
         {
             puzzle = null;
+            pieceImage.Dispose();
             pieceImage = null;
+            shadowTexture.Dispose();
             shadowTexture = null;
         }
 
@@ -330,9 +331,10 @@ namespace PuzzleGame
         protected void CreatePieceTexture(Color[] colorData,
             Rectangle rect, PuzzleAppendixConfig[] appendicesConfig)
         {
-            // Margin in texture pixels, scaled the same way as the on-screen offset.
-            int offX = (int)Math.Round(puzzle.ImageScale.X * offset.X);
-            int offY = (int)Math.Round(puzzle.ImageScale.Y * offset.Y);
+            // Margin in texture pixels, which are picture pixels: the unscaled offset, as realSize
+            // and the fill use. Render scales the whole texture with ImageScale.
+            int offX = offset.X;
+            int offY = offset.Y;
 
             int width = rect.Width + 2 * offX;
             int height = rect.Height + 2 * offY;
@@ -598,9 +600,8 @@ namespace PuzzleGame
                             segmentMaxX = x - 1;
                         segmentStarted = pixelEmpty;
                     }
-                    // If no run was found the bounds stay -1..-1, and the loop touches only index
-                    // -1 along the scan line.
-                    for (int x = segmentMinX; x <= segmentMaxX; x++)
+                    // If no run was found the bounds stay -1..-1, and the loop does not run.
+                    for (int x = segmentMinX; x >= 0 && x <= segmentMaxX; x++)
                     {
                         int dstIndex = y * width + x;
                         if (empty)

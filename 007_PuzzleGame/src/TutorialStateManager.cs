@@ -69,6 +69,9 @@ namespace PuzzleGame
 
 		public void Reset( Puzzle puzzle, TutorialScreen tutorialScreen )
 		{
+			// A manager already bound lets go of its puzzle and screen first, so a restart
+			// subscribes each handler once.
+			if ( this.puzzle != null ) RegisterCallbacks( false );
 			// An 'as' cast: a Puzzle that is not a PuzzleTutorial leaves puzzle null, and
 			// RegisterCallbacks then throws.
 			this.puzzle = puzzle as PuzzleTutorial;
