@@ -73,7 +73,7 @@ namespace Tests
                     combo.SelectedIndex = 0;
                     list = new ListBox(screen, new Vector2(0.15f, 0.6f), 300, 4, "Fonts/ToonFont18");
                     list.Items.AddRange(new[] { "Kenia", "Egypt", "Morocco", "Madagascar", "South Africa" });
-                    list.ListElementSelectedEvent += (sender, args) => { };
+                    // No handler on the list: a click selects all the same.
                     screen.Add(slider);
                     screen.Add(combo);
                     screen.Add(list);
@@ -89,22 +89,68 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEmptyListBoxSelectsNothingByPad()
+        {
+            List<int> selected = new List<int>();
+            GuiGame.Play("wait 2;press DPadDown;press A;wait 2;press A;wait 2",
+                screen =>
+                {
+                    // As the single puzzle screen makes its nation list, before a continent fills it.
+                    ListBox list = new ListBox(screen, new Vector2(0.55f, 0.18f), 300, 4, "Fonts/ToonFont18");
+                    list.ListElementSelectedEvent += (sender, args) => selected.Add(list.SelectedItemIndex);
+                    screen.Add(list);
+                });
+
+            // A opens the list and A again closes it: with no rows there is none to pick.
+            Assert.Empty(selected);
+        }
+
+        [Fact]
         public void ATextBoxTypesTheKeysTyped()
         {
             TextBox box = null;
-            string output = GuiGame.Play("wait 2;key H;key I;key D1;key Space;key Back;key Left;key X;key Enter;key Z;wait 2;look",
+            TextBox other = null;
+            string output = GuiGame.Play("wait 2;press DPadDown;key H;key I;key D1;key Space;key Back;key Left;key X;key Enter;key Z;"
+                + "press DPadDown;key A;key B;key Left;key Back;key C;wait 2;look",
                 screen =>
                 {
-                    // As the join online game screen makes it, here with room for four letters.
+                    // As the join online game screen makes it, here with room for four letters, and a second one.
                     box = new TextBox(screen, "Fonts/ToonFont36", new Vector2(0.1f, 0.35f), new Vector2(0.8f, 0.1f), 4,
                         Color.LightGray, Color.Black);
+                    other = new TextBox(screen, "Fonts/ToonFont36", new Vector2(0.1f, 0.5f), new Vector2(0.8f, 0.1f), 4,
+                        Color.LightGray, Color.Black);
                     screen.Add(box);
+                    screen.Add(other);
                 });
 
-            // Backspace takes the space back, Left moves the cursor before the 1, Enter is no letter in a one-line box,
-            // and Z finds the box full.
+            // Only the box with the pad's focus types. Backspace takes the space back, Left moves the cursor before
+            // the 1, Enter is no letter in a one-line box, and Z finds the box full; in the second box Backspace
+            // after Left takes the a and leaves the cursor where it was.
             Assert.Equal("hix1", box.Text);
+            Assert.Equal("cb", other.Text);
             Assert.Contains("text \"hix1\"", GameRun.LastLook(output));
+        }
+
+        [Fact]
+        public void ATimerResetStartsFromItsTotalTime()
+        {
+            TextTimer timer = null;
+            bool ranOut = false;
+            GuiGame.Play("wait 30;wait 2",
+                screen =>
+                {
+                    timer = new TextTimer(screen, "Fonts/ToonFont36", 90, Color.White, new Vector2(0.5f, 0.1f));
+                    timer.TimerReachedZeroEvent += (sender, args) => ranOut = true;
+                    screen.Add(timer);
+                },
+                screen =>
+                {
+                    if (timer.TimeRemaining < 89.6f)
+                        timer.Reset();
+                });
+
+            Assert.False(ranOut);
+            Assert.True(timer.TimeRemaining > 89.5f);
         }
 
         [Fact]

@@ -272,6 +272,8 @@ namespace GUI2D
             // Check if the position is the same where we have it
             if (PointInButton(args.X, args.Y))
             {
+                // Released, the button is drawn focused again while the mouse stays over it.
+                buttonState = GUIButtonState.Focused;
                 if (buttonPressSound != null)
                 {
                     GUIAudioManager.Instance.PlayCue(buttonPressSound);
@@ -307,6 +309,7 @@ namespace GUI2D
 
             if (focused)
             {
+                buttonState = GUIButtonState.Focused;
                 if (buttonPressSound != null)
                 {
                     GUIAudioManager.Instance.PlayCue(buttonPressSound);

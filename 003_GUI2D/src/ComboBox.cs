@@ -34,13 +34,14 @@ namespace GUI2D
             get { return selectedIndex; }
             set
             {
+                // An out-of-range value is turned into -1 first, so one assignment raises at most
+                // one event, and none when nothing was selected.
+                if (value >= options.Count || value < -1)
+                    value = -1;
                 // Assigning the current value again raises no event.
                 if (selectedIndex != value)
                 {
                     selectedIndex = value;
-                    // An out-of-range value is turned into -1, which raises the event once more,
-                    // so listeners may see two notifications for one assignment.
-                    CheckSelectionInRange();
                     if (SelectedElementChangedEvent != null)
                         SelectedElementChangedEvent(this, null);
                 }

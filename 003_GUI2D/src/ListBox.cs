@@ -353,14 +353,15 @@ namespace GUI2D
             if (idxSelected < 0 || idxSelected >= items.Count)
                 idxSelected = -1;
 
-            // The selection only changes when a handler is subscribed, so without one a click
-            // changes nothing and plays no sound.
-            if (idxSelected != selectedItemIndex && listElementSelectedEvent != null)
+            // The selection changes whether or not a handler is subscribed; the event is raised
+            // only when one is.
+            if (idxSelected != selectedItemIndex)
             {
                 if(selectionSound != null)
                     GUIAudioManager.Instance.PlayCue(selectionSound);
                 selectedItemIndex = idxSelected;
-                listElementSelectedEvent(this, null);
+                if (listElementSelectedEvent != null)
+                    listElementSelectedEvent(this, null);
             }
         }
   
@@ -388,8 +389,8 @@ namespace GUI2D
             else
             {
                 // Committing plays the sound and raises the event only if the highlighted row
-                // differs from the selection; browsing ends either way.
-                if (focusedItemIndex != selectedItemIndex && focusedItemIndex != -1)
+                // is an item and differs from the selection; browsing ends either way.
+                if (focusedItemIndex != selectedItemIndex && focusedItemIndex != -1 && focusedItemIndex < items.Count)
                 {
                     if (selectionSound != null)
                         GUIAudioManager.Instance.PlayCue(selectionSound);

@@ -138,9 +138,9 @@ namespace GUI2D
 
         public static Size Truncate(Vector2 value)
         {
-            // Uses Floor, so negative values go further down: -1.5 becomes -2.
-            int x = (int)Math.Floor((double)value.X);
-            int y = (int)Math.Floor((double)value.Y);
+            // Drops the fraction toward zero: -1.5 becomes -1.
+            int x = (int)Math.Truncate((double)value.X);
+            int y = (int)Math.Truncate((double)value.Y);
             return new Size(x, y);
         }
 

@@ -153,9 +153,8 @@ namespace GUI2D
                 string textTilNow = text.Substring(0, cursorPos);
                 Vector2 sizeTillNow = font.MeasureString(textTilNow);
 
-                // The cursor is drawn at the box's left edge plus the text width, while the text
-                // itself is offset 5 pixels right.
-                screen.SpriteBatch.DrawString(font, "|", new Vector2(x + sizeTillNow.X, y), textCol);
+                // The cursor is drawn after the text width, offset 5 pixels right as the text is.
+                screen.SpriteBatch.DrawString(font, "|", new Vector2(x + 5 + sizeTillNow.X, y), textCol);
             }
         }
 
@@ -225,6 +224,10 @@ namespace GUI2D
 
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
+            // Only the focused box takes the keys, so several boxes on one screen do not all type.
+            if (!focused)
+                return;
+
             bool specialKey = false;
             string oldText = text;
 
@@ -241,6 +244,7 @@ namespace GUI2D
                             string t_pt2 = text.Substring(cursorPos);
 
                             text = t_pt1 + t_pt2;
+                            cursorPos--;
                         }
 
                         specialKey = true;

@@ -14,8 +14,7 @@ namespace GUI2D
             get { return initialTime; }
             set
             {
-                // Only used by Reset; the constructor sets the remaining time but not this value,
-                // so Reset before InitialTime is set gives 0.
+                // Only used by Reset; the constructor sets it to the total time.
                 initialTime = value;
             }
         }
@@ -50,6 +49,7 @@ namespace GUI2D
             : base(screen, fontName, "00:00", col, pos)
         {
             this.timeRemaining = totalTime;
+            this.initialTime = totalTime;
             // Text shows the starting time before the first Update.
             UpdateTimerText();
         }
