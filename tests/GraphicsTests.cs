@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -58,6 +61,27 @@ namespace Tests
             Assert.Equal("360", xy[1]);
         }
 
+        static float Apart(Vector3 a, Vector3 b)
+        {
+            return (float)Math.Sqrt(Vector3.Dot(a - b, a - b));
+        }
+
+        [Fact]
+        public void TheCamerasOrbitTheirFocusAndCentreBelowTheirCorner()
+        {
+            // The map's 1280x720 view whose top-left corner is (-540, 410) is centred below and right of it.
+            Assert.Equal(new Vector3(100, 50, 0), new OrthographicCamera().GetCenter(new Vector3(100 - 640, 50 + 360, 0), 1280, 720));
+            // A globe focused on (5, 0, 0) orbits it: a quarter turn puts the camera 20 units to its +X side.
+            OrbitModelCamera globe = new OrbitModelCamera(20, 0, 0, new Vector3(5, 0, 0));
+            globe.Orbit(MathHelper.PiOver2, 0);
+            Assert.True(Apart(new Vector3(25, 0, 0), globe.Pos) < 0.001f, globe.Pos.ToString());
+            // Pitching on past half a turn keeps on turning the same way.
+            OrbitModelCamera over = new OrbitModelCamera(20, 0, 3.0f, Vector3.Zero);
+            over.Orbit(0, 0.3f);
+            Vector3 expected = new OrbitModelCamera(20, 0, 3.3f, Vector3.Zero).Pos;
+            Assert.True(Apart(expected, over.Pos) < 0.001f, over.Pos + " " + expected);
+        }
+
         [Fact]
         public void DrawHelperAndWaterRenderThroughTheRenderer()
         {
@@ -78,6 +102,12 @@ namespace Tests
             drawer.Render(device, camera);
             device.Present();
             Assert.Empty(SpriteBatch.LastFrame);
+            // A capsule slanted towards the viewer still has all its points at its radius from its ends.
+            drawer.DrawCapsule(Vector3.Zero, new Vector3(0, 3, 3), 2, 8, 3, Color.Green);
+            List<Line3DDesc> lines = (List<Line3DDesc>)typeof(DrawHelper).GetField("line3DDescBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(drawer);
+            foreach (Vector3 p in lines.SelectMany(l => new[] { l.iniPos, l.endPos }))
+                Assert.Equal(2, Math.Min(Apart(p, Vector3.Zero), Apart(p, new Vector3(0, 3, 3))), 3);
+            drawer.EmptyBuffers();
 
             // The water needs a sky cube map, which no part of the game has: a 1x1 one is written for it.
             string folder = Path.Combine(Path.GetTempPath(), "water-" + Guid.NewGuid().ToString("N"));
@@ -111,6 +141,20 @@ namespace Tests
             Assert.Equal(CullMode.CullCounterClockwiseFace, device.RenderState.CullMode);
             Assert.Equal(24, device.Vertices[0].VertexStride);
             Assert.NotNull(device.Indices);
+            // The strip covers each of the 10x10 cells with two triangles facing up, and draws nothing else.
+            int[] strip = (int[])typeof(IndexBuffer).GetProperty("Data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(device.Indices);
+            HashSet<string> halves = new HashSet<string>();
+            for (int t = 0; t + 2 < strip.Length; t++)
+            {
+                int[] v = { strip[t], strip[t + 1], strip[t + 2] };
+                int up = (v[1] / 11 - v[0] / 11) * (v[2] % 11 - v[0] % 11) - (v[1] % 11 - v[0] % 11) * (v[2] / 11 - v[0] / 11);
+                if (up == 0)
+                    continue;
+                Assert.Equal(t % 2 == 0 ? -1 : 1, up);
+                Assert.True(v.Max(i => i / 11) - v.Min(i => i / 11) == 1 && v.Max(i => i % 11) - v.Min(i => i % 11) == 1);
+                halves.Add(string.Join(",", v.OrderBy(i => i)));
+            }
+            Assert.Equal(200, halves.Count);
             Directory.Delete(folder, true);
         }
     }

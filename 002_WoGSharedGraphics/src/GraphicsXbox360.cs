@@ -91,7 +91,7 @@ namespace WoGShared.Graphics
 						// Each draw call is capped at the device's maximum primitive count, so
 						// large queues are split across several calls.
 						int num = Math.Min(line3DDescBuffer.Count - offset, maxPrimitives);
-						device.DrawUserPrimitives(PrimitiveType.LineList, vertexBuffer, offset, num);
+						device.DrawUserPrimitives(PrimitiveType.LineList, vertexBuffer, offset * 2, num);
 
 						offset += num;
 					}
@@ -125,7 +125,7 @@ namespace WoGShared.Graphics
 					while (offset < triangleDescBuffer.Count)
 					{
 						int num = Math.Min(triangleDescBuffer.Count - offset, maxPrimitives);
-						device.DrawUserPrimitives(PrimitiveType.TriangleList, vertexBuffer, offset, num);
+						device.DrawUserPrimitives(PrimitiveType.TriangleList, vertexBuffer, offset * 3, num);
 
 						offset += num;
 					}
@@ -208,7 +208,7 @@ namespace WoGShared.Graphics
 			//	Going upwards
 			Vector3 upDir = endPoint - iniPoint; upDir.Normalize();
 			//	Take any vector not aligned with the "up" one
-			Vector3 rDir = Math.Abs(Vector3.Dot(upDir, Vector3.Forward)) < 0.99999f ? Vector3.Cross(upDir, Vector3.Forward) : Vector3.Cross(upDir, Vector3.Right);
+			Vector3 rDir = Math.Abs(Vector3.Dot(upDir, Vector3.Forward)) < 0.99999f ? Vector3.Cross(upDir, Vector3.Forward) : Vector3.Cross(upDir, Vector3.Right); rDir.Normalize();
 			//	Generate X' and Y' as orthonormal vectors
 			Vector3 uDir = Vector3.Cross(upDir, rDir);
 

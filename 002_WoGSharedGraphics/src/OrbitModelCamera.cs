@@ -106,14 +106,14 @@ namespace WoGShared.Graphics
             }
 
             pitch += incPitch;
-            // Pitch is wrapped by PI rather than 2PI, so crossing PI jumps by half a turn.
-            if (pitch > MathUtils.PI)
+            // Pitch is wrapped by a whole turn, like yaw, so the orientation does not change.
+            if (pitch > MathUtils.TwoPI)
             {
-                pitch -= MathUtils.PI;
+                pitch -= MathUtils.TwoPI;
             }
-            else if (pitch < -MathUtils.PI)
+            else if (pitch < -MathUtils.TwoPI)
             {
-                pitch += MathUtils.PI;
+                pitch += MathUtils.TwoPI;
             }
 
             RecalcMatrices();
@@ -122,13 +122,13 @@ namespace WoGShared.Graphics
         protected void RecalcMatrices()
         {
             Matrix view = Matrix.CreateFromYawPitchRoll(yaw, pitch, 0);
-            // The position is computed around the origin; the focus is not added, so a non-zero
-            // focus changes the look direction rather than the orbit centre.
-            pos = view.Backward * distance;
+            // The position is computed around the origin and then moved to the focus, which is the
+            // orbit centre.
+            pos = focus + view.Backward * distance;
             Vector3 up;
             // Looking almost straight down the Y axis would make UnitY parallel to the view
             // direction, so UnitZ is used as the up vector in that case.
-            if (pos.X * pos.X + pos.Z * pos.Z < 0.00001f)
+            if ((pos.X - focus.X) * (pos.X - focus.X) + (pos.Z - focus.Z) * (pos.Z - focus.Z) < 0.00001f)
             {
                 up = Vector3.UnitZ;
             }

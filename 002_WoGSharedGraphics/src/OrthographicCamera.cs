@@ -58,7 +58,7 @@ namespace WoGShared.Graphics
             Vector3 right = Vector3.Cross(direction, up);
             right.Normalize();
             center += 0.5f * width * right;
-            center += 0.5f * height * up;
+            center -= 0.5f * height * up;
 
             return center;
         }

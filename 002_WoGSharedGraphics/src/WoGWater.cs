@@ -213,23 +213,21 @@ namespace WoGShared.Graphics
             }
 
             //Calculate indexes
-            int numIndexes = (dimX - 1) * (dimY - 1) * 2 + 2;
+            int numIndexes = (dimX - 1) * (dimY - 1) * 2 + 2 * (dimY - 1);
                 //2 triangles per cell will "cell" being a square of 4 vertexes
-                //2 extra vertexes to get to the start and skip to the next row
+                //2 extra vertexes per row: to get to the start, and to skip to the next row
             waterIndices = new int[numIndexes];
-            // The strip is seeded with the first two vertices of row 0; each even row then runs
-            // left to right and each odd row runs right to left, so no degenerate joins are
-            // needed.
-            waterIndices[0] = 0;
-            waterIndices[1] = 1;
-            int idx = 2; //Current number of indexes in the array
+            // Each even row runs left to right and each odd row runs right to left. Where the strip
+            // skips to the next row, the two joins (the column repeated) give degenerate triangles,
+            // which draw nothing and keep the winding of the next row.
+            int idx = 0; //Current number of indexes in the array
             for (int j = 0; j < dimY - 1; ++j)
             {
                 if (j % 2 == 0)
                 {
                     waterIndices[idx++] = (j + 1) * dimX;
-                    waterIndices[idx++] = (j + 1) * dimX + 1;
-                    for (int i = 2; i < dimX; ++i) //2 because the first one is 00 and the second is the (+1) * dimX
+                    waterIndices[idx++] = j * dimX;
+                    for (int i = 1; i < dimX; ++i) //1 because the first column is the two above
                     {
                         waterIndices[idx++] = (j + 1) * dimX + i;
                         waterIndices[idx++] = j * dimX + i;
@@ -237,10 +235,10 @@ namespace WoGShared.Graphics
                 }
                 else
                 {
+                    waterIndices[idx++] = j * dimX + dimX - 1;
                     waterIndices[idx++] = (j + 1) * dimX + dimX - 1;
-                    waterIndices[idx++] = (j + 1) * dimX + dimX - 2;
                     // Uses the DimX property, which returns the same value as dimX.
-                    for (int i = DimX - 3 /*-3 because the rest are -2*/; i >= 0; --i)
+                    for (int i = DimX - 2 /*-2 because the last column is the two above*/; i >= 0; --i)
                     {
                         waterIndices[idx++] = j * dimX + i;
                         waterIndices[idx++] = (j + 1) * dimX + i;
