@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using GUI2D;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using PuzzleGame;
 using PuzzleSetupInfo;
 using PuzzleWorld;
@@ -367,6 +368,31 @@ namespace Tests
             Assert.Equal(PuzzleTimeDifficulty.Easy, asia.Time);
             Assert.Equal(48, asia.Pieces);
             Assert.Equal(240f, asia.TimeRemaining);
+        }
+
+        [Fact]
+        public void TheMapReleasesTheVertexDeclarationItDrawsEachFrameWith()
+        {
+            VertexDeclaration drawn = null;
+            bool shown = false;
+            GameRun.Direct(game =>
+            {
+                if (!(MenuScreen(game) is StoryMode story))
+                {
+                    return ToMainMenuButton(game, "StoryMode");
+                }
+                if (!shown)
+                {
+                    shown = true;
+                    return "wait 2";
+                }
+                drawn = story.GraphicsDevice.VertexDeclaration;
+                return null;
+            });
+
+            // The map is the last to set one: its declaration of the frame drawn.
+            Assert.NotNull(drawn);
+            Assert.True(drawn.IsDisposed);
         }
     }
 }

@@ -320,6 +320,7 @@ namespace PuzzleWorldMenu
 
         public override void Deactivate()
         {
+            localSpriteBatch.Dispose();
             localSpriteBatch = null;
             text3DRenderManager = null;
 
@@ -509,6 +510,8 @@ namespace PuzzleWorldMenu
             }
 
             renderEffect.End();
+
+            vertexDeclaration.Dispose();
         }
 
         private void RenderSelectionModel()
@@ -553,6 +556,8 @@ namespace PuzzleWorldMenu
             }
 
             selectionEffect.End();
+
+            vertexDeclaration.Dispose();
         }
 
         private void AcquireSelectionImage()
@@ -782,7 +787,13 @@ namespace PuzzleWorldMenu
             }
 
             // A fresh texture is built on every Activate so that colours reflect the current
-            // profile progress. The one set during LoadResources is replaced here.
+            // profile progress. The one set during LoadResources is replaced here, and the one
+            // built on the previous Activate is disposed.
+            if (maskTexture != null)
+            {
+                maskTexture.Dispose();
+            }
+
             maskTexture = new Texture2D(screen.GraphicsDevice, origMaskTexture.Width, origMaskTexture.Height, 
                                         1, TextureUsage.None, SurfaceFormat.Color);
 

@@ -224,6 +224,7 @@ namespace PuzzleWorldMenu
 
         public override void Deactivate()
         {
+            localSpriteBatch.Dispose();
             localSpriteBatch = null;
             text3DRenderManager = null;
             UnregisterCallbacks();
@@ -608,7 +609,11 @@ namespace PuzzleWorldMenu
                 }
             }
 
-            // A fresh texture is created on each activation; the earlier one is not disposed here.
+            // A fresh texture is created on each activation; the earlier one is disposed here.
+            if (maskTexture != null)
+            {
+                maskTexture.Dispose();
+            }
             maskTexture = new Texture2D(screen.GraphicsDevice, origMaskTexture.Width, origMaskTexture.Height, 1, TextureUsage.None, SurfaceFormat.Color);
             maskTexture.SetData<Color>(image);
             renderEffect.Parameters["NationsTexture"].SetValue(maskTexture);
