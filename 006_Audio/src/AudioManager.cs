@@ -123,6 +123,8 @@ namespace Audio
         /// <param name="content"></param>
         public void UnloadContent(ContentManager content)
         {
+            RegisterCallbacks(false);
+
             // Quickly stop song playback, forcing the MediaPlayer to release all holds on songs
             MediaPlayer.Stop();
 
@@ -144,8 +146,11 @@ namespace Audio
         /// <param name="register">Boolean - true = register</param>
         private void RegisterCallbacks(bool register)
         {
-            // The flag is not read; this always subscribes.
-            MediaPlayer.MediaStateChanged += new System.EventHandler(OnMediaStateChanged);
+            // false unsubscribes, so an unloaded manager no longer follows the player.
+            if (register)
+                MediaPlayer.MediaStateChanged += new System.EventHandler(OnMediaStateChanged);
+            else
+                MediaPlayer.MediaStateChanged -= new System.EventHandler(OnMediaStateChanged);
         }
 
         /// <summary>
