@@ -58,18 +58,5 @@ namespace PuzzleSetupInfo
 		Finished = 96,
 		FocusedAndSelected = 112,
 		NotSelectable = 128,
-
-		// The map's names for the states above; the profile XML keeps the first name of a value.
-		None = Inactive,
-		Blocked = Inactive,
-		FadingOut = ShowingDown,
-		Hidden = Unselected,
-		TileActive = Unselected,
-		Active = Unselected,
-		FadingIn = ShowingUp,
-		FocusedIn = Focused,
-		FocusedSelected = FocusedAndSelected,
-		MastersCompleted = Finished,
-		ConquestIsOver = Finished,
 	}
 }

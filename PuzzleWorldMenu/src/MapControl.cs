@@ -669,14 +669,14 @@ namespace PuzzleWorldMenu
                     {
                         if (isTrialMode)
                         {
-                            nationItem.State = NationProfileState.Blocked;
+                            nationItem.State = NationProfileState.Inactive;
                         }
                     }
 
                     // USA is always blocked, whatever the profile or trial state.
                     if (nationItem.Nation == Nation.USA)
                     {
-                        nationItem.State = NationProfileState.Blocked;
+                        nationItem.State = NationProfileState.Inactive;
                     }
                 }
             }
@@ -688,11 +688,11 @@ namespace PuzzleWorldMenu
                 {
                     if (i != 0)
                     {
-                        nationItems[i].State = NationProfileState.Blocked;
+                        nationItems[i].State = NationProfileState.Inactive;
                     }
                     else
                     {
-                        nationItems[i].State = NationProfileState.TileActive;
+                        nationItems[i].State = NationProfileState.Unselected;
                     }
                 }
             }
@@ -772,12 +772,12 @@ namespace PuzzleWorldMenu
                     {
                         switch (nationItem.State)
                         {
-                            case NationProfileState.Blocked:
+                            case NationProfileState.Inactive:
 
                                 colors[i] = InactiveColor;
                                 break;
 
-                            case NationProfileState.MastersCompleted:
+                            case NationProfileState.Finished:
 
                                 colors[i] = FinishedColor;
                                 break;
@@ -1025,7 +1025,7 @@ namespace PuzzleWorldMenu
                     {
                         // Initial focus goes to the first selectable nation that has not been
                         // completed with masters.
-                        if (nationItems[i].IsSelectable && nationItems[i].State != NationProfileState.MastersCompleted)
+                        if (nationItems[i].IsSelectable && nationItems[i].State != NationProfileState.Finished)
                         {
                             focusedItem = nationItems[i];
                         }

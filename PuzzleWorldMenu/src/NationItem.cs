@@ -40,18 +40,18 @@ namespace PuzzleWorldMenu
                 {
                     state = value;
                     timeInState = 0f;
-                    // Entering FadingIn always restarts typing from zero letters, even when coming
-                    // from a half-shown FadingOut.
-                    if( state == NationProfileState.FadingIn )
+                    // Entering ShowingUp always restarts typing from zero letters, even when coming
+                    // from a half-shown ShowingDown.
+                    if( state == NationProfileState.ShowingUp )
                         numLettersToShow = 0;
                 }
             }
         }
         public Microsoft.Xna.Framework.Vector3 Pos { get { return pos; } internal set { pos = value; } }
         public float TimeInState { get { return timeInState; } }
-        public bool IsFocused { get { return ( state == NationProfileState.FadingIn || state == NationProfileState.FocusedIn ); } }
+        public bool IsFocused { get { return ( state == NationProfileState.ShowingUp || state == NationProfileState.Focused ); } }
         public bool IsSelected { get { return ( state == NationProfileState.Selected ); } }
-        public bool IsSelectable { get { return ( state != NationProfileState.None && state != NationProfileState.NotSelectable ); } }
+        public bool IsSelectable { get { return ( state != NationProfileState.Inactive && state != NationProfileState.NotSelectable ); } }
         
         private Nation nation;
         private string name;
@@ -76,26 +76,26 @@ namespace PuzzleWorldMenu
             timeInState += elapsedInSecs;
             switch( state )
             {
-                case NationProfileState.FadingIn:
+                case NationProfileState.ShowingUp:
                     {
                         // Letters are derived from the total time in state, so a long frame skips
                         // several letters at once; for example 0.17 s gives three.
                         numLettersToShow = (int)( timeInState / timeToShowANewLetter );
-                        // Clamping keeps Substring in range; the switch to FocusedIn also resets
+                        // Clamping keeps Substring in range; the switch to Focused also resets
                         // the timer.
                         if( numLettersToShow >= this.name.Length )
                         {
                             numLettersToShow = this.name.Length;
-                            this.State = NationProfileState.FocusedIn;
+                            this.State = NationProfileState.Focused;
                         }
                     }
                     break;
-                case NationProfileState.FadingOut:
+                case NationProfileState.ShowingDown:
                     {
-                        // FadingOut removes at most one letter per update however long the frame
-                        // was, unlike the letter count in FadingIn.
+                        // ShowingDown removes at most one letter per update however long the frame
+                        // was, unlike the letter count in ShowingUp.
                         if( numLettersToShow == 0 )
-                            this.State = NationProfileState.Hidden;
+                            this.State = NationProfileState.Unselected;
                         else
                         {
                             if( timeInState > timeToShowANewLetter )
@@ -120,28 +120,28 @@ namespace PuzzleWorldMenu
         {
             switch( state )
             {
-                case NationProfileState.FocusedIn:
+                case NationProfileState.Focused:
                     RenderFocused( graphics, textRenderMgr, font, camera );
                     break;
                 case NationProfileState.Selected:
                     RenderSelected( graphics, textRenderMgr, font, camera );
                     break;
-                case NationProfileState.FocusedSelected:
+                case NationProfileState.FocusedAndSelected:
                     RenderFocused( graphics, textRenderMgr, font, camera );
                     break;
-                case NationProfileState.FadingIn:
+                case NationProfileState.ShowingUp:
                     RenderShowing( graphics, textRenderMgr, font, camera );
                     break;
-                case NationProfileState.FadingOut:
+                case NationProfileState.ShowingDown:
                     RenderShowing( graphics, textRenderMgr, font, camera );
                     break;
-                default: // None, Hidden, NotSelectable
+                default: // Inactive, Unselected, NotSelectable
                     break;
             }
         }
 
         /// <summary>
-        /// Focusing while FadingOut restarts typing from zero letters, not from the letters still
+        /// Focusing while ShowingDown restarts typing from zero letters, not from the letters still
         /// shown.
         /// </summary>
         public void GainFocus()
@@ -149,13 +149,13 @@ namespace PuzzleWorldMenu
             switch( state )
             {
                 case NationProfileState.Selected:
-                    State = NationProfileState.FocusedSelected;
+                    State = NationProfileState.FocusedAndSelected;
                     break;
-                case NationProfileState.Hidden:
-                    State = NationProfileState.FadingIn;
+                case NationProfileState.Unselected:
+                    State = NationProfileState.ShowingUp;
                     break;
-                case NationProfileState.FadingOut:
-                    State = NationProfileState.FadingIn;
+                case NationProfileState.ShowingDown:
+                    State = NationProfileState.ShowingUp;
                     break;
             }
         }
@@ -167,30 +167,30 @@ namespace PuzzleWorldMenu
         {
             switch( state )
             {
-                case NationProfileState.FocusedSelected:
+                case NationProfileState.FocusedAndSelected:
                     State = NationProfileState.Selected;
                     break;
-                case NationProfileState.FocusedIn:
-                    State = NationProfileState.FadingOut;
+                case NationProfileState.Focused:
+                    State = NationProfileState.ShowingDown;
                     break;
-                case NationProfileState.FadingIn:
-                    State = NationProfileState.FadingOut;
+                case NationProfileState.ShowingUp:
+                    State = NationProfileState.ShowingDown;
                     break;
             }
         }
 
         /// <summary>
-        /// Any state other than FocusedIn, None or NotSelectable, including Hidden and the fading
+        /// Any state other than Focused, Inactive or NotSelectable, including Unselected and the showing
         /// ones, becomes Selected directly.
         /// </summary>
         public void Select()
         {
             switch( state )
             {
-                case NationProfileState.FocusedIn:
-                    State = NationProfileState.FocusedSelected;
+                case NationProfileState.Focused:
+                    State = NationProfileState.FocusedAndSelected;
                     break;
-                case NationProfileState.None:
+                case NationProfileState.Inactive:
                     break;
                 case NationProfileState.NotSelectable:
                     break;
@@ -201,17 +201,17 @@ namespace PuzzleWorldMenu
         }
 
         /// <summary>
-        /// An unfocused selected item fades out; a focused one stays fully shown as FocusedIn.
+        /// An unfocused selected item fades out; a focused one stays fully shown as Focused.
         /// </summary>
         public void Deselect()
         {
             switch( state )
             {
                 case NationProfileState.Selected:
-                    State = NationProfileState.FadingOut;
+                    State = NationProfileState.ShowingDown;
                     break;
-                case NationProfileState.FocusedSelected:
-                    State = NationProfileState.FocusedIn;
+                case NationProfileState.FocusedAndSelected:
+                    State = NationProfileState.Focused;
                     break;
             }
         }

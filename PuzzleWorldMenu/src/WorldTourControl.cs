@@ -403,7 +403,7 @@ namespace PuzzleWorldMenu
                 string name = (string)nationNames.GetValue(i);
                 nationItems[i] = new NationItem(nation, name);
                 nationItems[i].Pos = Vector3.Zero;
-                nationItems[i].State = NationProfileState.Active;
+                nationItems[i].State = NationProfileState.Unselected;
             }
 
             // add up positions
@@ -598,11 +598,11 @@ namespace PuzzleWorldMenu
                     NationProfileState state = GetNationItem(nationIndex).State;
                     if (state == NationProfileState.Inactive)
                     {
-                        // Only Inactive and ConquestIsOver pixels are recoloured; the rest keep
+                        // Only Inactive and Finished pixels are recoloured; the rest keep
                         // their R 255 marker, presumably for the shader to use.
                         image[i] = InactiveColor;
                     }
-                    else if (state == NationProfileState.ConquestIsOver)
+                    else if (state == NationProfileState.Finished)
                     {
                         image[i] = FinishedColor;
                     }
