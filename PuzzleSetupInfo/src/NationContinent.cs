@@ -328,8 +328,7 @@ namespace PuzzleSetupInfo
             List<string> list = new List<string>();
             foreach (Nation n in nationsPerContinent[(int)continent])
             {
-                string name = GetNationName(n);
-                list.Add(name);
+                list.Add(GetNationName(n));
             }
             return list;
         }

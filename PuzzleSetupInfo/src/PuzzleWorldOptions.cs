@@ -154,8 +154,7 @@ namespace PuzzleSetupInfo
                     XmlSerializer serializer = new XmlSerializer(typeof(PuzzleWorldOptions));
                     if (serializer.CanDeserialize(xmlReader))
                     {
-                        Object obj = serializer.Deserialize(xmlReader);
-                        PuzzleWorldOptions options = obj as PuzzleWorldOptions;
+                        PuzzleWorldOptions options = serializer.Deserialize(xmlReader) as PuzzleWorldOptions;
                         if (options != null)
                         {
                             ret = options;

@@ -273,8 +273,7 @@ namespace PuzzleSetupInfo
                 XmlSerializer serializer = new XmlSerializer(typeof(PlayerProfile));
                 if (serializer.CanDeserialize(xmlReader))
                 {
-                    Object obj = serializer.Deserialize(xmlReader);
-                    PlayerProfile profile = obj as PlayerProfile;
+                    PlayerProfile profile = serializer.Deserialize(xmlReader) as PlayerProfile;
                     if (profile != null)
                     {
                         activeProfile = profile;
