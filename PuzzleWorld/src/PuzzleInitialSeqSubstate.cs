@@ -110,7 +110,7 @@ namespace PuzzleWorld
                 byte scaleA = (byte)(255.0f * (1.0f - t));
 
                 puzzle.PuzzlePiecesMask = new Color(scale, scale, scale);
-                puzzle.PuzzleMask = new Color(255, 255, 255, (byte)(scaleA));
+                puzzle.PuzzleMask = new Color(255, 255, 255, scaleA);
 
                 // Strictly greater, so the frame where t first reaches 1 still draws the fully
                 // faded colors before finishing.

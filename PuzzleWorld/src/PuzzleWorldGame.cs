@@ -148,7 +148,7 @@ namespace PuzzleWorld
             // The title screen is drawn and presented once by hand, so something shows while
             // LoadContent builds every menu.
             TitleScreen titleScreen =
-                new TitleScreen(Content, GraphicsDevice, spriteBatch, (GUI2D.InputManager)inputManager,
+                new TitleScreen(Content, GraphicsDevice, spriteBatch, inputManager,
                     new Rectangle(graphics.GraphicsDevice.Viewport.X, graphics.GraphicsDevice.Viewport.Y, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height));
             titleScreen.LoadResources();
 
