@@ -428,9 +428,8 @@ namespace PuzzleWorld
                 {
                     // Set up the tutorial screen
                     tutorialStateManager.SetUpTutorialScreen();
-                    TutorialScreenSubstate subState = new TutorialScreenSubstate(
-                        this.puzzle, this.tutorialScreen);
-                    SetSubstate(subState);
+                    SetSubstate(new TutorialScreenSubstate(
+                        this.puzzle, this.tutorialScreen));
                 }
             }
             else

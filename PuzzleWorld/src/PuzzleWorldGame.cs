@@ -81,8 +81,7 @@ namespace PuzzleWorld
         {
             get 
             { 
-                XboxProfileManager pm = (profileManager as XboxProfileManager);
-                return pm;
+                return profileManager as XboxProfileManager;
             }
         }
 
