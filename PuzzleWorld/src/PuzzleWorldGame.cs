@@ -81,8 +81,7 @@ namespace PuzzleWorld
         {
             get 
             { 
-                XboxProfileManager pm = (profileManager as XboxProfileManager);
-                return pm;
+                return profileManager as XboxProfileManager;
             }
         }
 
@@ -148,7 +147,7 @@ namespace PuzzleWorld
             // The title screen is drawn and presented once by hand, so something shows while
             // LoadContent builds every menu.
             TitleScreen titleScreen =
-                new TitleScreen(Content, GraphicsDevice, spriteBatch, (GUI2D.InputManager)inputManager,
+                new TitleScreen(Content, GraphicsDevice, spriteBatch, inputManager,
                     new Rectangle(graphics.GraphicsDevice.Viewport.X, graphics.GraphicsDevice.Viewport.Y, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height));
             titleScreen.LoadResources();
 
