@@ -90,10 +90,10 @@ namespace WoGShared.Graphics
 					{
 						// Each draw call is capped at the device's maximum primitive count, so
 						// large queues are split across several calls.
-						int num = Math.Min(line3DDescBuffer.Count - offset, maxPrimitives);
-						device.DrawUserPrimitives(PrimitiveType.LineList, vertexBuffer, offset * 2, num);
+						int primitiveCount = Math.Min(line3DDescBuffer.Count - offset, maxPrimitives);
+						device.DrawUserPrimitives(PrimitiveType.LineList, vertexBuffer, offset * 2, primitiveCount);
 
-						offset += num;
+						offset += primitiveCount;
 					}
 
 					// Queues are emptied once drawn, so callers must queue shapes again every
@@ -124,10 +124,10 @@ namespace WoGShared.Graphics
 					int offset = 0;
 					while (offset < triangleDescBuffer.Count)
 					{
-						int num = Math.Min(triangleDescBuffer.Count - offset, maxPrimitives);
-						device.DrawUserPrimitives(PrimitiveType.TriangleList, vertexBuffer, offset * 3, num);
+						int primitiveCount = Math.Min(triangleDescBuffer.Count - offset, maxPrimitives);
+						device.DrawUserPrimitives(PrimitiveType.TriangleList, vertexBuffer, offset * 3, primitiveCount);
 
-						offset += num;
+						offset += primitiveCount;
 					}
 
 					triangleDescBuffer.Clear();
