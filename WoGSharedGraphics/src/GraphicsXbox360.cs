@@ -153,11 +153,11 @@ namespace WoGShared.Graphics
 
 					// Text lines stack down from (10, 10), one TextLineHeight apart. For example,
 					// the third line is drawn at y = 34.
-					Vector2 tmpL = new Vector2(TextLineInitX, TextLineInitY);
+					Vector2 linePos = new Vector2(TextLineInitX, TextLineInitY);
 					foreach (TextLineDesc desc in textLineDescBuffer)
 					{
-						textSpriteBatch.DrawString(font, desc.str, tmpL, desc.color);
-						tmpL.Y += TextLineHeight;
+						textSpriteBatch.DrawString(font, desc.str, linePos, desc.color);
+						linePos.Y += TextLineHeight;
 					}
 
 					textLineDescBuffer.Clear();
