@@ -257,8 +257,7 @@ namespace WoGShared.Graphics
 			// between the two hemispheres.
 			for (int w = 0; w < nWidthPoints; ++w)
 			{
-				Line3DDesc lineDesc = new Line3DDesc(upPoints[lastRowIndex + w], downPoints[lastRowIndex + w], color);
-				DrawLine(lineDesc);
+				DrawLine(new Line3DDesc(upPoints[lastRowIndex + w], downPoints[lastRowIndex + w], color));
 			}
 
 			//	Vertical connecting lines
@@ -267,10 +266,8 @@ namespace WoGShared.Graphics
 				{
 					// Meridian lines run from each pole down to the equator, one per column.
 					int indexCurr = h * nWidthPoints + w, indexNext = (h + 1) * nWidthPoints + w;
-					Line3DDesc lineDesc = new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color);
-					DrawLine(lineDesc);
-					Line3DDesc lineDesc2 = new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color);
-					DrawLine(lineDesc2);
+					DrawLine(new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color));
+					DrawLine(new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color));
 				}
 
 			//	Horizontal ring lines
@@ -280,10 +277,8 @@ namespace WoGShared.Graphics
 					// Ring lines start at h = 1 because every point in row 0 is the same pole
 					// point.
 					int indexCurr = h * nWidthPoints + w, indexNext = h * nWidthPoints + w + 1;
-					Line3DDesc lineDesc = new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color);
-					DrawLine(lineDesc);
-					Line3DDesc lineDesc2 = new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color);
-					DrawLine(lineDesc2);
+					DrawLine(new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color));
+					DrawLine(new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color));
 				}
 		}
 
