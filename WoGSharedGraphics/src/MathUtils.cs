@@ -69,11 +69,11 @@ namespace WoGShared.Graphics
         }
 
         /// <summary>
-        /// The parameter is an angle in radians despite its name; for example PI gives 180.
+        /// The parameter is an angle in radians; for example PI gives 180.
         /// </summary>
-        public static float Rad2Deg(float angleInDeg)
+        public static float Rad2Deg(float angleInRad)
         {
-            return angleInDeg * (180.0f / MathUtils.PI);
+            return angleInRad * (180.0f / MathUtils.PI);
         }
     }
 }
