@@ -71,8 +71,7 @@ namespace WoGShared.Graphics
         {
             // Solves width = 2 * aspect * height * tan(fov/2) for height. This assumes the camera
             // looks straight down.
-            float heightNeeded = (float)(widthToFix / (2 * aspectRatio * Math.Tan(fov / 2)));
-            return heightNeeded;
+            return (float)(widthToFix / (2 * aspectRatio * Math.Tan(fov / 2)));
         }
 
         /// <summary>
