@@ -90,10 +90,10 @@ namespace WoGShared.Graphics
 					{
 						// Each draw call is capped at the device's maximum primitive count, so
 						// large queues are split across several calls.
-						int num = Math.Min(line3DDescBuffer.Count - offset, maxPrimitives);
-						device.DrawUserPrimitives(PrimitiveType.LineList, vertexBuffer, offset * 2, num);
+						int primitiveCount = Math.Min(line3DDescBuffer.Count - offset, maxPrimitives);
+						device.DrawUserPrimitives(PrimitiveType.LineList, vertexBuffer, offset * 2, primitiveCount);
 
-						offset += num;
+						offset += primitiveCount;
 					}
 
 					// Queues are emptied once drawn, so callers must queue shapes again every
@@ -124,10 +124,10 @@ namespace WoGShared.Graphics
 					int offset = 0;
 					while (offset < triangleDescBuffer.Count)
 					{
-						int num = Math.Min(triangleDescBuffer.Count - offset, maxPrimitives);
-						device.DrawUserPrimitives(PrimitiveType.TriangleList, vertexBuffer, offset * 3, num);
+						int primitiveCount = Math.Min(triangleDescBuffer.Count - offset, maxPrimitives);
+						device.DrawUserPrimitives(PrimitiveType.TriangleList, vertexBuffer, offset * 3, primitiveCount);
 
-						offset += num;
+						offset += primitiveCount;
 					}
 
 					triangleDescBuffer.Clear();
@@ -153,11 +153,11 @@ namespace WoGShared.Graphics
 
 					// Text lines stack down from (10, 10), one TextLineHeight apart. For example,
 					// the third line is drawn at y = 34.
-					Vector2 tmpL = new Vector2(TextLineInitX, TextLineInitY);
+					Vector2 linePos = new Vector2(TextLineInitX, TextLineInitY);
 					foreach (TextLineDesc desc in textLineDescBuffer)
 					{
-						textSpriteBatch.DrawString(font, desc.str, tmpL, desc.color);
-						tmpL.Y += TextLineHeight;
+						textSpriteBatch.DrawString(font, desc.str, linePos, desc.color);
+						linePos.Y += TextLineHeight;
 					}
 
 					textLineDescBuffer.Clear();
@@ -257,8 +257,7 @@ namespace WoGShared.Graphics
 			// between the two hemispheres.
 			for (int w = 0; w < nWidthPoints; ++w)
 			{
-				Line3DDesc lineDesc = new Line3DDesc(upPoints[lastRowIndex + w], downPoints[lastRowIndex + w], color);
-				DrawLine(lineDesc);
+				DrawLine(new Line3DDesc(upPoints[lastRowIndex + w], downPoints[lastRowIndex + w], color));
 			}
 
 			//	Vertical connecting lines
@@ -267,10 +266,8 @@ namespace WoGShared.Graphics
 				{
 					// Meridian lines run from each pole down to the equator, one per column.
 					int indexCurr = h * nWidthPoints + w, indexNext = (h + 1) * nWidthPoints + w;
-					Line3DDesc lineDesc = new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color);
-					DrawLine(lineDesc);
-					Line3DDesc lineDesc2 = new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color);
-					DrawLine(lineDesc2);
+					DrawLine(new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color));
+					DrawLine(new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color));
 				}
 
 			//	Horizontal ring lines
@@ -280,10 +277,8 @@ namespace WoGShared.Graphics
 					// Ring lines start at h = 1 because every point in row 0 is the same pole
 					// point.
 					int indexCurr = h * nWidthPoints + w, indexNext = h * nWidthPoints + w + 1;
-					Line3DDesc lineDesc = new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color);
-					DrawLine(lineDesc);
-					Line3DDesc lineDesc2 = new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color);
-					DrawLine(lineDesc2);
+					DrawLine(new Line3DDesc(upPoints[indexCurr], upPoints[indexNext], color));
+					DrawLine(new Line3DDesc(downPoints[indexCurr], downPoints[indexNext], color));
 				}
 		}
 
