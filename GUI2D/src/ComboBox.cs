@@ -78,7 +78,7 @@ namespace GUI2D
         /// <summary>
         /// Faint red tint applied to the background image while the control has focus.
         /// </summary>
-        private Color focusedColor = new Color((byte)255, (byte)224, (byte)224);
+        private Color focusedColor = new Color(255, 224, 224);
 
         private string backImagePath;
         private string fontName;
@@ -185,8 +185,8 @@ namespace GUI2D
             Color backColor = focused ? focusedColor : Color.White;
 
             // pos is in window fractions; 0.5 in a 1280-wide window starting at x 0 gives x 640.
-            int absX = screen.WindowRect.X + (int)Math.Round((double)(screen.WindowRect.Width * pos.X));
-            int absY = screen.WindowRect.Y + (int)Math.Round((double)(screen.WindowRect.Height * pos.Y));
+            int absX = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X);
+            int absY = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
 
             Rectangle rect = new Rectangle(absX, absY, backImage.Width, backImage.Height);
 

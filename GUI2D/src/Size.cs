@@ -57,7 +57,7 @@ namespace GUI2D
 
         public static explicit operator Vector2(Size size)
         {
-            return new Vector2((float)size.width, (float)size.height);
+            return new Vector2(size.width, size.height);
         }
 
 
@@ -103,8 +103,8 @@ namespace GUI2D
         public static Size Ceiling(Vector2 value)
         {
             // Ceiling rounds each side up, so 2.1 by 3.0 becomes 3 by 3.
-            int x = (int)Math.Ceiling((double)value.X);
-            int y = (int)Math.Ceiling((double)value.Y);
+            int x = (int)Math.Ceiling(value.X);
+            int y = (int)Math.Ceiling(value.Y);
             return new Size(x, y);
         }
 
@@ -120,9 +120,9 @@ namespace GUI2D
 
         public static Size Round(Vector2 value)
         {
-            int x = (int)Math.Round((double)value.X);
+            int x = (int)Math.Round(value.X);
             // Math.Round uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4.
-            int y = (int)Math.Round((double)value.Y);
+            int y = (int)Math.Round(value.Y);
             return new Size(x, y);
         }
 
@@ -139,8 +139,8 @@ namespace GUI2D
         public static Size Truncate(Vector2 value)
         {
             // Drops the fraction toward zero: -1.5 becomes -1.
-            int x = (int)Math.Truncate((double)value.X);
-            int y = (int)Math.Truncate((double)value.Y);
+            int x = (int)Math.Truncate(value.X);
+            int y = (int)Math.Truncate(value.Y);
             return new Size(x, y);
         }
 
