@@ -139,12 +139,12 @@ namespace GUI2D
 
             // Should seem really good at almost every resolution...Although buttons
             // could collide in some cases with some text
-            float arrowUpPosX = (float)(width - 28) / screen.WindowRect.Width;
-            float arrowUpPosY = (float)(windowHeight - 32) / screen.WindowRect.Height;
+            float arrowPosX = (float)(width - 28) / screen.WindowRect.Width;
+            float arrowDownPosY = (float)(windowHeight - 32) / screen.WindowRect.Height;
             arrowUp = new Button(screen, new string[] { "Buttons/Arrow_Up_Normal", "Buttons/Arrow_Up_Focused",
-                "Buttons/Arrow_Up_Pressed" }, new Vector2(pos.X + arrowUpPosX, pos.Y));
+                "Buttons/Arrow_Up_Pressed" }, new Vector2(pos.X + arrowPosX, pos.Y));
             arrowDown = new Button(screen, new string[] { "Buttons/Arrow_Down_Normal", "Buttons/Arrow_Down_Focused",
-                "Buttons/Arrow_Down_Pressed" }, new Vector2(pos.X + arrowUpPosX, pos.Y + arrowUpPosY));
+                "Buttons/Arrow_Down_Pressed" }, new Vector2(pos.X + arrowPosX, pos.Y + arrowDownPosY));
         }
 
         #region Delegate declaration and events

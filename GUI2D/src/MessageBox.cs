@@ -253,36 +253,36 @@ namespace GUI2D
                     break;
 
                 case MessageBoxButtons.YesNo:
-                    string[] acceptBtnImagesPaths1 = { (inSpanish ? "Buttons/es/Yes_Normal" : "Buttons/en/Yes_Normal"),
+                    string[] yesBtnImagesPaths = { (inSpanish ? "Buttons/es/Yes_Normal" : "Buttons/en/Yes_Normal"),
                                                       (inSpanish ? "Buttons/es/Yes_Focused" : "Buttons/en/Yes_Focused"),
                                                       (inSpanish ? "Buttons/es/Yes_Pressed" : "Buttons/en/Yes_Pressed") };
-                    buttons[0] = new Button(screen, acceptBtnImagesPaths1, new Vector2(0.35f, 0.5f));
+                    buttons[0] = new Button(screen, yesBtnImagesPaths, new Vector2(0.35f, 0.5f));
                     buttons[0].Location = GUILocation.Center;
                     buttons[0].ButtonPressedEvent += OnYesButton;
                     buttons[0].LoadResources();
 
-                    string[] cancelBtnImagesPaths1 = { (inSpanish ? "Buttons/es/No_Normal" : "Buttons/en/No_Normal"),
+                    string[] noBtnImagesPaths = { (inSpanish ? "Buttons/es/No_Normal" : "Buttons/en/No_Normal"),
                                                       (inSpanish ? "Buttons/es/No_Focused" : "Buttons/en/No_Focused"),
                                                       (inSpanish ? "Buttons/es/No_Pressed" : "Buttons/en/No_Pressed") };
-                    buttons[1] = new Button(screen, cancelBtnImagesPaths1, new Vector2(0.65f, 0.5f));
+                    buttons[1] = new Button(screen, noBtnImagesPaths, new Vector2(0.65f, 0.5f));
                     buttons[1].Location = GUILocation.Center;
                     buttons[1].ButtonPressedEvent += OnNoButton;
                     buttons[1].LoadResources();
                     break;
 
                 case MessageBoxButtons.AcceptCancel:
-                    string[] acceptBtnImagesPaths2 = { (inSpanish ? "Buttons/es/Accept_Normal" : "Buttons/en/Accept_Normal"),
+                    string[] acceptBtnImagesPaths = { (inSpanish ? "Buttons/es/Accept_Normal" : "Buttons/en/Accept_Normal"),
                                                       (inSpanish ? "Buttons/es/Accept_Focused" : "Buttons/en/Accept_Focused"),
                                                       (inSpanish ? "Buttons/es/Accept_Pressed" : "Buttons/en/Accept_Pressed") };
-                    buttons[0] = new Button(screen, acceptBtnImagesPaths2, new Vector2(0.35f, 0.5f));
+                    buttons[0] = new Button(screen, acceptBtnImagesPaths, new Vector2(0.35f, 0.5f));
                     buttons[0].Location = GUILocation.Center;
                     buttons[0].ButtonPressedEvent += OnAcceptButton;
                     buttons[0].LoadResources();
 
-                    string[] cancelBtnImagesPaths2 = { (inSpanish ? "Buttons/es/Cancel_Normal" : "Buttons/en/Cancel_Normal"),
+                    string[] cancelBtnImagesPaths = { (inSpanish ? "Buttons/es/Cancel_Normal" : "Buttons/en/Cancel_Normal"),
                                                       (inSpanish ? "Buttons/es/Cancel_Focused" : "Buttons/en/Cancel_Focused"),
                                                       (inSpanish ? "Buttons/es/Cancel_Pressed" : "Buttons/en/Cancel_Pressed") };
-                    buttons[1] = new Button(screen, cancelBtnImagesPaths2, new Vector2(0.65f, 0.5f));
+                    buttons[1] = new Button(screen, cancelBtnImagesPaths, new Vector2(0.65f, 0.5f));
                     buttons[1].Location = GUILocation.Center;
                     buttons[1].ButtonPressedEvent += OnCancelButton;
                     buttons[1].LoadResources();

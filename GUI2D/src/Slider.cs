@@ -244,14 +244,14 @@ namespace GUI2D
             if (!focused)
                 return;
 
-            int toDecrementCurrValue;
-            // Reports -1, 0 or +1 in toDecrementCurrValue and keeps the hold timer for auto
+            int goLeftOrRight;
+            // Reports -1, 0 or +1 in goLeftOrRight and keeps the hold timer for auto
             // repeat.
             XboxControllerHelper.CheckGamePadLeftAndRight(
                 args, timePressingGamePadButtonToRepeat,
-                out toDecrementCurrValue, ref timePressingGamePadButton);
+                out goLeftOrRight, ref timePressingGamePadButton);
 
-            if (toDecrementCurrValue != 0)
+            if (goLeftOrRight != 0)
             {
                 float oldValue = currentValue;
 
@@ -259,7 +259,7 @@ namespace GUI2D
                 float distancePerSlot = (maxRange - minRange) / nDivisions;
                 // One pad step moves exactly one division; with range 0 to 100 and 10 divisions
                 // that is 10 units.
-                float unitsToMove = toDecrementCurrValue * distancePerSlot;
+                float unitsToMove = goLeftOrRight * distancePerSlot;
 
                 currentValue += unitsToMove;
                 CheckValueInRange();

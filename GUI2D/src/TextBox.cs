@@ -240,10 +240,10 @@ namespace GUI2D
                         if (cursorPos > 0)
                         {
                             // move backwards one keypress
-                            string t_pt1 = text.Substring(0, cursorPos - 1);
-                            string t_pt2 = text.Substring(cursorPos);
+                            string textBefore = text.Substring(0, cursorPos - 1);
+                            string textAfter = text.Substring(cursorPos);
 
-                            text = t_pt1 + t_pt2;
+                            text = textBefore + textAfter;
                             cursorPos--;
                         }
 
@@ -273,10 +273,10 @@ namespace GUI2D
                         if (cursorPos < text.Length)
                         {
                             // backspace the text on the right
-                            string t_pt1 = text.Substring(0, cursorPos);
-                            string t_pt2 = text.Substring(cursorPos + 1);
+                            string textBefore = text.Substring(0, cursorPos);
+                            string textAfter = text.Substring(cursorPos + 1);
 
-                            text = t_pt1 + t_pt2;
+                            text = textBefore + textAfter;
                         }
 
                         specialKey = true;
@@ -300,10 +300,10 @@ namespace GUI2D
                         if (cursorPos < text.Length)
                         {
                             // insert the text at the linked pos
-                            string t_pt1 = text.Substring(0, cursorPos);
-                            string t_pt2 = text.Substring(cursorPos);
+                            string textBefore = text.Substring(0, cursorPos);
+                            string textAfter = text.Substring(cursorPos);
 
-                            text = t_pt1 + c + t_pt2;
+                            text = textBefore + c + textAfter;
                         }
                         else
                         {
