@@ -104,7 +104,7 @@ namespace GUI2D
             this.maxSizeText = maxNumLetters;
         }
 
-        public event OnButtonPressed MessageBoxTextChangedEvent;
+        public event OnButtonPressed TextChangedEvent;
 
         public override void LoadResources()
         {
@@ -319,10 +319,10 @@ namespace GUI2D
             // blocked input raise nothing.
             if (oldText != text)
             {
-                // Raise the OnMessageBoxTextChanged event if any delegates are listening
-                if (MessageBoxTextChangedEvent != null)
+                // Raise the TextChangedEvent if any delegates are listening
+                if (TextChangedEvent != null)
                 {
-                    MessageBoxTextChangedEvent(this, null);
+                    TextChangedEvent(this, null);
                 }
             }
         }
