@@ -100,9 +100,7 @@ namespace GUI2D
             // Minutes above 99 are not capped; 6000 s gives tensMins 10 and the text 100:00.
             int tensMins = (timeInSecs / 60) / 10;
 
-            string strTimeRemaining = tensMins.ToString() + mins.ToString() + ":" + tensSecs.ToString() + secs.ToString();
-
-            this.Text = strTimeRemaining;
+            this.Text = tensMins.ToString() + mins.ToString() + ":" + tensSecs.ToString() + secs.ToString();
         }
         #endregion
     }
