@@ -171,13 +171,13 @@ namespace PuzzleWorldMenu
 
         public void OnPlayPuzzleButton(object sender, EventArgs args)
         {
-            // Exit codes are read by the screen manager; 8 starts the configured puzzle and 5
-            // returns to the previous menu.
-            ExitValue = 8;
+            // Exit codes are read by the screen manager; WaitForClientOnline starts the configured
+            // puzzle and OnlineSetup returns to the previous menu.
+            ExitValue = (int)PuzzleMenuScreenType.WaitForClientOnline;
         }
         public void OnBackButton(object sender, EventArgs args)
         {
-            ExitValue = 5;
+            ExitValue = (int)PuzzleMenuScreenType.OnlineSetup;
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace PuzzleWorldMenu
             }
 
             // An exit value of 1 returns to the main menu.
-            ExitValue = 1;
+            ExitValue = (int)PuzzleMenuScreenType.MainMenu;
         }
 
         #region Mouse Events

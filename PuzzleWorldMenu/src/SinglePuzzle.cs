@@ -238,7 +238,7 @@ namespace PuzzleWorldMenu
         public void OnPlayPuzzleButton(object sender, EventArgs args)
         {
             // le damos el valor que debe tomar la lista del venuManager
-            this.ExitValue = 12;
+            this.ExitValue = (int)PuzzleMenuScreenType.PlaySinglePuzzleGame;
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace PuzzleWorldMenu
         private void SetActivePlayerIndex(PlayerIndex playerIndex)
         {
             profileManager.SetActivePlayerIndex(playerIndex);
-            ExitValue = 1;
+            ExitValue = (int)PuzzleMenuScreenType.MainMenu;
             ResetButtonStates();
         }
 
