@@ -268,8 +268,8 @@ namespace PuzzleWorldMenu
             }
 
             // 0.5 is the hold time passed to the helper before a held direction counts again.
-            XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out movementUpOrDown, ref timePressingGamePadButtonUpOrDown);
-            XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out movementLeftOrRight, ref timePressingGamePadButtonLeftOrRight);
+            XboxControllerHelper.CheckGamePadUpAndDown(args, timePressingGamePadButtonToRepeat, out movementUpOrDown, ref timePressingGamePadButtonUpOrDown);
+            XboxControllerHelper.CheckGamePadLeftAndRight(args, timePressingGamePadButtonToRepeat, out movementLeftOrRight, ref timePressingGamePadButtonLeftOrRight);
             if (movementUpOrDown != 0 || movementLeftOrRight != 0)
             {
                 if (Controls.Count > 0)

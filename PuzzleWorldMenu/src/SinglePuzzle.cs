@@ -280,11 +280,11 @@ namespace PuzzleWorldMenu
             // The helper sets the value to -1, 0 or +1 when the stick or pad fires, repeating
             // while held after the 0.5 second threshold. The timer is kept as a field so repeats
             // work across frames.
-            XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out gamePadAutomaticButtonPressedValue, ref timePressingGamePadButtonUpOrDown);
+            XboxControllerHelper.CheckGamePadUpAndDown(args, timePressingGamePadButtonToRepeat, out gamePadAutomaticButtonPressedValue, ref timePressingGamePadButtonUpOrDown);
             
             // about time elapsed when automatically pressing a gamepad key
             int gamePadAutomaticButtonPressedValueLeftAndRight = 0;
-            XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out gamePadAutomaticButtonPressedValueLeftAndRight, ref timePressingGamePadButtonLeftOrRight);
+            XboxControllerHelper.CheckGamePadLeftAndRight(args, timePressingGamePadButtonToRepeat, out gamePadAutomaticButtonPressedValueLeftAndRight, ref timePressingGamePadButtonLeftOrRight);
 
             // comprobar si ha cambiado el control seleccionado
             if (gamePadAutomaticButtonPressedValue != 0 || gamePadAutomaticButtonPressedValueLeftAndRight != 0)

@@ -257,9 +257,9 @@ namespace PuzzleWorldMenu
 			}
 
 			int gamePadNextButtonDirection = 0;
-			XboxControllerHelper.CheckGamePadUpAndDown(args, 0.5f, out gamePadNextButtonDirection, ref timePressingGamePadButtonUpOrDown);
+			XboxControllerHelper.CheckGamePadUpAndDown(args, timePressingGamePadButtonToRepeat, out gamePadNextButtonDirection, ref timePressingGamePadButtonUpOrDown);
 			int gamePadNextButtonSideDirection = 0;
-			XboxControllerHelper.CheckGamePadLeftAndRight(args, 0.5f, out gamePadNextButtonSideDirection, ref timePressingGamePadButtonLeftOrRight);
+			XboxControllerHelper.CheckGamePadLeftAndRight(args, timePressingGamePadButtonToRepeat, out gamePadNextButtonSideDirection, ref timePressingGamePadButtonLeftOrRight);
 
 			if(gamePadNextButtonDirection != 0 || gamePadNextButtonSideDirection != 0)
 			{
