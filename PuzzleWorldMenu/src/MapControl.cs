@@ -170,10 +170,10 @@ namespace PuzzleWorldMenu
         {
             // pos and size are given as fractions of the window. For example, 0.25 of a 1280-wide
             // window gives x = 320.
-            this.pos.X = (int)Math.Round((double)(pos.X * screen.WindowRect.Width));
-            this.pos.Y = (int)Math.Round((double)(pos.Y * screen.WindowRect.Height));
-            this.width = (int)Math.Round((double)(screen.WindowRect.Width * size.X));
-			this.height = (int)Math.Round((double)(screen.WindowRect.Height * size.Y));
+            this.pos.X = (int)Math.Round(pos.X * screen.WindowRect.Width);
+            this.pos.Y = (int)Math.Round(pos.Y * screen.WindowRect.Height);
+            this.width = (int)Math.Round(screen.WindowRect.Width * size.X);
+			this.height = (int)Math.Round(screen.WindowRect.Height * size.Y);
 
             this.fontName = fontName;
 
@@ -611,7 +611,7 @@ namespace PuzzleWorldMenu
                     // then carries the Nation enum value, so at most 256 nations can be encoded.
                     if (selectionImage[lin].R == 255)
                     {
-                        int nationIndex = (int)selectionImage[lin].B;
+                        int nationIndex = selectionImage[lin].B;
 
                         NationItem nationItem = GetNationItem(nationIndex);
 

@@ -59,7 +59,7 @@ namespace PuzzleWorldMenu
                 // With 75 pieces and 50 images, images 0 to 24 are each used twice.
                 loosePieces[i].pieceIndex = i % NumLoosePieceImages;
                 // Orientation is in radians, anywhere in a full turn.
-                loosePieces[i].orientation = (float)rand.NextDouble() * 3.1415926535f * 2.0f;
+                loosePieces[i].orientation = (float)rand.NextDouble() * MathHelper.TwoPi;
 
                 bool insideWindow = false;
 
@@ -75,12 +75,12 @@ namespace PuzzleWorldMenu
                     float radiusX = scale * (maxRadiusX - minRadiusX) + minRadiusX;
                     float radiusY = scale * (maxRadiusY - minRadiusY) + minRadiusY;
 
-                    float angle = (float)rand.NextDouble() * 3.1415926535f * 2.0f;
+                    float angle = (float)rand.NextDouble() * MathHelper.TwoPi;
 
                     // Positions are relative to the window size, not its origin, and store the
                     // piece centre because drawing uses the texture centre as origin.
-                    float x = WindowRect.Width * 0.5f + radiusX * (float)Math.Cos((double)angle);
-                    float y = WindowRect.Height * 0.5f + radiusY * (float)Math.Sin((double)angle);
+                    float x = WindowRect.Width * 0.5f + radiusX * (float)Math.Cos(angle);
+                    float y = WindowRect.Height * 0.5f + radiusY * (float)Math.Sin(angle);
 
                     Texture2D texture = loosePieceImages[loosePieces[i].pieceIndex];
 
