@@ -38,7 +38,7 @@ namespace PuzzleWorldMenu
             bool spanish = ( LanguageHelper.Language == global::PuzzleSetupInfo.Language.Spanish );
             // The three textures must stay in Normal, Focused, Pressed order and in the same
             // language folder, or the button shows mixed art.
-            GUI2D.Button nextButton = new GUI2D.Button( this,
+            GUI2D.Button yesButton = new GUI2D.Button( this,
                 new string[]
 			        {
 				        (!spanish)?"Buttons/en/Yes_Normal":"Buttons/es/Yes_Normal",
@@ -46,8 +46,8 @@ namespace PuzzleWorldMenu
                         (!spanish)?"Buttons/en/Yes_Pressed":"Buttons/es/Yes_Pressed"
 			        },
                 new Microsoft.Xna.Framework.Vector2( 0.3f, 0.4f ) );
-            AddControl( nextButton );
-            nextButton.ButtonPressedEvent += new GUI2D.OnButtonPressed( OnYes );
+            AddControl( yesButton );
+            yesButton.ButtonPressedEvent += new GUI2D.OnButtonPressed( OnYes );
 
             GUI2D.Button noButton = new GUI2D.Button( this,
            new string[]

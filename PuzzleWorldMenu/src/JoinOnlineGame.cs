@@ -44,12 +44,12 @@ namespace PuzzleWorldMenu
 
 			bool spanish = (LanguageHelper.Language == Language.Spanish);
 
-			string[] exitButtonImageNames = new string[3];
-			exitButtonImageNames[0] = (spanish) ? "Buttons/es/Play_Normal" : "Buttons/en/Play_Normal";
-			exitButtonImageNames[1] = (spanish) ? "Buttons/es/Play_Focused" : "Buttons/en/Play_Focused";
-			exitButtonImageNames[2] = (spanish) ? "Buttons/es/Play_Pressed" : "Buttons/en/Play_Pressed";
+			string[] joinButtonImageNames = new string[3];
+			joinButtonImageNames[0] = (spanish) ? "Buttons/es/Play_Normal" : "Buttons/en/Play_Normal";
+			joinButtonImageNames[1] = (spanish) ? "Buttons/es/Play_Focused" : "Buttons/en/Play_Focused";
+			joinButtonImageNames[2] = (spanish) ? "Buttons/es/Play_Pressed" : "Buttons/en/Play_Pressed";
 
-			Button joinButton = new Button(this, exitButtonImageNames, new Vector2(0.70f, 0.825f));
+			Button joinButton = new Button(this, joinButtonImageNames, new Vector2(0.70f, 0.825f));
 			AddControl(joinButton);
 			joinButton.ButtonPressedEvent += new OnButtonPressed(OnPlayButton);
 

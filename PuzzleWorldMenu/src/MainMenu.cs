@@ -59,16 +59,15 @@ namespace PuzzleWorldMenu
                 singlePuzzleButton.ButtonPressedEvent += new OnButtonPressed(this.OnStartSinglePuzzle);
             }
             {
-                // This button shows the Tutorials images and is wired to OnStartTutorial despite
-                // its variable name.
-                string[] onlineGameImageNames = new string[3]{((!isSpanish)? "Buttons/en/Tutorials_Normal" : "Buttons/es/Tutorials_Normal"), 
+                // This button shows the Tutorials images and is wired to OnStartTutorial.
+                string[] tutorialsImageNames = new string[3]{((!isSpanish)? "Buttons/en/Tutorials_Normal" : "Buttons/es/Tutorials_Normal"), 
                                                             ((!isSpanish)? "Buttons/en/Tutorials_Focused" : "Buttons/es/Tutorials_Focused"), 
                                                             ((!isSpanish)? "Buttons/en/Tutorials_Pressed" : "Buttons/es/Tutorials_Pressed")};
-                Button onlineGameButton = new Button(this, onlineGameImageNames, new Vector2(0.5f, 0.55f));
-                onlineGameButton.Location = GUILocation.Center;
-                this.AddControl(onlineGameButton);
+                Button tutorialsButton = new Button(this, tutorialsImageNames, new Vector2(0.5f, 0.55f));
+                tutorialsButton.Location = GUILocation.Center;
+                this.AddControl(tutorialsButton);
                 // handler del evento OnPressed del boton
-                onlineGameButton.ButtonPressedEvent += new OnButtonPressed(this.OnStartTutorial);
+                tutorialsButton.ButtonPressedEvent += new OnButtonPressed(this.OnStartTutorial);
             }
             {
                 string[] optionsImageNames = new string[3]{((!isSpanish)? "Buttons/en/Options_Normal" : "Buttons/es/Options_Normal"), 

@@ -29,8 +29,8 @@ namespace PuzzleWorldMenu
             // All button art paths switch between the en and es folders on this one flag, so every
             // asset must exist under both folders.
             bool spanish = ( LanguageHelper.Language == global::PuzzleSetupInfo.Language.Spanish );
-            // Despite the variable name, this button creates a new online game.
-            GUI2D.Button continueButton = new GUI2D.Button( this,
+            // This button creates a new online game.
+            GUI2D.Button createOnlineGameButton = new GUI2D.Button( this,
                 new string[]
 			        {
 				        (!spanish)?"Buttons/en/CreateOnlineGame_Normal":"Buttons/es/CreateOnlineGame_Normal",
@@ -40,12 +40,12 @@ namespace PuzzleWorldMenu
                 new Microsoft.Xna.Framework.Vector2( 0.5f, 0.35f ) );
             // Center location makes the position its centre point, so 0.5 keeps the button centred
             // horizontally whatever its width.
-            continueButton.Location = GUILocation.Center;
-            AddControl( continueButton );
-            continueButton.ButtonPressedEvent += new GUI2D.OnButtonPressed( OnCreateNewOnlineGame );
+            createOnlineGameButton.Location = GUILocation.Center;
+            AddControl( createOnlineGameButton );
+            createOnlineGameButton.ButtonPressedEvent += new GUI2D.OnButtonPressed( OnCreateNewOnlineGame );
 
-            // Despite the variable name, this button joins an existing online game.
-            GUI2D.Button creditsButton = new GUI2D.Button( this,
+            // This button joins an existing online game.
+            GUI2D.Button joinOnlineGameButton = new GUI2D.Button( this,
                 new string[]
 			        {
 				        (!spanish)?"Buttons/en/JoinOnlineGame_Normal":"Buttons/es/JoinOnlineGame_Normal",
@@ -53,9 +53,9 @@ namespace PuzzleWorldMenu
                         (!spanish)?"Buttons/en/JoinOnlineGame_Pressed":"Buttons/es/JoinOnlineGame_Pressed"
 			        },
                 new Microsoft.Xna.Framework.Vector2( 0.5f, 0.55f ) );
-            creditsButton.Location = GUILocation.Center;
-            AddControl( creditsButton );
-            creditsButton.ButtonPressedEvent += new GUI2D.OnButtonPressed( OnJoinOnlineGame );
+            joinOnlineGameButton.Location = GUILocation.Center;
+            AddControl( joinOnlineGameButton );
+            joinOnlineGameButton.ButtonPressedEvent += new GUI2D.OnButtonPressed( OnJoinOnlineGame );
 
             GUI2D.Button backButton = new GUI2D.Button( this,
                 new string[]
