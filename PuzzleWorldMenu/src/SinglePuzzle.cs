@@ -118,16 +118,16 @@ namespace PuzzleWorldMenu
                     {
                         // llenamos el combobox
                         List<string> timeDifficultyComboBoxNames = new List<string>();
-                        string imageFileName1 = ((isSpanish)? "Muy Facil" : "Very Easy");
-                        string imageFileName2 = ((isSpanish)? "Facil" : "Easy");
-                        string imageFileName3 = ((isSpanish)? "Normal" : "Normal");
-                        string imageFileName4 = ((isSpanish)? "Dificil" : "Hard");
-                        string imageFileName5 = ((isSpanish)? "Muy Dificil" : "Very Hard");
-                        timeDifficultyComboBoxNames.Add(imageFileName1);
-                        timeDifficultyComboBoxNames.Add(imageFileName2);
-                        timeDifficultyComboBoxNames.Add(imageFileName3);
-                        timeDifficultyComboBoxNames.Add(imageFileName4);
-                        timeDifficultyComboBoxNames.Add(imageFileName5);
+                        string veryEasyText = ((isSpanish)? "Muy Facil" : "Very Easy");
+                        string easyText = ((isSpanish)? "Facil" : "Easy");
+                        string normalText = ((isSpanish)? "Normal" : "Normal");
+                        string hardText = ((isSpanish)? "Dificil" : "Hard");
+                        string veryHardText = ((isSpanish)? "Muy Dificil" : "Very Hard");
+                        timeDifficultyComboBoxNames.Add(veryEasyText);
+                        timeDifficultyComboBoxNames.Add(easyText);
+                        timeDifficultyComboBoxNames.Add(normalText);
+                        timeDifficultyComboBoxNames.Add(hardText);
+                        timeDifficultyComboBoxNames.Add(veryHardText);
 
                         timeDifficultyComboBox = new ComboBox(this, new Vector2(0.45f, 0.68f), "Fonts/ToonFont24",
                             "Buttons/BackComboBox", Color.DarkRed, timeDifficultyComboBoxNames);
@@ -146,16 +146,16 @@ namespace PuzzleWorldMenu
                     {
                         // llenamos el combobox
                         List<string> puzzleSizeComboBoxNames = new List<string>();
-                        string imageFileName1 = ((isSpanish)? "Piezas Enormes" : "Huge Pieces");
-                        string imageFileName2 = ((isSpanish)? "Piezas Grandes" : "Big Pieces");
-                        string imageFileName3 = ((isSpanish)? "Piezas Normales" : "Normal Pieces");
-                        string imageFileName4 = ((isSpanish)? "Piezas Pequenas" : "Small Pieces");
-                        string imageFileName5 = ((isSpanish)? "Piezas Minusculas" : "Tiny Pieces");
-                        puzzleSizeComboBoxNames.Add(imageFileName1);
-                        puzzleSizeComboBoxNames.Add(imageFileName2);
-                        puzzleSizeComboBoxNames.Add(imageFileName3);
-                        puzzleSizeComboBoxNames.Add(imageFileName4);
-                        puzzleSizeComboBoxNames.Add(imageFileName5);
+                        string hugePiecesText = ((isSpanish)? "Piezas Enormes" : "Huge Pieces");
+                        string bigPiecesText = ((isSpanish)? "Piezas Grandes" : "Big Pieces");
+                        string normalPiecesText = ((isSpanish)? "Piezas Normales" : "Normal Pieces");
+                        string smallPiecesText = ((isSpanish)? "Piezas Pequenas" : "Small Pieces");
+                        string tinyPiecesText = ((isSpanish)? "Piezas Minusculas" : "Tiny Pieces");
+                        puzzleSizeComboBoxNames.Add(hugePiecesText);
+                        puzzleSizeComboBoxNames.Add(bigPiecesText);
+                        puzzleSizeComboBoxNames.Add(normalPiecesText);
+                        puzzleSizeComboBoxNames.Add(smallPiecesText);
+                        puzzleSizeComboBoxNames.Add(tinyPiecesText);
 
                         puzzleSizeComboBox = new ComboBox(this, new Vector2(0.45f, 0.78f), "Fonts/ToonFont24",
                             "Buttons/BackComboBox", Color.DarkRed, puzzleSizeComboBoxNames);
