@@ -376,18 +376,18 @@ namespace PuzzleWorldMenu
 
             if (focused)
             {
-                float t = timeActive / FlashFrequency;
+                float phase = timeActive / FlashFrequency;
 
                 // Triangle wave from 0 to 1 with a period of FlashFrequency seconds, so
-                // FlashFrequency is a period, not a rate. With t = 1.25, floor is 1, |1.25 - 1.5|
-                // = 0.25 and s = 0.5; with t = 1.0 or 2.0, s = 1.
-                float s = 2 * Math.Abs(t - ((float)Math.Floor(t) + 0.5f));
+                // FlashFrequency is a period, not a rate. With phase = 1.25, floor is 1,
+                // |1.25 - 1.5| = 0.25 and wave = 0.5; with phase = 1.0 or 2.0, wave = 1.
+                float wave = 2 * Math.Abs(phase - ((float)Math.Floor(phase) + 0.5f));
 
-                // Frame brightness swings between 0.4 and 0.9. For example, s = 0.5 gives f =
-                // 0.65.
-                float f = 0.4f + 0.5f * s;
+                // Frame brightness swings between 0.4 and 0.9. For example, wave = 0.5 gives
+                // brightness = 0.65.
+                float brightness = 0.4f + 0.5f * wave;
 
-                Color fadeColor = new Color(f, f, f);
+                Color fadeColor = new Color(brightness, brightness, brightness);
 
                 // The focus frame is drawn before the map and is larger by FocusFrameWidth and
                 // FocusFrameHeight on every side, so only an 8-pixel border stays visible.
@@ -605,13 +605,13 @@ namespace PuzzleWorldMenu
                 {
                     float centerX = (float)i / selectionTexture.Width;
 
-                    int lin = j * selectionTexture.Width + i;
+                    int pixelIndex = j * selectionTexture.Width + i;
 
                     // In the selection texture, a pixel belongs to a nation only when R is 255. B
                     // then carries the Nation enum value, so at most 256 nations can be encoded.
-                    if (selectionImage[lin].R == 255)
+                    if (selectionImage[pixelIndex].R == 255)
                     {
-                        int nationIndex = selectionImage[lin].B;
+                        int nationIndex = selectionImage[pixelIndex].B;
 
                         NationItem nationItem = GetNationItem(nationIndex);
 
@@ -733,9 +733,9 @@ namespace PuzzleWorldMenu
             }
 
             // Row-major index that matches the layout of the width × height selection target.
-            int lin = x + y * width;
+            int pixelIndex = x + y * width;
 
-            Color pixelColor = selectionImage[lin];
+            Color pixelColor = selectionImage[pixelIndex];
 
             if (pixelColor.R == 255)
             {

@@ -424,10 +424,10 @@ namespace PuzzleWorldMenu
                 for (int u = 0; u < selectionTexture.Width; u++)
                 {
                     float tu = (float)u / selectionTexture.Width;
-                    int pos = v * selectionTexture.Width + u;
-                    if (selImage[pos].R == 255)
+                    int pixelIndex = v * selectionTexture.Width + u;
+                    if (selImage[pixelIndex].R == 255)
                     {
-                        int nationIndex = selImage[pos].B;
+                        int nationIndex = selImage[pixelIndex].B;
                         NationItem item = GetNationItem(nationIndex);
                         // Pixels whose B matches no NationItem are skipped and not counted.
                         if (item != null)
@@ -515,21 +515,21 @@ namespace PuzzleWorldMenu
         /// <summary>
         /// The outer 30% of each axis is a scroll band whose speed grows linearly toward the edge,
         /// and the middle band stops motion; for a height of 400 the band is 120 pixels, and relY
-        /// 30 gives f 0.75, so pitchVel is -0.75·π/4.
+        /// 30 gives speedFactor 0.75, so pitchVel is -0.75·π/4.
         /// </summary>
         private void UpdatePitchAndYaw(int relX, int relY)
         {
             int upToYCoord = (int)(0.3f * height);
             if (relY < upToYCoord && relY >= 0)
             {
-                float f = (1.0f - (float)relY / (float)upToYCoord);
+                float speedFactor = (1.0f - (float)relY / (float)upToYCoord);
                 // The top band pitches with MinPitch (negative) and the bottom band with MaxPitch.
-                pitchVel = MinPitch * f;
+                pitchVel = MinPitch * speedFactor;
             }
             else if (relY > height - upToYCoord && relY < height)
             {
-                float f = (1.0f - (float)(height - relY) / (float)upToYCoord);
-                pitchVel = MaxPitch * f;
+                float speedFactor = (1.0f - (float)(height - relY) / (float)upToYCoord);
+                pitchVel = MaxPitch * speedFactor;
             }
             else
             {
@@ -539,13 +539,13 @@ namespace PuzzleWorldMenu
             int rightToXCoord = (int)(0.3f * width);
             if (relX < rightToXCoord && relX >= 0)
             {
-                float f = (1.0f - (float)relX / (float)rightToXCoord);
-                yawVel = -MaxYawVel *f;
+                float speedFactor = (1.0f - (float)relX / (float)rightToXCoord);
+                yawVel = -MaxYawVel *speedFactor;
             }
             else if (relX > width - rightToXCoord && relX < width)
             {
-                float f = (1.0f - (float)(width - relX) / (float)rightToXCoord);
-                yawVel = MaxYawVel * f;
+                float speedFactor = (1.0f - (float)(width - relX) / (float)rightToXCoord);
+                yawVel = MaxYawVel * speedFactor;
             }
             else
             {
@@ -570,8 +570,8 @@ namespace PuzzleWorldMenu
                 return null;
             }
 
-            int pos = x + y * width;
-            Color col = selectionImage[pos];
+            int pixelIndex = x + y * width;
+            Color col = selectionImage[pixelIndex];
             if (col.R == 255)
             {
                 return GetNationItem(col.B);
