@@ -915,7 +915,7 @@ namespace PuzzleWorldMenu
             if (deltaX != 0 || deltaY != 0)
             {
                 // find focused item
-                NationItem oldFocusedItem = focusedItem;
+                NationItem nextFocusedItem = focusedItem;
 
                 // If nothing has focus, i is -1, so the first step right lands on index 0 and the
                 // first step left on -2, which wraps to the last item.
@@ -929,8 +929,8 @@ namespace PuzzleWorldMenu
 
                     // Walks in steps of delta, wrapping around, until a selectable item other than
                     // the current one turns up. The k limit stops the loop after one full lap when
-                    // nothing else is selectable. oldFocusedItem is reused as the candidate found.
-                    while (k < nationItems.Length && oldFocusedItem == focusedItem)
+                    // nothing else is selectable. nextFocusedItem holds the candidate found.
+                    while (k < nationItems.Length && nextFocusedItem == focusedItem)
                     {
                         j += deltaX;
 
@@ -945,7 +945,7 @@ namespace PuzzleWorldMenu
 
                         if (nationItems[j].IsSelectable)
                         {
-                            oldFocusedItem = nationItems[j];
+                            nextFocusedItem = nationItems[j];
                         }
 
                         k++;
@@ -957,7 +957,7 @@ namespace PuzzleWorldMenu
 
                     int j = i;
 
-                    while (k < nationItems.Length && oldFocusedItem == focusedItem)
+                    while (k < nationItems.Length && nextFocusedItem == focusedItem)
                     {
                         j += deltaY;
 
@@ -972,21 +972,21 @@ namespace PuzzleWorldMenu
 
                         if (nationItems[j].IsSelectable)
                         {
-                            oldFocusedItem = nationItems[j];
+                            nextFocusedItem = nationItems[j];
                         }
 
                         k++;
                     }
                 }
 
-                if (oldFocusedItem != null && oldFocusedItem != focusedItem)
+                if (nextFocusedItem != null && nextFocusedItem != focusedItem)
                 {
                     if (focusedItem != null)
                     {
                         focusedItem.LoseFocus();
                     }
 
-                    focusedItem = oldFocusedItem;
+                    focusedItem = nextFocusedItem;
 
                     focusedItem.GainFocus();
 
