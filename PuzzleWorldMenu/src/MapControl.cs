@@ -562,9 +562,7 @@ namespace PuzzleWorldMenu
 
         private void AcquireSelectionImage()
         {
-            Texture2D selectionTex = selectionRenderTarget.GetTexture();
-
-            selectionTex.GetData(selectionImage);
+            selectionRenderTarget.GetTexture().GetData(selectionImage);
         }
 
         private void InitNationItems()
@@ -644,9 +642,7 @@ namespace PuzzleWorldMenu
                         // are 1 minus the texture coordinates. For example, sums of 30 over 100
                         // pixels give 0.3, which becomes 0.7. Z = -1 places the label in front of
                         // the map plane.
-                        Vector3 pos = new Vector3(1.0f - nationItem.Pos.X / imageSizes[i], 1.0f - nationItem.Pos.Y / imageSizes[i], -1.0f);
-
-                        nationItem.Pos = pos;
+                        nationItem.Pos = new Vector3(1.0f - nationItem.Pos.X / imageSizes[i], 1.0f - nationItem.Pos.Y / imageSizes[i], -1.0f);
                     }
                 }
             }
@@ -713,9 +709,7 @@ namespace PuzzleWorldMenu
 
         protected NationItem GetNationItem(int nationIndex)
         {
-            Nation nation = (Nation)nationIndex;
-
-            return GetNationItem(nation);
+            return GetNationItem((Nation)nationIndex);
         }
 
         private NationItem GetNationItemUnderPos(int x, int y)

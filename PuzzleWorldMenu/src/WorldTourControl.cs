@@ -383,8 +383,7 @@ namespace PuzzleWorldMenu
         
         private void AcquireSelectionImage()
         {
-            Texture2D texture = selectionRenderTarget.GetTexture();
-            texture.GetData<Color>(selectionImage);
+            selectionRenderTarget.GetTexture().GetData<Color>(selectionImage);
         }
 
         /// <summary>
@@ -475,10 +474,9 @@ namespace PuzzleWorldMenu
                 float normalPosX = -cosLatitude * sinLongitude;
                 float normalPosY = sinLatitude;
 
-                Vector3 pos = new Vector3(nationModelRadius.X * normalPosX,
-                                          nationModelRadius.Y * normalPosY,
-                                          nationModelRadius.Z * normalPosZ);
-                item.Pos = pos;
+                item.Pos = new Vector3(nationModelRadius.X * normalPosX,
+                                       nationModelRadius.Y * normalPosY,
+                                       nationModelRadius.Z * normalPosZ);
             }
         }
 
@@ -508,8 +506,7 @@ namespace PuzzleWorldMenu
 
         protected NationItem GetNationItem(int nationIndex)
         {
-            Nation nation = (Nation)nationIndex;
-            return GetNationItem(nation);
+            return GetNationItem((Nation)nationIndex);
         }
 
         /// <summary>
