@@ -170,10 +170,10 @@ namespace PuzzleWorldMenu
         {
             // pos and size are given as fractions of the window. For example, 0.25 of a 1280-wide
             // window gives x = 320.
-            this.pos.X = (int)Math.Round((double)(pos.X * screen.WindowRect.Width));
-            this.pos.Y = (int)Math.Round((double)(pos.Y * screen.WindowRect.Height));
-            this.width = (int)Math.Round((double)(screen.WindowRect.Width * size.X));
-			this.height = (int)Math.Round((double)(screen.WindowRect.Height * size.Y));
+            this.pos.X = (int)Math.Round(pos.X * screen.WindowRect.Width);
+            this.pos.Y = (int)Math.Round(pos.Y * screen.WindowRect.Height);
+            this.width = (int)Math.Round(screen.WindowRect.Width * size.X);
+			this.height = (int)Math.Round(screen.WindowRect.Height * size.Y);
 
             this.fontName = fontName;
 
@@ -376,18 +376,18 @@ namespace PuzzleWorldMenu
 
             if (focused)
             {
-                float t = timeActive / FlashFrequency;
+                float phase = timeActive / FlashFrequency;
 
                 // Triangle wave from 0 to 1 with a period of FlashFrequency seconds, so
-                // FlashFrequency is a period, not a rate. With t = 1.25, floor is 1, |1.25 - 1.5|
-                // = 0.25 and s = 0.5; with t = 1.0 or 2.0, s = 1.
-                float s = 2 * Math.Abs(t - ((float)Math.Floor(t) + 0.5f));
+                // FlashFrequency is a period, not a rate. With phase = 1.25, floor is 1,
+                // |1.25 - 1.5| = 0.25 and wave = 0.5; with phase = 1.0 or 2.0, wave = 1.
+                float wave = 2 * Math.Abs(phase - ((float)Math.Floor(phase) + 0.5f));
 
-                // Frame brightness swings between 0.4 and 0.9. For example, s = 0.5 gives f =
-                // 0.65.
-                float f = 0.4f + 0.5f * s;
+                // Frame brightness swings between 0.4 and 0.9. For example, wave = 0.5 gives
+                // brightness = 0.65.
+                float brightness = 0.4f + 0.5f * wave;
 
-                Color fadeColor = new Color(f, f, f);
+                Color fadeColor = new Color(brightness, brightness, brightness);
 
                 // The focus frame is drawn before the map and is larger by FocusFrameWidth and
                 // FocusFrameHeight on every side, so only an 8-pixel border stays visible.
@@ -562,9 +562,7 @@ namespace PuzzleWorldMenu
 
         private void AcquireSelectionImage()
         {
-            Texture2D selectionTex = selectionRenderTarget.GetTexture();
-
-            selectionTex.GetData(selectionImage);
+            selectionRenderTarget.GetTexture().GetData(selectionImage);
         }
 
         private void InitNationItems()
@@ -605,13 +603,13 @@ namespace PuzzleWorldMenu
                 {
                     float centerX = (float)i / selectionTexture.Width;
 
-                    int lin = j * selectionTexture.Width + i;
+                    int pixelIndex = j * selectionTexture.Width + i;
 
                     // In the selection texture, a pixel belongs to a nation only when R is 255. B
                     // then carries the Nation enum value, so at most 256 nations can be encoded.
-                    if (selectionImage[lin].R == 255)
+                    if (selectionImage[pixelIndex].R == 255)
                     {
-                        int nationIndex = (int)selectionImage[lin].B;
+                        int nationIndex = selectionImage[pixelIndex].B;
 
                         NationItem nationItem = GetNationItem(nationIndex);
 
@@ -644,9 +642,7 @@ namespace PuzzleWorldMenu
                         // are 1 minus the texture coordinates. For example, sums of 30 over 100
                         // pixels give 0.3, which becomes 0.7. Z = -1 places the label in front of
                         // the map plane.
-                        Vector3 pos = new Vector3(1.0f - nationItem.Pos.X / imageSizes[i], 1.0f - nationItem.Pos.Y / imageSizes[i], -1.0f);
-
-                        nationItem.Pos = pos;
+                        nationItem.Pos = new Vector3(1.0f - nationItem.Pos.X / imageSizes[i], 1.0f - nationItem.Pos.Y / imageSizes[i], -1.0f);
                     }
                 }
             }
@@ -713,9 +709,7 @@ namespace PuzzleWorldMenu
 
         protected NationItem GetNationItem(int nationIndex)
         {
-            Nation nation = (Nation)nationIndex;
-
-            return GetNationItem(nation);
+            return GetNationItem((Nation)nationIndex);
         }
 
         private NationItem GetNationItemUnderPos(int x, int y)
@@ -733,9 +727,9 @@ namespace PuzzleWorldMenu
             }
 
             // Row-major index that matches the layout of the width × height selection target.
-            int lin = x + y * width;
+            int pixelIndex = x + y * width;
 
-            Color pixelColor = selectionImage[lin];
+            Color pixelColor = selectionImage[pixelIndex];
 
             if (pixelColor.R == 255)
             {
@@ -915,7 +909,7 @@ namespace PuzzleWorldMenu
             if (deltaX != 0 || deltaY != 0)
             {
                 // find focused item
-                NationItem oldFocusedItem = focusedItem;
+                NationItem nextFocusedItem = focusedItem;
 
                 // If nothing has focus, i is -1, so the first step right lands on index 0 and the
                 // first step left on -2, which wraps to the last item.
@@ -929,8 +923,8 @@ namespace PuzzleWorldMenu
 
                     // Walks in steps of delta, wrapping around, until a selectable item other than
                     // the current one turns up. The k limit stops the loop after one full lap when
-                    // nothing else is selectable. oldFocusedItem is reused as the candidate found.
-                    while (k < nationItems.Length && oldFocusedItem == focusedItem)
+                    // nothing else is selectable. nextFocusedItem holds the candidate found.
+                    while (k < nationItems.Length && nextFocusedItem == focusedItem)
                     {
                         j += deltaX;
 
@@ -945,7 +939,7 @@ namespace PuzzleWorldMenu
 
                         if (nationItems[j].IsSelectable)
                         {
-                            oldFocusedItem = nationItems[j];
+                            nextFocusedItem = nationItems[j];
                         }
 
                         k++;
@@ -957,7 +951,7 @@ namespace PuzzleWorldMenu
 
                     int j = i;
 
-                    while (k < nationItems.Length && oldFocusedItem == focusedItem)
+                    while (k < nationItems.Length && nextFocusedItem == focusedItem)
                     {
                         j += deltaY;
 
@@ -972,21 +966,21 @@ namespace PuzzleWorldMenu
 
                         if (nationItems[j].IsSelectable)
                         {
-                            oldFocusedItem = nationItems[j];
+                            nextFocusedItem = nationItems[j];
                         }
 
                         k++;
                     }
                 }
 
-                if (oldFocusedItem != null && oldFocusedItem != focusedItem)
+                if (nextFocusedItem != null && nextFocusedItem != focusedItem)
                 {
                     if (focusedItem != null)
                     {
                         focusedItem.LoseFocus();
                     }
 
-                    focusedItem = oldFocusedItem;
+                    focusedItem = nextFocusedItem;
 
                     focusedItem.GainFocus();
 
