@@ -211,12 +211,12 @@ namespace PuzzleGame
             Rectangle secondDestRectangle = new Rectangle(x, y, secondsHand.Width, secondsHand.Height);
 
             // Update hand angle options.
-            float hoursAdjusted = (float)hours + (float)minutes / 60.0f;
+            float hoursAdjusted = hours + minutes / 60.0f;
             // Subtracting pi turns a hand by half a turn. For example, 3:00 gives 2pi * 3 / 12 -
             // pi = -pi/2. The hours hand also moves with the minutes, so 3:30 counts as 3.5 hours.
             float hoursAngleFloat = (float)(2 * Math.PI * hoursAdjusted / 12.0 - Math.PI);
-            float minutesAngleFloat = (float)(2 * Math.PI * (float)minutes / 60.0 - Math.PI);
-            float secondsAngleFloat = (float)(2 * Math.PI * (float)seconds / 60.0 - Math.PI);
+            float minutesAngleFloat = (float)(2 * Math.PI * minutes / 60.0 - Math.PI);
+            float secondsAngleFloat = (float)(2 * Math.PI * seconds / 60.0 - Math.PI);
 
             // Draw the image.
             screen.SpriteBatch.Draw(hoursHand, hourDestRectangle, null, MaskColorForAngle(hoursAngleFloat, hoursHandMask), hoursAngleFloat, rotationCenterHours, SpriteEffects.None, 0.2f);
@@ -274,7 +274,7 @@ namespace PuzzleGame
         protected Color MaskColorForAngle(float angle, Color defaultColor)
         {
             // Start by normalizing the angle to between 0 and pi (180 degrees).
-            float adjustedAngle = (float)Math.Abs(angle);
+            float adjustedAngle = Math.Abs(angle);
             if (adjustedAngle > Math.PI)
                 adjustedAngle -= (float)Math.PI;
             // If the angle is greater than PI / 2.0, it is on the bottom, return the default color.

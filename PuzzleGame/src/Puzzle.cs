@@ -739,7 +739,7 @@ namespace PuzzleGame
                     {
                         // The focused piece grows with focus time up to 1.5x. At 4x per second it
                         // reaches full size after 0.125 s.
-                        float scale = 1.0f + (float)Math.Min(0.5f, 4.0f * pieceServer.TimeFocusingPiece);
+                        float scale = 1.0f + Math.Min(0.5f, 4.0f * pieceServer.TimeFocusingPiece);
                         puzzlePiece.Render(spriteBatch, puzzlePiecesMask, scale);
                     }
                     else
@@ -813,8 +813,8 @@ namespace PuzzleGame
             }
             else
             {
-                float dist1 = (float)Math.Abs(puzzleSnap.X - listOfColumnPos[posColLowerBound]);
-                float dist2 = (float)Math.Abs(puzzleSnap.X - listOfColumnPos[posCol]);
+                float dist1 = Math.Abs(puzzleSnap.X - listOfColumnPos[posColLowerBound]);
+                float dist2 = Math.Abs(puzzleSnap.X - listOfColumnPos[posCol]);
 
                 // On an exact tie the lower start wins.
                 if (dist1 > dist2)
@@ -842,8 +842,8 @@ namespace PuzzleGame
             }
             else
             {
-                float dist1 = (float)Math.Abs(puzzleSnap.Y - listOfRowPos[posRowLowerBound]);
-                float dist2 = (float)Math.Abs(puzzleSnap.Y - listOfRowPos[posRow]);
+                float dist1 = Math.Abs(puzzleSnap.Y - listOfRowPos[posRowLowerBound]);
+                float dist2 = Math.Abs(puzzleSnap.Y - listOfRowPos[posRow]);
 
                 if (dist1 > dist2)
                 {
@@ -1075,8 +1075,8 @@ namespace PuzzleGame
 
             // A tab may be at most a quarter of the average cell size, and never more than 64
             // pixels.
-            float maxAppendixWidth = (float)Math.Min(0.25f * ((float)backgroundImage.Width / (float)numDivisionsX), 64);
-            float maxAppendixHeight = (float)Math.Min(0.25f * ((float)backgroundImage.Height / (float)numDivisionsY), 64);
+            float maxAppendixWidth = Math.Min(0.25f * ((float)backgroundImage.Width / (float)numDivisionsX), 64);
+            float maxAppendixHeight = Math.Min(0.25f * ((float)backgroundImage.Height / (float)numDivisionsY), 64);
 
             maxAppendixWidth = (float)Math.Round((double)maxAppendixWidth);
             maxAppendixHeight = (float)Math.Round((double)maxAppendixHeight);
@@ -1335,7 +1335,7 @@ namespace PuzzleGame
                                         -(approxEqualizationFactor * approxEqualizationFactor);
 
             approxEqualizationFactor += 1.0f;
-            float correctEqualizationFactor = (float)255.0f / (float)maxIntensity;
+            float correctEqualizationFactor = 255.0f / (float)maxIntensity;
             float equalizationFactor = Math.Max(approxEqualizationFactor, correctEqualizationFactor);
 
             for (int y = 0; y < textureHeight; ++y)

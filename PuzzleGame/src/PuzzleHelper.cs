@@ -109,7 +109,7 @@ namespace PuzzleGame
 		{
 			// TotalSize starts at 1 and the setter is protected, so a subclass that sets it to 0
 			// makes this divide by zero. Example: 6 of 15 points gives 0.4.
-			get { return (float)points/(float)TotalSize; }
+			get { return (float)points/TotalSize; }
 		}
 
 		/// <summary>

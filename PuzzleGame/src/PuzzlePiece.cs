@@ -168,7 +168,7 @@ namespace PuzzleGame
                 newY = (int)Math.Round(currPos.Y - puzzle.ImageScale.Y * offset.Y);
             }
             // Integer division keeps only whole quarter turns.
-            float angle = (float)((orientation / 90) * MathHelper.PiOver2);
+            float angle = (orientation / 90) * MathHelper.PiOver2;
             Rectangle destinationRect = new Rectangle(newX, newY, width, height);
             // Orientation stays in [0, 360), so this test matches the orientation != 0 test above.
             if (orientation > 0)
@@ -207,7 +207,7 @@ namespace PuzzleGame
                 newX = (int)Math.Round(currPos.X - puzzle.ImageScale.X * offset.X) + diffX;
                 newY = (int)Math.Round(currPos.Y - puzzle.ImageScale.Y * offset.Y) + diffY;
             }
-            float angle = (float)((orientation / 90) * MathHelper.PiOver2);
+            float angle = (orientation / 90) * MathHelper.PiOver2;
             Rectangle destinationRect = new Rectangle(newX, newY, scaledWidth, scaledHeight);
             if (orientation > 0)
             {
@@ -241,7 +241,7 @@ namespace PuzzleGame
                 newX = (int)Math.Round(currPos.X - puzzle.ImageScale.X * offset.X);
                 newY = (int)Math.Round(currPos.Y - puzzle.ImageScale.Y * offset.Y);
             }
-            float angle = (float)((orientation / 90) * MathHelper.PiOver2);
+            float angle = (orientation / 90) * MathHelper.PiOver2;
             Rectangle destinationRect = new Rectangle(newX, newY, width, height);
             if (orientation > 0)
             {
