@@ -270,8 +270,7 @@ namespace PuzzleGame
                 // from puzzle difficulty instead.
                 if (serializer.CanDeserialize(reader))
                 {
-                    object o = serializer.Deserialize(reader);
-                    comboMgr = o as ComboManager;
+                    comboMgr = serializer.Deserialize(reader) as ComboManager;
                     comboMgr.Puzzle = puzzle;
                     // The first combo window is the file's MaxComboTime too.
                     comboMgr.nextResetComboTime = comboMgr.maxComboTime;

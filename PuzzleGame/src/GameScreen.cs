@@ -53,7 +53,6 @@ namespace PuzzleGame
 		: base(content,graphics,spriteBatch,inputManager,rect,"Game Screen")
 		{
 			Color timerColor = new Color(42,50,50);
-			Language language =  LanguageHelper.Language;
 			Vector2 gameTimerPos = new Vector2(0.252f,0.128f);
 			// The hundredths label sits just right of the minutes:seconds label, offset in the
 			// same fractional window units.

@@ -706,8 +706,7 @@ namespace PuzzleGame
 
             int totalScreenWidth, totalScreenHeight;
 
-            GUI2D.Size screenSize = setupInfo.ScreenSize;
-            totalScreenWidth = screenSize.Width;
+            totalScreenWidth = setupInfo.ScreenSize.Width;
             totalScreenHeight = setupInfo.ScreenSize.Height;
             spriteBatch.Draw(tableImage, new Rectangle(0, 0, totalScreenWidth, totalScreenHeight), Color.White);
 
@@ -905,9 +904,7 @@ namespace PuzzleGame
             initTimeScore = (300 - InitialTime) * 5;
             numPiecesScore = TotalNumberOfPieces * 20;
 
-            int score = timeLeftScore + initTimeScore + numPiecesScore;
-
-            return score;
+            return timeLeftScore + initTimeScore + numPiecesScore;
         }
 
         protected void GeneratePieces(PuzzleDivisionConfig config)
@@ -940,9 +937,7 @@ namespace PuzzleGame
             // never leaves pixels uncovered.
             for (int i = 0; i < numDivisionsY; ++i)
             {
-                float tmpPos = (listOfRowPos[i]) * backgroundImage.Height;
-
-                float posY = tmpPos;
+                float posY = (listOfRowPos[i]) * backgroundImage.Height;
 
                 float heightY;
 
@@ -953,9 +948,7 @@ namespace PuzzleGame
 
                 for (int j = 0; j < numDivisionsX; ++j)
                 {
-                    tmpPos = (listOfColumnPos[j]) * backgroundImage.Width;
-
-                    float posX = tmpPos;
+                    float posX = (listOfColumnPos[j]) * backgroundImage.Width;
 
                     float widthX;
 
@@ -975,19 +968,16 @@ namespace PuzzleGame
 
                     if (j != numDivisionsX - 1)
                     {
-                        GUI2D.Size pSize = PuzzleSize;
-                        size.Width = (int)Math.Round((double)(pSize.Width * (listOfColumnPos[j + 1] - listOfColumnPos[j])));
+                        size.Width = (int)Math.Round((double)(PuzzleSize.Width * (listOfColumnPos[j + 1] - listOfColumnPos[j])));
                     }
                     else
                     {
-                        GUI2D.Size pSize = PuzzleSize;
-                        size.Width = (int)Math.Round((double)(pSize.Width * (1.0f - listOfColumnPos[j])));
+                        size.Width = (int)Math.Round((double)(PuzzleSize.Width * (1.0f - listOfColumnPos[j])));
                     }
 
                     if (i != numDivisionsY - 1)
                     {
-                        GUI2D.Size pSize = PuzzleSize;
-                        size.Height = (int)Math.Round((double)(pSize.Height * (listOfRowPos[i + 1] - listOfRowPos[i])));
+                        size.Height = (int)Math.Round((double)(PuzzleSize.Height * (listOfRowPos[i + 1] - listOfRowPos[i])));
                     }
                     else
                     {
@@ -1200,8 +1190,7 @@ namespace PuzzleGame
                                         PuzzleDivisionConfig config)
         {
             Rectangle pieceRect = new Rectangle(posX, posY, width, height);
-            PuzzlePiece newPiece = new PuzzlePiece(colorData, pieceRect, appendixConfigs, this);
-            return newPiece;
+            return new PuzzlePiece(colorData, pieceRect, appendixConfigs, this);
         }
 
         protected PuzzlePiece FindPieceUnderPos(Vector2 pos, ref Vector2 offset)
@@ -1230,9 +1219,8 @@ namespace PuzzleGame
         {
             float rangeX = MaxXForLoosePieces - MinXForLoosePieces;
             float rangeY = maxYForLoosePieces - minYForLoosePieces;
-            Vector2 pos = new Vector2(MinXForLoosePieces + rangeX * (float)rand.NextDouble(),
-                                       minYForLoosePieces + rangeY * (float)rand.NextDouble());
-            return pos;
+            return new Vector2(MinXForLoosePieces + rangeX * (float)rand.NextDouble(),
+                               minYForLoosePieces + rangeY * (float)rand.NextDouble());
         }
 
         protected PuzzleEventArgs GetPuzzleEventArgs()

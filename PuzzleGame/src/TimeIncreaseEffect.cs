@@ -148,9 +148,8 @@ namespace PuzzleGame
 			
 			// get size of string in current font
 			int x, y;
-			GUI2D.Size screenSize = puzzle.SetupInfo.ScreenSize;
 			// The text width is subtracted, so pos.X marks the right edge of the text.
-			x = (int)(Math.Round((screenSize.Width * pos.X)))
+			x = (int)(Math.Round((puzzle.SetupInfo.ScreenSize.Width * pos.X)))
 				- (int)(puzzle.EffectsFonts[effectFontIndex].MeasureString(textEffect).X);
 			y = (int)(Math.Round((puzzle.SetupInfo.ScreenSize.Height * pos.Y)));
 			

@@ -129,10 +129,8 @@ namespace PuzzleGame
 			// if at least an image is to be shown with the tutorial text then show also that set of images
 			if (tutorialImages != null)
 			{
-				foreach (TutorialImagePosPair pair in tutorialImages)
+				foreach (TutorialImagePosPair imagePair in tutorialImages)
 				{
-					TutorialImagePosPair imagePair = pair;
-					
 					// Image positions are fractions of the window, offset by its origin; 0.5 in a
 					// 1280 px wide window at X 0 gives x 640.
 					int x = WindowRect.X + (int)(WindowRect.Width * imagePair.pos.X);
