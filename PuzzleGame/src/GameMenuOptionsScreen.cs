@@ -32,7 +32,7 @@ namespace PuzzleGame
 	    
 		/// <summary>
 		/// The label loaded for the upper row is the FX volume one, so the first slider controls FX
-		/// and the second controls music, whatever the local variable names say.
+		/// and the second controls music.
 		/// </summary>
 		public GameMenuOptionsScreen( ContentManager content, GraphicsDevice graphics
 									, SpriteBatch spriteBatch, GUI2D.InputManager inputManager
@@ -42,9 +42,9 @@ namespace PuzzleGame
 			this.options = options;
 			this.profileManager = profileManager;
 			
-			GUI2D.Label musicVolumeSliderLabel = new GUI2D.Label(this, "Labels/" + PuzzleSetupInfo.LanguageHelper.LanguageName + "/FXVolumeLabel"
+			GUI2D.Label fxVolumeSliderLabel = new GUI2D.Label(this, "Labels/" + PuzzleSetupInfo.LanguageHelper.LanguageName + "/FXVolumeLabel"
 								, new Vector2(0.1f, 0.25f));
-			AddControl(musicVolumeSliderLabel);
+			AddControl(fxVolumeSliderLabel);
 			
 			// Slider from 0 to 100, 350 px wide, with a step of 10, starting at the saved FX
 			// volume.
@@ -52,38 +52,38 @@ namespace PuzzleGame
 										, options.FXVolume);
 			AddControl(fxSlider);
 			
-			GUI2D.Label soundsVolumeSliderLabel = new GUI2D.Label(this, "Labels/" + PuzzleSetupInfo.LanguageHelper.LanguageName + "/MusicVolumeLabel"
+			GUI2D.Label musicVolumeSliderLabel = new GUI2D.Label(this, "Labels/" + PuzzleSetupInfo.LanguageHelper.LanguageName + "/MusicVolumeLabel"
 								, new Vector2(0.1f, 0.40f));
-			AddControl(soundsVolumeSliderLabel);
+			AddControl(musicVolumeSliderLabel);
 			
 			musicSlider = new GUI2D.Slider(this, "Fonts/ToonFont36", new Vector2(0.45f, 0.4f), 350, 0.0f, 100.0f, 10
 										, options.MusicVolume);
 			AddControl(musicSlider);
 			
 			// buttons with normal resources
-			string[] mainMenuBackNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
+			string[] backNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Back_Normal" : "Buttons/es/Back_Normal") ,
 														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Back_Focused" : "Buttons/es/Back_Focused"),
 														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/Back_Pressed" : "Buttons/es/Back_Pressed") };
-			GUI2D.Button mainMenuBackButton = new GUI2D.Button(this, mainMenuBackNorm,
+			GUI2D.Button backButton = new GUI2D.Button(this, backNorm,
 																	 new Vector2(0.15f, 0.65f));
-			AddControl(mainMenuBackButton);
+			AddControl(backButton);
 			// Controls are added in the order label, slider, label, slider, Back, Set Default; the
 			// gamepad focus logic treats the last two as a horizontal pair.
-			mainMenuBackButton.ButtonPressedEvent += new GUI2D.OnButtonPressed(OnBackButton);
+			backButton.ButtonPressedEvent += new GUI2D.OnButtonPressed(OnBackButton);
 			
-			string[] inGameMenuResumeNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
+			string[] setDefaultNorm = new string[3] { (PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/SetDefault_Normal" : "Buttons/es/SetDefault_Normal") ,
 														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/SetDefault_Focused" : "Buttons/es/SetDefault_Focused"),
 														(PuzzleSetupInfo.LanguageHelper.Language != PuzzleSetupInfo.Language.Spanish ?
 														"Buttons/en/SetDefault_Pressed" : "Buttons/es/SetDefault_Pressed") };
-			GUI2D.Button inGameMenuResumeButton = new GUI2D.Button(this, inGameMenuResumeNorm,
+			GUI2D.Button setDefaultButton = new GUI2D.Button(this, setDefaultNorm,
 																	 new Vector2(0.5f, 0.65f));
-			AddControl(inGameMenuResumeButton);
-			inGameMenuResumeButton.ButtonPressedEvent += new GUI2D.OnButtonPressed(OnSetDefaultButton);
+			AddControl(setDefaultButton);
+			setDefaultButton.ButtonPressedEvent += new GUI2D.OnButtonPressed(OnSetDefaultButton);
 		}
 		
 		public override void LoadResources()
@@ -129,7 +129,7 @@ namespace PuzzleGame
 			options.FXVolume = fxSlider.CurrentValue;
 		}
 		
-		private void GoBackToMainMenu()
+		private void GoBackToGameMenu()
 		{
 			// The cast assumes the profile manager is an XboxProfileManager; any other
 			// implementation makes this throw an invalid cast.
@@ -143,7 +143,7 @@ namespace PuzzleGame
 		///////////////////////// GUI CALLBACKS //////////////////////////////////
 		public void OnBackButton(object sender, EventArgs args)
 		{
-			GoBackToMainMenu();
+			GoBackToGameMenu();
 		}
 		
 		public void OnSetDefaultButton(object sender, EventArgs args)
@@ -282,7 +282,7 @@ namespace PuzzleGame
 		public override void OnGamePadBButtonReleasedEvent(object sender, GUI2D.GamePadEventArgs args)
 		{
 			// B saves and leaves just like the Back button.
-			GoBackToMainMenu();
+			GoBackToGameMenu();
 		}
 		/////////////////////////////////////////////////////////////////////////
 	}
