@@ -116,47 +116,47 @@ namespace PuzzleGame
             screenBackgroundImage = content.Load<Texture2D>("Windows/WinSequenceBackground1280");
 
             // Create the labels.
-            Vector2 c1Pos = new Vector2(0.21f, 0.175f);         // Congrats pos.
-            Vector2 c2Pos = new Vector2(0.235f, 0.25f);         // Time left pos.
-            Vector2 c3Pos = new Vector2(0.235f, 0.325f);        // Init time pos.
-            Vector2 c4Pos = new Vector2(0.235f, 0.40f);         // num pieces pos.
-            Vector2 c5Pos = new Vector2(0.235f, 0.50f);         // total score pos.
+            Vector2 winLabelPos = new Vector2(0.21f, 0.175f);   // Congrats pos.
+            Vector2 timeLeftPos = new Vector2(0.235f, 0.25f);   // Time left pos.
+            Vector2 initTimePos = new Vector2(0.235f, 0.325f);  // Init time pos.
+            Vector2 numPiecesPos = new Vector2(0.235f, 0.40f);  // num pieces pos.
+            Vector2 totalScorePos = new Vector2(0.235f, 0.50f); // total score pos.
             Vector2 valueOffsetPos = new Vector2(0.525f, 0.0f); // Value Offset.
             Vector2 pinPos = new Vector2(0.175f, 0.58f);            // Hanging picture pos.
             // Create the win label.
-            GUI2D.TextLabel winLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "You finished the puzzle in time!", Color.Black, c1Pos);
+            GUI2D.TextLabel winLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "You finished the puzzle in time!", Color.Black, winLabelPos);
             AddControl(winLabel);
             if (LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish)
                 winLabel.Text = "Terminaste el puzzle a tiempo!";
             // Create the time left score label.
-            GUI2D.TextLabel timeLeftLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Time Left Score:", Color.Black, c2Pos);
+            GUI2D.TextLabel timeLeftLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Time Left Score:", Color.Black, timeLeftPos);
             AddControl(timeLeftLabel);
             if (LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish)
                 timeLeftLabel.Text = "Tiempo restante:";
             // Create the init time score label.
-            GUI2D.TextLabel initTimeLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Initial Time Score:", Color.Black, c3Pos);
+            GUI2D.TextLabel initTimeLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Initial Time Score:", Color.Black, initTimePos);
             AddControl(initTimeLabel);
             if (LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish)
                 initTimeLabel.Text = "Tiempo inicial:";
             // Create the num pieces score label.
-            GUI2D.TextLabel numPiecesLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Number of Pieces:", Color.Black, c4Pos);
+            GUI2D.TextLabel numPiecesLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Number of Pieces:", Color.Black, numPiecesPos);
             AddControl(numPiecesLabel);
             if (LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish)
                 numPiecesLabel.Text = "Numero de piezas:";
             // Create the total score label.
-            GUI2D.TextLabel totalScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Total:", Color.Black, c5Pos);
-            AddControl(totalScoreLabel);
+            GUI2D.TextLabel totalLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "Total:", Color.Black, totalScorePos);
+            AddControl(totalLabel);
             if (LanguageHelper.Language == PuzzleSetupInfo.Language.Spanish)
-                totalScoreLabel.Text = "Total:";
+                totalLabel.Text = "Total:";
 
             // Create the score labels.
-            timeLeftScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, c2Pos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
+            timeLeftScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, timeLeftPos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
             AddControl(timeLeftScoreLabel);
-            initTimeScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, c3Pos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
+            initTimeScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, initTimePos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
             AddControl(initTimeScoreLabel);
-            numPiecesScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, c4Pos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
+            numPiecesScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, numPiecesPos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
             AddControl(numPiecesScoreLabel);
-            this.totalScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, c5Pos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
+            this.totalScoreLabel = new GUI2D.TextLabel(this, "Fonts/ToonFont24", "0", Color.Crimson, totalScorePos + valueOffsetPos, GUI2D.GUILocation.TopLeft);
             AddControl(this.totalScoreLabel);
 
             // Create the press any button to continue label.
