@@ -918,11 +918,11 @@ namespace PuzzleGame
             pieces = new PuzzlePiece[totalPieces];
 
             int totalPixels = backgroundImage.Height * backgroundImage.Width;
-            Color[] CurretImageMatrix = new Color[totalPixels];
+            Color[] currentImageMatrix = new Color[totalPixels];
 
             // The pixels are read once and shared by every piece, which cuts its own rectangle
             // from them.
-            backgroundImage.GetData<Color>(CurretImageMatrix);
+            backgroundImage.GetData<Color>(currentImageMatrix);
 
             float currentAverageWidthPerDiv = (float)backgroundImage.Width / (float)numDivisionsX;
             float currentAverageHeightPerDiv = (float)backgroundImage.Height / (float)numDivisionsY;
@@ -939,28 +939,28 @@ namespace PuzzleGame
             {
                 float posY = (listOfRowPos[i]) * backgroundImage.Height;
 
-                float heightY;
+                float endY;
 
                 if (i == numDivisionsY - 1)
-                    heightY = (float)backgroundImage.Height;
+                    endY = (float)backgroundImage.Height;
                 else
-                    heightY = (listOfRowPos[i + 1]) * backgroundImage.Height;
+                    endY = (listOfRowPos[i + 1]) * backgroundImage.Height;
 
                 for (int j = 0; j < numDivisionsX; ++j)
                 {
                     float posX = (listOfColumnPos[j]) * backgroundImage.Width;
 
-                    float widthX;
+                    float endX;
 
                     if (j == numDivisionsX - 1)
-                        widthX = (float)Math.Round((double)backgroundImage.Width);
+                        endX = (float)Math.Round((double)backgroundImage.Width);
                     else
-                        widthX = (float)Math.Round((double)((listOfColumnPos[j + 1]) * backgroundImage.Width));
+                        endX = (float)Math.Round((double)((listOfColumnPos[j + 1]) * backgroundImage.Width));
 
                     // Pixel size is end minus start, both truncated. Adjacent pieces share the
                     // boundary value, so they neither overlap nor leave gaps.
-                    int width = (int)widthX - (int)posX;
-                    int height = (int)heightY - (int)posY;
+                    int width = (int)endX - (int)posX;
+                    int height = (int)endY - (int)posY;
                     int posColPiece = (int)posX;
                     int posRowPiece = (int)posY;
 
@@ -995,7 +995,7 @@ namespace PuzzleGame
                     appendixConfigs[3] = horizontalConfigs[pieceIndex + 1];
 
                     pieces[i * config.NumDivisionsX + j] = CreatePiece(posColPiece, posRowPiece,
-                                                                             width, height, CurretImageMatrix,
+                                                                             width, height, currentImageMatrix,
                                                                              appendixConfigs, config);
                 }
             }
@@ -1315,8 +1315,8 @@ namespace PuzzleGame
             // average grey: (avg / 128 - 1), squared with its sign kept, plus 1. The second
             // stretches the brightest grey to 255. Example: average 64 and brightest 127 give 0.75
             // and 2.008, so 2.008 is used.
-            float maxIntensityTotalImage = (float)intensitySum / (float)(backgroundImage.Width * backgroundImage.Height);
-            float approxEqualizationFactor = maxIntensityTotalImage / 128.0f;
+            float averageIntensity = (float)intensitySum / (float)(backgroundImage.Width * backgroundImage.Height);
+            float approxEqualizationFactor = averageIntensity / 128.0f;
             approxEqualizationFactor -= 1.0f;
             approxEqualizationFactor = approxEqualizationFactor > 0.0f ?
                                         approxEqualizationFactor * approxEqualizationFactor :
