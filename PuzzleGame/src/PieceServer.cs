@@ -83,20 +83,20 @@ namespace PuzzleGame
             // e.g. focusedY 0.85 gives unfocusedY 1.3, off screen.
             float unfocusedY = 1 + 2 * (1 - focusedY);            
 
-            int pieceX, pieceY;
-            pieceX = puzzle.PuzzleSize.Width / puzzle.SetupInfo.NumDivX;
-            pieceY = puzzle.PuzzleSize.Height / puzzle.SetupInfo.NumDivY;
+            int pieceWidth, pieceHeight;
+            pieceWidth = puzzle.PuzzleSize.Width / puzzle.SetupInfo.NumDivX;
+            pieceHeight = puzzle.PuzzleSize.Height / puzzle.SetupInfo.NumDivY;
 
-            focusedLineHeight = (int)(puzzle.SetupInfo.ScreenSize.Height * focusedY - 0.5f * pieceY);
-            unfocusedLineHeight = (int)(puzzle.SetupInfo.ScreenSize.Height * unfocusedY - 0.5f * pieceY);
+            focusedLineHeight = (int)(puzzle.SetupInfo.ScreenSize.Height * focusedY - 0.5f * pieceHeight);
+            unfocusedLineHeight = (int)(puzzle.SetupInfo.ScreenSize.Height * unfocusedY - 0.5f * pieceHeight);
                                
             minX = puzzle.PuzzleRect.Left;
             maxX = puzzle.PuzzleRect.Right - MarginSpace;
 
             // Each slot is 1.35 piece widths wide; if the rect is narrower than one slot this
             // becomes 0 and the divisions by it fail.
-            int pieceWidth = (int)(pieceX * 1.35f);
-            numPiecesPerRow = (maxX - minX) / (pieceWidth);
+            int slotWidth = (int)(pieceWidth * 1.35f);
+            numPiecesPerRow = (maxX - minX) / (slotWidth);
 
             focusedPieceInRow = 0;
 
@@ -260,10 +260,10 @@ namespace PuzzleGame
             }
             else
             {
-                int numPieces = rowFocused * numPiecesPerRow + focusedPieceInRow;
+                int focusedIndex = rowFocused * numPiecesPerRow + focusedPieceInRow;
                 // At the last remaining piece focus wraps to the start of the row, so a partial
                 // last row never focuses an empty slot.
-                if (numPieces >= piecesLeft.Count - 1)
+                if (focusedIndex >= piecesLeft.Count - 1)
                 {
                     focusedPieceInRow = 0;
                 }
@@ -288,10 +288,10 @@ namespace PuzzleGame
             }
             else
             {
-                int numPieces = rowFocused * numPiecesPerRow + focusedPieceInRow;
+                int focusedIndex = rowFocused * numPiecesPerRow + focusedPieceInRow;
                 // Wraps to the row's last piece when at column 0 or when the current index lies
                 // past the end.
-                if (numPieces >= piecesLeft.Count || focusedPieceInRow == 0)
+                if (focusedIndex >= piecesLeft.Count || focusedPieceInRow == 0)
                 {
                     focusedPieceInRow = numPiecesThisRow - 1;
                 }
