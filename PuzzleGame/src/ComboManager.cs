@@ -239,19 +239,19 @@ namespace PuzzleGame
                 return;
             }
 
-            int numHelpers = this.puzzle.RotationHelper.AcquireComboPoints(this.currentComboCount);
+            int leftoverComboPoints = this.puzzle.RotationHelper.AcquireComboPoints(this.currentComboCount);
 
             if (this.puzzle.ImageHelper == null)
             {
                 return;
             }
-            numHelpers = this.puzzle.ImageHelper.AcquireComboPoints(numHelpers);
+            leftoverComboPoints = this.puzzle.ImageHelper.AcquireComboPoints(leftoverComboPoints);
 
             if (this.puzzle.PositionHelper == null)
             {
                 return;
             }
-            this.puzzle.PositionHelper.AcquireComboPoints(numHelpers);
+            this.puzzle.PositionHelper.AcquireComboPoints(leftoverComboPoints);
         }
 
         // XML Serialization/Deserialization
@@ -261,10 +261,10 @@ namespace PuzzleGame
             try
             {
                 // Load the data
-                StreamReader r = new StreamReader(filename);
+                StreamReader streamReader = new StreamReader(filename);
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.IgnoreComments = true;
-                XmlReader reader = XmlReader.Create(r, settings);
+                XmlReader reader = XmlReader.Create(streamReader, settings);
                 XmlSerializer serializer = new XmlSerializer(typeof(ComboManager));
                 // If the file is missing, unreadable or not a ComboManager, a new one is built
                 // from puzzle difficulty instead.
@@ -275,7 +275,7 @@ namespace PuzzleGame
                     // The first combo window is the file's MaxComboTime too.
                     comboMgr.nextResetComboTime = comboMgr.maxComboTime;
                 }
-                r.Close();
+                streamReader.Close();
             }
             catch (Exception)
             {
@@ -296,10 +296,10 @@ namespace PuzzleGame
             try
             {
                 // Save the Data
-                StreamWriter r = new StreamWriter(filename);
+                StreamWriter streamWriter = new StreamWriter(filename);
                 XmlSerializer serializer = new XmlSerializer(typeof(ComboManager));
-                serializer.Serialize(r, comboMgr);
-                r.Close();
+                serializer.Serialize(streamWriter, comboMgr);
+                streamWriter.Close();
             }
             catch (Exception)
             {
