@@ -52,7 +52,7 @@ namespace PuzzleGame
                 return;
             }
 
-            Color c = new Color(160, 160, 160, 0);
+            Color newMask = new Color(160, 160, 160, 0);
             if (timeRemaining >= 0)
             {
                 float k = 1;
@@ -63,10 +63,10 @@ namespace PuzzleGame
                     k = timeRemaining / 2.5f;
                 }
 
-                c = new Color(160, 160, 160, (byte)(255 * k));
+                newMask = new Color(160, 160, 160, (byte)(255 * k));
             }
 
-            puzzle.PuzzleMask = c;
+            puzzle.PuzzleMask = newMask;
         }
 
         // callbacks

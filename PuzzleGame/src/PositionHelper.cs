@@ -77,10 +77,10 @@ namespace PuzzleGame
             Color newMask = Color.White;
             if (timeRemaining >= 0 && puzzle.MovingPiece != null)
             {
-                PuzzlePiece pp = puzzle.MovingPiece;
+                PuzzlePiece piece = puzzle.MovingPiece;
                 // Calculate the distance from the moving piece pos to the moving piece in the puzzle.
-                int dx = puzzle.PuzzlePos.X + (int)(puzzle.ImageScale.X * pp.ImagePos.X) - pp.CurrPos.X;
-                int dy = puzzle.PuzzlePos.Y + (int)(puzzle.ImageScale.Y * pp.ImagePos.Y) - pp.CurrPos.Y;
+                int dx = puzzle.PuzzlePos.X + (int)(puzzle.ImageScale.X * piece.ImagePos.X) - piece.CurrPos.X;
+                int dy = puzzle.PuzzlePos.Y + (int)(puzzle.ImageScale.Y * piece.ImagePos.Y) - piece.CurrPos.Y;
                 // The distance is sqrt(x^2 + y^2).
                 int distMag = (int)Math.Sqrt(dx * dx + dy * dy);
                 int invertedMag = Math.Max(255 - distMag, 0);

@@ -201,17 +201,17 @@ namespace PuzzleGame
 			// Alpha of the picture. While active it fades from 255 down with the remaining time.
 			// Before that it grows to at most 192 with completion and jumps to 255 only when full,
 			// so a full helper stands out. Example: 50% gives 96.
-			byte CompletionISigma = 0;
+			byte alpha = 0;
 			// A base helper with HelperDuration 0 and timeRemaining at or above 0 divides by zero
 			// here.
 			if ( timeRemaining >= 0 )
-				CompletionISigma = (byte)( 255.0f * ( timeRemaining / HelperDuration ) );
+				alpha = (byte)( 255.0f * ( timeRemaining / HelperDuration ) );
 			else
-				CompletionISigma = ( CompletionPercentage >= 1.0f ) ? (byte)255 : (byte)( 192.0f * CompletionPercentage );
+				alpha = ( CompletionPercentage >= 1.0f ) ? (byte)255 : (byte)( 192.0f * CompletionPercentage );
 			
 			//Paint the background, let's just show the background image if the completion percentage is not complete
 			//otherwise just show the main texture with a blend between the colours as the completion level increments towards 100%
-			if ( ( backgroundText != null ) && ( CompletionISigma < 255 ) && !used )
+			if ( ( backgroundText != null ) && ( alpha < 255 ) && !used )
 			{
 				Color CompletionMask = highlight ? new Color( highlightedMask.R, highlightedMask.G, highlightedMask.B, 255 ) : Color.White;
 				puzzle.SpriteBatch.Draw( backgroundText, pos, CompletionMask );
@@ -219,13 +219,13 @@ namespace PuzzleGame
 
 			// The masks are rebuilt only when alpha changes, to avoid a new Color every frame. The
 			// imageMask RGB is forced back to white.
-			if ( imageMask.A != CompletionISigma )
+			if ( imageMask.A != alpha )
 			{
-				imageMask = new Color( 255, 255, 255, CompletionISigma );
+				imageMask = new Color( 255, 255, 255, alpha );
 			}
-			if ( highlightedMask.A != CompletionISigma )
+			if ( highlightedMask.A != alpha )
 			{
-				highlightedMask = new Color( highlightedMask.R, highlightedMask.G, highlightedMask.B, CompletionISigma );
+				highlightedMask = new Color( highlightedMask.R, highlightedMask.G, highlightedMask.B, alpha );
 			}
 
 			Color mask = highlight ? highlightedMask : imageMask;

@@ -53,7 +53,7 @@ namespace PuzzleGame
 				return;
 			}
 
-			Color c = Color.White;
+			Color newMask = Color.White;
 			if ( ( timeRemaining >= 0 ) && ( puzzle.MovingPiece != null ) && ( puzzle.MovingPiece.Orientation != 0 ) )
 			{
 				// Only the fractional second matters, so the colour cycles once per second. Above
@@ -62,12 +62,12 @@ namespace PuzzleGame
 				float seconds = (float)Math.Floor( timeRemaining );
 				float frac = timeRemaining - seconds;
 				if ( frac > 0.5f )
-						c = new Color( new Vector3(  frac, 0.5f*frac, 0.5f*frac ) );
-				else	c = new Color( new Vector3(1-frac, 0.5f-0.5f*frac, 0.5f-0.5f*frac) );
+						newMask = new Color( new Vector3(  frac, 0.5f*frac, 0.5f*frac ) );
+				else	newMask = new Color( new Vector3(1-frac, 0.5f-0.5f*frac, 0.5f-0.5f*frac) );
 			}
 			// Any other piece gets white, so the tint clears as soon as orientation is correct or
 			// no piece is held.
-			puzzle.MovingPieceMask = c;
+			puzzle.MovingPieceMask = newMask;
 		}
 
 		public void OnXGamePadButtonReleased( object sender, GamePadEventArgs args )
