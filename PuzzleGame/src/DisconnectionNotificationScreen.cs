@@ -39,31 +39,31 @@ namespace PuzzleGame
             }
 
             // Continue Button
-            String[] strArraycont = new String[3];
-            strArraycont[(int)GUIButtonState.Idle] = LanguageHelper.Language == Language.Spanish ?
+            String[] continueBtnNames = new String[3];
+            continueBtnNames[(int)GUIButtonState.Idle] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/Yes_Normal" : "Buttons/en/Yes_Normal";
 
-            strArraycont[(int)GUIButtonState.Focused] = LanguageHelper.Language == Language.Spanish ?
+            continueBtnNames[(int)GUIButtonState.Focused] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/Yes_Focused" : "Buttons/en/Yes_Focused";
 
-            strArraycont[(int)GUIButtonState.Pressed] = LanguageHelper.Language == Language.Spanish ?
+            continueBtnNames[(int)GUIButtonState.Pressed] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/Yes_Pressed" : "Buttons/en/Yes_Pressed";
-            Button cont = new Button(this, strArraycont, new Vector2(0.25f, 0.4f));
+            Button cont = new Button(this, continueBtnNames, new Vector2(0.25f, 0.4f));
             cont.Location = GUI2D.GUILocation.Center;
             AddControl(cont);
             cont.ButtonPressedEvent += OnYes;
 
             // Quit Button
-            String[] strArray = new String[3];
-            strArray[(int)GUIButtonState.Idle] = LanguageHelper.Language == Language.Spanish ?
+            String[] quitBtnNames = new String[3];
+            quitBtnNames[(int)GUIButtonState.Idle] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/No_Normal" : "Buttons/en/No_Normal";
 
-            strArray[(int)GUIButtonState.Focused] = LanguageHelper.Language == Language.Spanish ?
+            quitBtnNames[(int)GUIButtonState.Focused] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/No_Focused" : "Buttons/en/No_Focused";
 
-            strArray[(int)GUIButtonState.Pressed] = LanguageHelper.Language == Language.Spanish ?
+            quitBtnNames[(int)GUIButtonState.Pressed] = LanguageHelper.Language == Language.Spanish ?
                 "Buttons/es/No_Pressed" : "Buttons/en/No_Pressed";
-            Button quit = new Button(this, strArray, new Vector2(0.75f, 0.4f));
+            Button quit = new Button(this, quitBtnNames, new Vector2(0.75f, 0.4f));
             quit.Location = GUI2D.GUILocation.Center;
             AddControl(quit);
             quit.ButtonPressedEvent += OnNo;
