@@ -88,7 +88,7 @@ namespace PuzzleGame
         }
 
         /* Gets the image resource for the seconds hand. */
-        public Texture2D SeconsHand
+        public Texture2D SecondsHand
         {
             get { return secondsHand; }
         }
