@@ -79,15 +79,15 @@ namespace PuzzleGame
             get { return orientation; }
             set 
             {
-                int r = value;
+                int angle = value;
 
-                while (r < 0)
-                    r += 360;
-                while (r >= 360)
-                    r -= 360;
+                while (angle < 0)
+                    angle += 360;
+                while (angle >= 360)
+                    angle -= 360;
 
-                r -= r % 90;
-                orientation = r;
+                angle -= angle % 90;
+                orientation = angle;
             }
         }
 
