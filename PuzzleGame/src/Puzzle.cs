@@ -924,9 +924,6 @@ namespace PuzzleGame
             // from them.
             backgroundImage.GetData<Color>(currentImageMatrix);
 
-            float currentAverageWidthPerDiv = (float)backgroundImage.Width / (float)numDivisionsX;
-            float currentAverageHeightPerDiv = (float)backgroundImage.Height / (float)numDivisionsY;
-
             GeneratePieceDivisions(config);
             
             PuzzleAppendixConfig[] verticalConfigs;
