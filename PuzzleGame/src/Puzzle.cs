@@ -706,8 +706,7 @@ namespace PuzzleGame
 
             int totalScreenWidth, totalScreenHeight;
 
-            GUI2D.Size screenSize = setupInfo.ScreenSize;
-            totalScreenWidth = screenSize.Width;
+            totalScreenWidth = setupInfo.ScreenSize.Width;
             totalScreenHeight = setupInfo.ScreenSize.Height;
             spriteBatch.Draw(tableImage, new Rectangle(0, 0, totalScreenWidth, totalScreenHeight), Color.White);
 
@@ -739,7 +738,7 @@ namespace PuzzleGame
                     {
                         // The focused piece grows with focus time up to 1.5x. At 4x per second it
                         // reaches full size after 0.125 s.
-                        float scale = 1.0f + (float)Math.Min(0.5f, 4.0f * pieceServer.TimeFocusingPiece);
+                        float scale = 1.0f + Math.Min(0.5f, 4.0f * pieceServer.TimeFocusingPiece);
                         puzzlePiece.Render(spriteBatch, puzzlePiecesMask, scale);
                     }
                     else
@@ -813,8 +812,8 @@ namespace PuzzleGame
             }
             else
             {
-                float dist1 = (float)Math.Abs(puzzleSnap.X - listOfColumnPos[posColLowerBound]);
-                float dist2 = (float)Math.Abs(puzzleSnap.X - listOfColumnPos[posCol]);
+                float dist1 = Math.Abs(puzzleSnap.X - listOfColumnPos[posColLowerBound]);
+                float dist2 = Math.Abs(puzzleSnap.X - listOfColumnPos[posCol]);
 
                 // On an exact tie the lower start wins.
                 if (dist1 > dist2)
@@ -842,8 +841,8 @@ namespace PuzzleGame
             }
             else
             {
-                float dist1 = (float)Math.Abs(puzzleSnap.Y - listOfRowPos[posRowLowerBound]);
-                float dist2 = (float)Math.Abs(puzzleSnap.Y - listOfRowPos[posRow]);
+                float dist1 = Math.Abs(puzzleSnap.Y - listOfRowPos[posRowLowerBound]);
+                float dist2 = Math.Abs(puzzleSnap.Y - listOfRowPos[posRow]);
 
                 if (dist1 > dist2)
                 {
@@ -905,9 +904,7 @@ namespace PuzzleGame
             initTimeScore = (300 - InitialTime) * 5;
             numPiecesScore = TotalNumberOfPieces * 20;
 
-            int score = timeLeftScore + initTimeScore + numPiecesScore;
-
-            return score;
+            return timeLeftScore + initTimeScore + numPiecesScore;
         }
 
         protected void GeneratePieces(PuzzleDivisionConfig config)
@@ -921,14 +918,11 @@ namespace PuzzleGame
             pieces = new PuzzlePiece[totalPieces];
 
             int totalPixels = backgroundImage.Height * backgroundImage.Width;
-            Color[] CurretImageMatrix = new Color[totalPixels];
+            Color[] currentImageMatrix = new Color[totalPixels];
 
             // The pixels are read once and shared by every piece, which cuts its own rectangle
             // from them.
-            backgroundImage.GetData<Color>(CurretImageMatrix);
-
-            float currentAverageWidthPerDiv = (float)backgroundImage.Width / (float)numDivisionsX;
-            float currentAverageHeightPerDiv = (float)backgroundImage.Height / (float)numDivisionsY;
+            backgroundImage.GetData<Color>(currentImageMatrix);
 
             GeneratePieceDivisions(config);
             
@@ -940,34 +934,30 @@ namespace PuzzleGame
             // never leaves pixels uncovered.
             for (int i = 0; i < numDivisionsY; ++i)
             {
-                float tmpPos = (listOfRowPos[i]) * backgroundImage.Height;
+                float posY = (listOfRowPos[i]) * backgroundImage.Height;
 
-                float posY = tmpPos;
-
-                float heightY;
+                float endY;
 
                 if (i == numDivisionsY - 1)
-                    heightY = (float)backgroundImage.Height;
+                    endY = (float)backgroundImage.Height;
                 else
-                    heightY = (listOfRowPos[i + 1]) * backgroundImage.Height;
+                    endY = (listOfRowPos[i + 1]) * backgroundImage.Height;
 
                 for (int j = 0; j < numDivisionsX; ++j)
                 {
-                    tmpPos = (listOfColumnPos[j]) * backgroundImage.Width;
+                    float posX = (listOfColumnPos[j]) * backgroundImage.Width;
 
-                    float posX = tmpPos;
-
-                    float widthX;
+                    float endX;
 
                     if (j == numDivisionsX - 1)
-                        widthX = (float)Math.Round((double)backgroundImage.Width);
+                        endX = (float)Math.Round((double)backgroundImage.Width);
                     else
-                        widthX = (float)Math.Round((double)((listOfColumnPos[j + 1]) * backgroundImage.Width));
+                        endX = (float)Math.Round((double)((listOfColumnPos[j + 1]) * backgroundImage.Width));
 
                     // Pixel size is end minus start, both truncated. Adjacent pieces share the
                     // boundary value, so they neither overlap nor leave gaps.
-                    int width = (int)widthX - (int)posX;
-                    int height = (int)heightY - (int)posY;
+                    int width = (int)endX - (int)posX;
+                    int height = (int)endY - (int)posY;
                     int posColPiece = (int)posX;
                     int posRowPiece = (int)posY;
 
@@ -975,19 +965,16 @@ namespace PuzzleGame
 
                     if (j != numDivisionsX - 1)
                     {
-                        GUI2D.Size pSize = PuzzleSize;
-                        size.Width = (int)Math.Round((double)(pSize.Width * (listOfColumnPos[j + 1] - listOfColumnPos[j])));
+                        size.Width = (int)Math.Round((double)(PuzzleSize.Width * (listOfColumnPos[j + 1] - listOfColumnPos[j])));
                     }
                     else
                     {
-                        GUI2D.Size pSize = PuzzleSize;
-                        size.Width = (int)Math.Round((double)(pSize.Width * (1.0f - listOfColumnPos[j])));
+                        size.Width = (int)Math.Round((double)(PuzzleSize.Width * (1.0f - listOfColumnPos[j])));
                     }
 
                     if (i != numDivisionsY - 1)
                     {
-                        GUI2D.Size pSize = PuzzleSize;
-                        size.Height = (int)Math.Round((double)(pSize.Height * (listOfRowPos[i + 1] - listOfRowPos[i])));
+                        size.Height = (int)Math.Round((double)(PuzzleSize.Height * (listOfRowPos[i + 1] - listOfRowPos[i])));
                     }
                     else
                     {
@@ -1005,7 +992,7 @@ namespace PuzzleGame
                     appendixConfigs[3] = horizontalConfigs[pieceIndex + 1];
 
                     pieces[i * config.NumDivisionsX + j] = CreatePiece(posColPiece, posRowPiece,
-                                                                             width, height, CurretImageMatrix,
+                                                                             width, height, currentImageMatrix,
                                                                              appendixConfigs, config);
                 }
             }
@@ -1075,8 +1062,8 @@ namespace PuzzleGame
 
             // A tab may be at most a quarter of the average cell size, and never more than 64
             // pixels.
-            float maxAppendixWidth = (float)Math.Min(0.25f * ((float)backgroundImage.Width / (float)numDivisionsX), 64);
-            float maxAppendixHeight = (float)Math.Min(0.25f * ((float)backgroundImage.Height / (float)numDivisionsY), 64);
+            float maxAppendixWidth = Math.Min(0.25f * ((float)backgroundImage.Width / (float)numDivisionsX), 64);
+            float maxAppendixHeight = Math.Min(0.25f * ((float)backgroundImage.Height / (float)numDivisionsY), 64);
 
             maxAppendixWidth = (float)Math.Round((double)maxAppendixWidth);
             maxAppendixHeight = (float)Math.Round((double)maxAppendixHeight);
@@ -1200,8 +1187,7 @@ namespace PuzzleGame
                                         PuzzleDivisionConfig config)
         {
             Rectangle pieceRect = new Rectangle(posX, posY, width, height);
-            PuzzlePiece newPiece = new PuzzlePiece(colorData, pieceRect, appendixConfigs, this);
-            return newPiece;
+            return new PuzzlePiece(colorData, pieceRect, appendixConfigs, this);
         }
 
         protected PuzzlePiece FindPieceUnderPos(Vector2 pos, ref Vector2 offset)
@@ -1230,9 +1216,8 @@ namespace PuzzleGame
         {
             float rangeX = MaxXForLoosePieces - MinXForLoosePieces;
             float rangeY = maxYForLoosePieces - minYForLoosePieces;
-            Vector2 pos = new Vector2(MinXForLoosePieces + rangeX * (float)rand.NextDouble(),
-                                       minYForLoosePieces + rangeY * (float)rand.NextDouble());
-            return pos;
+            return new Vector2(MinXForLoosePieces + rangeX * (float)rand.NextDouble(),
+                               minYForLoosePieces + rangeY * (float)rand.NextDouble());
         }
 
         protected PuzzleEventArgs GetPuzzleEventArgs()
@@ -1327,15 +1312,15 @@ namespace PuzzleGame
             // average grey: (avg / 128 - 1), squared with its sign kept, plus 1. The second
             // stretches the brightest grey to 255. Example: average 64 and brightest 127 give 0.75
             // and 2.008, so 2.008 is used.
-            float maxIntensityTotalImage = (float)intensitySum / (float)(backgroundImage.Width * backgroundImage.Height);
-            float approxEqualizationFactor = maxIntensityTotalImage / 128.0f;
+            float averageIntensity = (float)intensitySum / (float)(backgroundImage.Width * backgroundImage.Height);
+            float approxEqualizationFactor = averageIntensity / 128.0f;
             approxEqualizationFactor -= 1.0f;
             approxEqualizationFactor = approxEqualizationFactor > 0.0f ?
                                         approxEqualizationFactor * approxEqualizationFactor :
                                         -(approxEqualizationFactor * approxEqualizationFactor);
 
             approxEqualizationFactor += 1.0f;
-            float correctEqualizationFactor = (float)255.0f / (float)maxIntensity;
+            float correctEqualizationFactor = 255.0f / (float)maxIntensity;
             float equalizationFactor = Math.Max(approxEqualizationFactor, correctEqualizationFactor);
 
             for (int y = 0; y < textureHeight; ++y)
